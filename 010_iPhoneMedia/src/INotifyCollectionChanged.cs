@@ -1,0 +1,9 @@
+namespace iPhoneMedia
+{
+    using System.Collections.Specialized;
+
+    public interface INotifyCollectionChanged
+    {
+        event NotifyCollectionChangedEventHandler CollectionChanged;
+    }
+}

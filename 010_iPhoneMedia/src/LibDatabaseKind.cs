@@ -1,0 +1,10 @@
+namespace iPhoneMedia
+{
+    /// <summary>
+    /// SQLite is the only kind.
+    /// </summary>
+    public enum LibDatabaseKind
+    {
+        SQLite
+    }
+}
