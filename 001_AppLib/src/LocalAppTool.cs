@@ -68,10 +68,9 @@ namespace AppLib
                 }
                 else if (filePath.EndsWith(".apk.part"))
                 {
-                    // Drops the final "part" of ".apk.part", leaving a path ending in ".apk." with
-                    // a trailing dot, which is then checked with File.Exists before the partial
-                    // file is reported.
-                    var downloadedApkPath = filePath.Substring(0, filePath.Length - 3);
+                    // Drops ".part", leaving the path of the finished ".apk", which is then
+                    // checked with File.Exists before the partial file is reported.
+                    var downloadedApkPath = filePath.Substring(0, filePath.Length - ".part".Length);
                     if (!File.Exists(downloadedApkPath))
                     {
                         // A partial download is reported only when the finished file is not

@@ -201,8 +201,8 @@ namespace VELRINIX.BLL
                 // gives an empty directory, so the file lands directly in SavePath.
                 string subDirectory = Path.GetDirectoryName(appInfo.path);
                 // Path.Combine would treat a rooted second part as absolute and drop SavePath, so
-                // the leading separator is removed first. Only one backslash is stripped.
-                if (subDirectory.StartsWith("\\"))
+                // the leading separator is removed first. Only one separator is stripped.
+                if (subDirectory.StartsWith(Path.DirectorySeparatorChar.ToString()))
                 {
                     subDirectory = subDirectory.Substring(1);
                 }

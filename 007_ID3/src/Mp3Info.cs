@@ -432,10 +432,12 @@ namespace ID3
             return result;
         }
 
+        /// <summary>
+        /// The ID3 tags of an MP3 are written through TagLib#, like every other kind.
+        /// </summary>
 		private bool SaveMp3(string path)
 		{
-            bool result = false;
-			return result;
+            return this.SaveWithTagLib(path);
 		}
 
         /// <summary>

@@ -151,6 +151,49 @@ namespace WebDataType
         public String CLIENT_IP;
         public String CLIENT_MAC;
         public String PROD_RUN_VERSION;
+
+        public CreateOrderReq()
+        {
+        }
+
+        public CreateOrderReq(OrderInfo orderInfo)
+            : this(null, orderInfo.CUST_NO, orderInfo.CUST_NAME, orderInfo.PAY_NO, orderInfo.SERVICE_ID, orderInfo.PAY_METHOD,
+            orderInfo.PAY_RATE, orderInfo.IS_MONTH_CYCLE, orderInfo.REMARK, orderInfo.OPER_USER_ID, orderInfo.MODEL_ID, orderInfo.IMEI,
+            orderInfo.CURR_SYSTEM_VERSION, orderInfo.RUN_OPER_SYSTEM, orderInfo.SUB_OPER_USER_ID, orderInfo.CLIENT_TYPE,
+            orderInfo.MOBILE_MAC_ADDR, orderInfo.MOBILE_INST_ID, orderInfo.LEV_CHANNEL_ID)
+        {
+            this.IMSI = orderInfo.IMSI;
+            this.MOBILE_NUM = orderInfo.MOBILE_NUM;
+            this.CLIENT_IP = orderInfo.CLIENT_IP;
+            this.CLIENT_MAC = orderInfo.CLIENT_MAC;
+            this.PROD_RUN_VERSION = orderInfo.PROD_RUN_VERSION;
+        }
+
+        public CreateOrderReq(String WORK_ORDER_ID, String CUST_NO, String CUST_NAME, String PAY_NO, String SERVICE_ID,
+            String PAY_METHOD, int PAY_RATE, int IS_MONTH_CYCLE, String REMARK, String OPER_USER_ID, String MODEL_ID, String IMEI,
+            String CURR_SYSTEM_VERSION, String RUN_OPER_SYSTEM, String SUB_OPER_USER_ID, String CLIENT_TYPE,
+            String MOBILE_MAC_ADDR, String MOBILE_INST_ID, String LEV_CHANNEL_ID)
+        {
+            this.WORK_ORDER_ID = WORK_ORDER_ID;
+            this.CUST_NO = CUST_NO;
+            this.CUST_NAME = CUST_NAME;
+            this.PAY_NO = PAY_NO;
+            this.SERVICE_ID = SERVICE_ID;
+            this.PAY_METHOD = PAY_METHOD;
+            this.PAY_RATE = PAY_RATE;
+            this.IS_MONTH_CYCLE = IS_MONTH_CYCLE;
+            this.REMARK = REMARK;
+            this.OPER_USER_ID = OPER_USER_ID;
+            this.MODEL_ID = MODEL_ID;
+            this.IMEI = IMEI;
+            this.CURR_SYSTEM_VERSION = CURR_SYSTEM_VERSION;
+            this.RUN_OPER_SYSTEM = RUN_OPER_SYSTEM;
+            this.SUB_OPER_USER_ID = SUB_OPER_USER_ID;
+            this.CLIENT_TYPE = CLIENT_TYPE;
+            this.MOBILE_MAC_ADDR = MOBILE_MAC_ADDR;
+            this.MOBILE_INST_ID = MOBILE_INST_ID;
+            this.LEV_CHANNEL_ID = LEV_CHANNEL_ID;
+        }
     }
 
     public class CreateOrderReqWithLocalInfo : CreateOrderReq

@@ -325,6 +325,10 @@ namespace WebDataType
     {
         public string VERIFY_CODE;
 
+        public GetWorkOrderIdReq()
+        {
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public GetWorkOrderIdReq(string flag)
         {
