@@ -139,7 +139,7 @@ namespace USB
         private static InstallResult FindAndInstallInf(String hid, String infPath, String instanceID)
         {
             string infName = infPath.Substring(0, infPath.Length - 3);
-            if (!EnciphermentUtils.DecryptData(infPath, infName))
+            if (!EnciphermentUtils.EnciphermentUtils.DecryptData(infPath, infName))
             {
                 return InstallResult.NotFound;
             }          
@@ -162,7 +162,7 @@ namespace USB
             if (RendadexDebug.DebugInfo.isSuperUserLocale())
             {
                 string infName = xmlpath.Substring(0, xmlpath.Length - 3);
-                if (!EnciphermentUtils.DecryptData(xmlpath, infName))
+                if (!EnciphermentUtils.EnciphermentUtils.DecryptData(xmlpath, infName))
                 {
                     return;
                 }

@@ -277,7 +277,7 @@ namespace USB
                 mListNeedDelete.Add(mUnzipPath);
                 if (!File.Exists(mZipFullPath))
                 {
-                    EnciphermentUtils.DecryptData(mDownloadedPath, mZipFullPath);
+                    EnciphermentUtils.EnciphermentUtils.DecryptData(mDownloadedPath, mZipFullPath);
                 }
             }
             else
@@ -316,7 +316,7 @@ namespace USB
                     mListNeedDelete.Add(mPath);
                     if (!File.Exists(mPath))
                     {
-                        EnciphermentUtils.DecryptData(encFile, mPath);
+                        EnciphermentUtils.EnciphermentUtils.DecryptData(encFile, mPath);
                     }
                 }
                 if (!File.Exists(mPath))

@@ -94,14 +94,14 @@ namespace UserLogin
 
             if (System.IO.File.Exists(encrptFileName))
                 System.IO.File.Delete(encrptFileName);
-            if (EnciphermentUtils.EncryptData(fileName, encrptFileName))
+            if (EnciphermentUtils.EnciphermentUtils.EncryptData(fileName, encrptFileName))
                 System.IO.File.Delete(fileName);
         }
 
         public static void Init()
         {
             isChanged = true;
-            if (!EnciphermentUtils.DecryptData(encrptFileName, fileName))
+            if (!EnciphermentUtils.EnciphermentUtils.DecryptData(encrptFileName, fileName))
             {
                 users = new Dictionary<string, OfflineLoginInfo>();
                 return;

@@ -945,7 +945,7 @@ namespace ClientUtils
                 string newAppSavePath = oldAppSavePath.Substring(0, oldAppSavePath.Length - ".lx".Length);
                 // The path is switched to the decrypted file only when decryption reports success;
                 // otherwise the task keeps pointing at the .lx file.
-                if (EnciphermentUtils.DecryptData(oldAppSavePath, newAppSavePath))
+                if (EnciphermentUtils.EnciphermentUtils.DecryptData(oldAppSavePath, newAppSavePath))
                 {
                     task.AppSavePath = newAppSavePath;
                 }

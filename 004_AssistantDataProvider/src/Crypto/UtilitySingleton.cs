@@ -3,7 +3,7 @@ namespace Crypto
 	/// <summary>
 	/// Shared instance of the EnciphermentUtils subclass, created on first request.
 	/// </summary>
-	internal class UtilitySingleton : EnciphermentUtils
+	internal class UtilitySingleton : EnciphermentUtils.EnciphermentUtils
 	{
         public static UtilitySingleton instance;
 
