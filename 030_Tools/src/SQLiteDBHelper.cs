@@ -1,0 +1,77 @@
+using System;
+using System.Data.SQLite;
+
+namespace Tools
+{
+    /// <summary>
+    /// SQLite 数据库连接（可带密码）
+    /// </summary>
+    public class SQLiteDBHelper
+    {
+        private readonly string mConnectionString;
+
+        public SQLiteDBHelper(string dbPath, string password)
+        {
+            mConnectionString = GetConnectionString(dbPath, password);
+        }
+
+        /// <summary>
+        /// 新建（未打开的）连接
+        /// </summary>
+        public SQLiteConnection CreateSQLiteConnection()
+        {
+            return new SQLiteConnection(mConnectionString);
+        }
+
+        /// <summary>
+        /// 数据库是否用此密码加密：不带密码打不开、带此密码能打开
+        /// </summary>
+        public static bool HasPwd(string dbPath, string pwd)
+        {
+            return !CanRead(GetConnectionString(dbPath, null)) && CanRead(GetConnectionString(dbPath, pwd));
+        }
+
+        /// <summary>
+        /// 修改密码；新密码为空时去掉密码
+        /// </summary>
+        public static void ChangePassword(string dbPath, string oldPwd, string newPwd)
+        {
+            using (SQLiteConnection connection = new SQLiteConnection(GetConnectionString(dbPath, oldPwd)))
+            {
+                connection.Open();
+                connection.ChangePassword(newPwd);
+            }
+        }
+
+        private static string GetConnectionString(string dbPath, string password)
+        {
+            SQLiteConnectionStringBuilder builder = new SQLiteConnectionStringBuilder();
+            builder.DataSource = dbPath;
+            if (!string.IsNullOrEmpty(password))
+            {
+                builder.Password = password;
+            }
+            return builder.ToString();
+        }
+
+        private static bool CanRead(string connectionString)
+        {
+            try
+            {
+                using (SQLiteConnection connection = new SQLiteConnection(connectionString))
+                {
+                    connection.Open();
+                    using (SQLiteCommand cmd = new SQLiteCommand("SELECT count(*) FROM sqlite_master", connection))
+                    {
+                        cmd.ExecuteScalar();
+                    }
+                    return true;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+    }
+}
