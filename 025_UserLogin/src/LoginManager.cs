@@ -64,8 +64,7 @@ namespace UserLogin
             string url = string.Empty;
             companyAccount = HttpUtility.UrlEncode(companyAccount);
             account = HttpUtility.UrlEncode(account);
-            password = HttpUtility.UrlEncode(password);
-            url = WebServiceConfig.MakeLoginURL(companyAccount, account, password,  clientType,  version);
+            url = WebServiceConfig.MakeLoginURL(companyAccount, account, HttpUtility.UrlEncode(password),  clientType,  version);
             // BeginHttpGetHandler must be set before any Begin method is called. A null handler
             // throws NullReferenceException on the caller's thread before any callback runs.
             m_BeginHttpGetHandler(url,(error,xml)=> {
@@ -80,9 +79,6 @@ namespace UserLogin
                         {
                             if (m_loginInfo.IsLoginSuccess)
                             {
-                                // The password given to the offline cache is the URL-encoded form,
-                                // because the parameter was reassigned before the request. Offline
-                                // sign-in must compare against that same form.
                                 OfflineLoginInfo offlineLoginInfo = new OfflineLoginInfo(m_loginInfo, password);
                                 OfflineLoginUtils.saveUserLoginInfo(offlineLoginInfo);
                                 endLogin(null, m_loginInfo);
@@ -149,6 +145,16 @@ namespace UserLogin
         }
 
         /// <summary>
+        /// 员工账号 token 地址（设置 StaffTokenUrl）
+        /// </summary>
+        public static string StaffTokenUrl = System.Configuration.ConfigurationManager.AppSettings["StaffTokenUrl"] ?? "https://crm.example/token";
+
+        /// <summary>
+        /// 开发环境的员工账号 token 地址（设置 DevStaffTokenUrl）
+        /// </summary>
+        public static string DevStaffTokenUrl = System.Configuration.ConfigurationManager.AppSettings["DevStaffTokenUrl"] ?? "https://dev-crm.example/token";
+
+        /// <summary>
         /// 员工账号登录接口
         /// </summary>
         /// <param name="account"></param>
@@ -160,11 +166,11 @@ namespace UserLogin
             {
                 // The account is escaped with UrlPathEncode, and the product value is fixed to cp.
                 // The isDev flag only switches the host.
-                url = "https://crm.example/token?account=" + HttpUtility.UrlPathEncode(account) + "&product=cp";
+                url = StaffTokenUrl + "?account=" + HttpUtility.UrlPathEncode(account) + "&product=cp";
             }
             else
             {
-                url = "https://dev-crm.example/token?account=" + HttpUtility.UrlPathEncode(account) + "&product=cp";
+                url = DevStaffTokenUrl + "?account=" + HttpUtility.UrlPathEncode(account) + "&product=cp";
             }
             m_BeginHttpGetHandler(url, (Httperror, HttpGetResult) => 
             {

@@ -230,7 +230,7 @@ namespace UserLogin
             foreach (XmlNode xmlNode in xmlDoc.GetElementsByTagName("ObjectMap").Item(0).ChildNodes)
             {
                 XmlNode keyNode = xmlNode.SelectSingleNode("Key");
-                string key = keyNode.InnerXml;
+                string key = keyNode.InnerText;
 
                 //获取Value子节点
                 XmlNode ValueNode = xmlNode.SelectSingleNode("Value");
@@ -249,7 +249,7 @@ namespace UserLogin
 
                     string nodeType = xmlNode1.Attributes["Type"].Value;
 
-                    string nodeValue = xmlNode1.InnerXml;
+                    string nodeValue = xmlNode1.InnerText;
 
                     foreach (PropertyInfo property in properties)
                     {

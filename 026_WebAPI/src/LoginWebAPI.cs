@@ -30,7 +30,14 @@ namespace WebAPI
 
         public static LoginConfigInfo GetLoginConfigInfo()
         {
-            return null;
+            lock (_objLock)
+            {
+                if (_loginConfigInfo == null)
+                {
+                    _loginConfigInfo = GetLoginConfigInfoFromWebSite();
+                }
+                return _loginConfigInfo;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

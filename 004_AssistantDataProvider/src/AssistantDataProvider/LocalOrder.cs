@@ -264,6 +264,58 @@ namespace AssistantDataProvider
             info.AddValue("OrderExtend", this.OrderExtend, typeof(LocalOrderExtend));
         }
 
+        /// <summary>
+        /// Reads back every field under the key GetObjectData wrote it with.
+        /// </summary>
+        protected LocalOrder(SerializationInfo info, StreamingContext context)
+        {
+            this.ID = GetValue<long>(info, "ID");
+            this.WORK_ORDER_ID = GetValue<string>(info, "WORK_ORDER_ID");
+            this.CUST_NO = GetValue<string>(info, "CUST_NO");
+            this.CUST_NAME = GetValue<string>(info, "CUST_NAME");
+            this.PAY_NO = GetValue<string>(info, "PAY_NO");
+            this.SERVICE_ID = GetValue<string>(info, "SERVICE_ID");
+            this.PAY_METHOD = GetValue<string>(info, "PAY_METHOD");
+            this.PAY_RATE = GetValue<int>(info, "PAY_RATE");
+            this.IS_MONTH_CYCLE = GetValue<int>(info, "IS_MONTH_CYCLE");
+            this.REMARK = GetValue<string>(info, "REMARK");
+            this.OPER_USER_ID = GetValue<string>(info, "OPER_USER_ID");
+            this.OPER_USER_NAME = GetValue<string>(info, "OPER_USER_NAME");
+            this.MODEL_ID = GetValue<string>(info, "MODEL_ID");
+            this.IMEI = GetValue<string>(info, "IMEI");
+            this.CURR_SYSTEM_VERSION = GetValue<string>(info, "CURR_SYSTEM_VERSION");
+            this.RUN_OPER_SYSTEM = GetValue<string>(info, "RUN_OPER_SYSTEM");
+            this.SUB_OPER_USER_ID = GetValue<string>(info, "SUB_OPER_USER_ID");
+            this.CLIENT_TYPE = GetValue<string>(info, "CLIENT_TYPE");
+            this.MOBILE_MAC_ADDR = GetValue<string>(info, "MOBILE_MAC_ADDR");
+            this.MOBILE_INST_ID = GetValue<string>(info, "MOBILE_INST_ID");
+            this.LEV_CHANNEL_ID = GetValue<string>(info, "LEV_CHANNEL_ID");
+            this.IMSI = GetValue<string>(info, "IMSI");
+            this.MOBILE_NUM = GetValue<string>(info, "MOBILE_NUM");
+            this.IS_OFFLINE_ORDER = GetValue<int>(info, "IS_OFFLINE_ORDER");
+            this.CREATE_LOCAL_DATE = GetValue<string>(info, "CREATE_LOCAL_DATE");
+            this.IS_CREATE_LOCAL_DATE_ERROR = GetValue<int>(info, "IS_CREATE_LOCAL_DATE_ERROR");
+            this.COMMIT_LOCAL_DATE = GetValue<string>(info, "COMMIT_LOCAL_DATE");
+            this.IS_COMMIT_LOCAL_DATE_ERROR = GetValue<int>(info, "IS_COMMIT_LOCAL_DATE_ERROR");
+            this.DOWNLOAD_APPS = GetValue<string>(info, "DOWNLOAD_APPS");
+            this.DOWNLOAD_APPRPS = GetValue<string>(info, "DOWNLOAD_APPRPS");
+            this.SUCCEE_APPS = GetValue<string>(info, "SUCCEE_APPS");
+            this.FAIL_APPS = GetValue<string>(info, "FAIL_APPS");
+            this.REPEAT_APPS = GetValue<string>(info, "REPEAT_APPS");
+            this.MOBILE_CONN_TIME = GetValue<string>(info, "MOBILE_CONN_TIME");
+            this.REAL_DL_APP_SIZE = GetValue<string>(info, "REAL_DL_APP_SIZE");
+            this.REAL_DL_APP_TIME = GetValue<string>(info, "REAL_DL_APP_TIME");
+            this.INST_APP_SUCC_SIZE = GetValue<string>(info, "INST_APP_SUCC_SIZE");
+            this.INST_APP_SUCC_TIME = GetValue<string>(info, "INST_APP_SUCC_TIME");
+            this.MOBILE_BRAND = GetValue<string>(info, "MOBILE_BRAND");
+            this.MOBILE_TYPE = GetValue<string>(info, "MOBILE_TYPE");
+            this.MOBILE_MODEL_NAME = GetValue<string>(info, "MOBILE_MODEL_NAME");
+            this.MOBILE_HARDWARE_ID = GetValue<string>(info, "MOBILE_HARDWARE_ID");
+            this.MOBILE_VENDOR_NAME = GetValue<string>(info, "MOBILE_VENDOR_NAME");
+            this.MOBILE_CID = GetValue<string>(info, "MOBILE_CID");
+            this.OrderExtend = GetValue<LocalOrderExtend>(info, "OrderExtend");
+        }
+
         // 序列化时用到的辅助函数
         private T GetValue<T>(SerializationInfo e, string o)
         {

@@ -152,7 +152,7 @@ namespace AssistantDataProvider
                 // Returns null, not an empty list, when no row matches, so callers must check for
                 // null before enumerating.
                 List<seltetroDataSet.OrderRow> result = null;
-                var list = dt.Select(string.Format("MARK_STATE = '{0}' or MARK_STATE = '{1}'", SUCCESSFUL_CLEARED, FAILED_CLEARED));
+                var list = dt.Select(string.Format("MARK_STATE <> '{0}' and MARK_STATE <> '{1}'", SUCCESSFUL_CLEARED, FAILED_CLEARED));
                 if (list != null && list.Length > 0)
                 {
                     result = new List<seltetroDataSet.OrderRow>();

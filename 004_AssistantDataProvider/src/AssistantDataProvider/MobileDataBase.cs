@@ -35,7 +35,7 @@ namespace AssistantDataProvider
         {
             // Must be called before any other member. It builds an SQLite connection string, so
             // "C:\data" becomes "Data Source=C:\data\esapp.db".
-            pathAndFilename = "Data Source=" + path + @"\esapp.db";
+            pathAndFilename = "Data Source=" + System.IO.Path.Combine(path, "esapp.db");
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string getVersion()

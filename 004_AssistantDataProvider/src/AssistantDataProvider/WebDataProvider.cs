@@ -1032,7 +1032,7 @@ namespace AssistantDataProvider
                     if (tempRsp != null)
                     {
                         rsp = tempRsp;
-                        if (tempRsp.ERROR_ID.CompareTo(TerminalState.ERROR_ID_SUCCEED) == 0)//"0"
+                        if (tempRsp.ERROR_ID.CompareTo(TerminalState.ERROR_ID_SUCCEED) == 0)
                         {
                             GetMobileModelRsp r = WebDataType.BaseRsp.FromString(typeof(GetMobileModelRsp), s) as GetMobileModelRsp;
                             if (r != null)
