@@ -92,9 +92,10 @@ namespace NewAdbDeviceWatcher
 
 
         /// <summary>
-        /// 5037 is the adb server's default port.
+        /// 5037 is the adb server's default port. It is AdbClient's port, so that RecoverAdb checks the
+        /// same server.
         /// </summary>
-        private static int AdbPort = 5037;
+        private static int AdbPort { get { return AdbClient.AdbPort; } set { AdbClient.AdbPort = value; } }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RedefineAdbPort(int port)
@@ -213,8 +214,9 @@ namespace NewAdbDeviceWatcher
             if (IsTcpConnected())
             {
                 // No pending data means no change in the device list. This returns true so the
-                // trace state stays put instead of reconnecting every 100 ms.
-                if (!mClientStream.DataAvailable)
+                // trace state stays put instead of reconnecting every 100 ms. A socket that polls
+                // readable with no data was closed by the server, and the read below returns 0.
+                if (!mClientStream.DataAvailable && !mClient.Client.Poll(0, SelectMode.SelectRead))
                 {
                     return true;
                 }
@@ -303,10 +305,14 @@ namespace NewAdbDeviceWatcher
             {
                 // Each work call holds the same lock as start, stop, clear and
                 // RequestForRestartingAdb. A state change from the caller's thread therefore never
-                // overlaps a step of this loop.
+                // overlaps a step of this loop. A step that waited for the lock while stop ran is
+                // skipped, so it cannot move the stopped watcher out of the init state.
                 lock (_obj4TimerCallBackProcess)
                 {
-                    State.work();
+                    if (!mIsThreadFinished)
+                    {
+                        State.work();
+                    }
                 }
                 // The loop polls every 100 ms. This sets how quickly device changes are seen and
                 // how often a failing connection or recovery is retried.
