@@ -2,17 +2,21 @@ using System;
 using Tools;
 using System.IO;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 
 namespace USB
 {
     public class DriverFunction
     {
-        [DllImport("setupapi.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern int CM_Get_DevNode_Status(out int pulStatus, out int pulProblemNumber, int dnDevInst,int ulFlags);
+        // setupapi.dll is not here: the two CfgMgr calls go to the device layer (Win32).
+        public static int CM_Get_DevNode_Status(out int pulStatus, out int pulProblemNumber, int dnDevInst,int ulFlags)
+        {
+            return Win32.CM_Get_DevNode_Status(out pulStatus, out pulProblemNumber, dnDevInst, ulFlags);
+        }
 
-        [DllImport("setupapi.dll", SetLastError = true, CharSet = CharSet.Auto)]
-        public static extern int CM_Locate_DevNode(out IntPtr pdnDevInst, string pDeviceID, int ulFlags);
+        public static int CM_Locate_DevNode(out IntPtr pdnDevInst, string pDeviceID, int ulFlags)
+        {
+            return Win32.CM_Locate_DevNode(out pdnDevInst, pDeviceID, ulFlags);
+        }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void refresh()
@@ -69,7 +73,7 @@ namespace USB
         public static int installAdbDriverFromCommonInf(String filePath, String hardwareId, string instanceID)
         {
             string v = CheckWinVersion.Detect3264();
-            if (v == "64bit")
+            if (v == "x64")
             {
                 ProcessStartInfo info = new ProcessStartInfo(Path.Combine(Environment.CurrentDirectory, "AdbInstall_64Bit.exe"));
                 info.WindowStyle = ProcessWindowStyle.Hidden;
@@ -101,7 +105,7 @@ namespace USB
         public static int installDriverFromInf(String filePath, String hardwareId, string instanceID)
         {
             String v = CheckWinVersion.Detect3264();
-            if (v == "64bit")
+            if (v == "x64")
             {
                 // Started by bare name, so the file is resolved against the working directory and
                 // PATH.

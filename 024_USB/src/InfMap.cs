@@ -120,11 +120,11 @@ namespace USB
         private static Dictionary<string,string> getKeyMapByOSVersion()
         {
             string os = CheckWinVersion.Detect3264();
-            if (os.Contains(CheckWinVersion.OSEnum.OS_WIN_XP.ToString()))
+            if (os == "x86")
             {
                 return mSumsumDrivers32;
             }
-            else if(os.Contains(CheckWinVersion.OSEnum.OS_WIN_VISTA.ToString()))
+            else if(os == "x64")
             {
                 return mSumsumDrivers64;
             }
