@@ -41,6 +41,7 @@ namespace NewAndroidConnection
         private List<USBDevice> usbDeviceList;
         private string adbSerialNumber;
         private string usbId;
+        private string matchedUsbHid;
         private Stopwatch connectingStopwatch;
         internal AdbDevice adbDevice;
         internal AsyncTransactionAtom adbDriverTransaction;
@@ -55,6 +56,14 @@ namespace NewAndroidConnection
         internal string UsbId
         {
             get { return usbId; }
+        }
+
+        /// <summary>
+        /// Records the hardware id of the matched adb device node.
+        /// </summary>
+        internal void SetMatchedUsbHid(string usbHid)
+        {
+            matchedUsbHid = usbHid;
         }
 
         public AndroidConnection()
@@ -550,7 +559,7 @@ namespace NewAndroidConnection
                 Logger.Logger.GetLogger(this).Debug("" + usbId + "");
                 return device;
             }
-            List<USBDevice> hidDevices = devices.FindAll(d => d.HId == usbId);
+            List<USBDevice> hidDevices = devices.FindAll(d => d.USB_ID == usbId);
             List<USBDevice> adbDevices = devices.FindAll(d => IsAdbCompatibleId(d.CompatibleId));
             if (hidDevices.Count >= 2)
             {

@@ -353,6 +353,147 @@ namespace NewAndroidConnection
         }
 
         /// <summary>
+        /// 进入本状态时
+        /// </summary>
+        internal virtual void Enter(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 离开本状态时
+        /// </summary>
+        internal virtual void Leave(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 正在安装驱动（安装时设备会被移除再出现，这时的移除不算拔线）
+        /// </summary>
+        internal virtual bool IsInstallingDriver(AndroidConnection mobileConnector)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// 手机的usb设备被移除
+        /// </summary>
+        internal virtual void NotifyUsbDeviceRemoved(AndroidConnection mobileConnector, string usbHid)
+        {
+        }
+
+        /// <summary>
+        /// 手机的usb设备列表变了
+        /// </summary>
+        internal virtual void NotifyUsbDeviceListChanged(AndroidConnection mobileConnector, List<USBDevice> list)
+        {
+        }
+
+        /// <summary>
+        /// 找到了手机的usb设备
+        /// </summary>
+        internal virtual void NotifyGettingUsbInfoSuccessful(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 没有找到手机的usb设备
+        /// </summary>
+        internal virtual void NotifyGettingUsbInfoFailed(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// usb驱动已装好
+        /// </summary>
+        internal virtual void NotifyCheckingUsbDriverSuccessful(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// usb驱动没有装好
+        /// </summary>
+        internal virtual void NotifyCheckingUsbDriverFailed(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// usb驱动安装成功
+        /// </summary>
+        internal virtual void NotifyUsbDriverInstallingSuccessful(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// usb驱动安装失败
+        /// </summary>
+        internal virtual void NotifyUsbDriverInstallingFailed(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 等adb usb设备（adb接口）超时
+        /// </summary>
+        internal virtual void NotifyWaitingForAdbUsbDeviceTimeout(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// adb驱动已装好
+        /// </summary>
+        internal virtual void NotifyCheckingAdbDriverSuccessful(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// adb驱动没有装好
+        /// </summary>
+        internal virtual void NotifyCheckingAdbDriverFailed(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 检查adb驱动超时
+        /// </summary>
+        internal virtual void NotifyCheckingAdbDriverTimeout(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// adb驱动安装成功
+        /// </summary>
+        internal virtual void NotifyAdbDriverInstallingSuccessful(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// adb驱动安装失败
+        /// </summary>
+        internal virtual void NotifyAdbDriverInstallingFailed(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 等adb设备超时
+        /// </summary>
+        internal virtual void NotifyWaitingForAdbDeviceTimeout(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
+        /// 读到了手机信息
+        /// </summary>
+        internal virtual void NotifyGettingMobileInfoSuccessful(AndroidConnection mobileConnector, AndroidFunction androidFunction, PhoneDescription info)
+        {
+        }
+
+        /// <summary>
+        /// 读手机信息失败
+        /// </summary>
+        internal virtual void NotifyGettingMobileInfoFailed(AndroidConnection mobileConnector)
+        {
+        }
+
+        /// <summary>
         /// Protected because the class is abstract. Concrete states are created with new at each
         /// transition, as in the handlers above, so a state object is not reused across
         /// transitions.

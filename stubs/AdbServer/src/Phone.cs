@@ -4,6 +4,7 @@
 //   state.txt     device, unauthorized or offline; missing or "none" means unplugged;
 //   packages.txt  installed apps, one a line: name apkPath system|user versionName [signer];
 //   battery.txt   the "key: value" lines of dumpsys battery;
+//   iphonesubinfo.txt  code=value: the string "service call iphonesubinfo code" answers (IMEI, IMSI);
 //   df.txt, ps.txt  what df and ps print;
 //   fs/           the phone's file system root.
 // An APK is a zip holding an entry AndroidManifest.txt with the lines package=..., versionName=... and,
@@ -92,6 +93,10 @@ namespace AdbServer
                         return Rm(args);
                     case "cat":
                         return Cat(args);
+                    case "service":
+                        return Service(args);
+                    case "monkey":
+                        return Monkey(args);
                     case "echo":
                         return string.Join(" ", args.GetRange(1, args.Count - 1).ToArray()) + "\n";
                     default:
@@ -227,6 +232,53 @@ namespace AdbServer
             File.Copy(local, target, true);
             SavePackages(packages);
             return "Success";
+        }
+
+        /// <summary>
+        /// service call iphonesubinfo code: the string of that code in iphonesubinfo.txt as a Parcel
+        /// dump (status, length, then two UTF-16 characters a word, low half first), or a null string.
+        /// </summary>
+        private string Service(List<string> args)
+        {
+            if (args.Count < 4 || args[1] != "call" || args[2] != "iphonesubinfo")
+            {
+                return "service: unknown command\n";
+            }
+            string value;
+            if (!ParseKeyValues(ReadText("iphonesubinfo.txt")).TryGetValue(args[3], out value))
+            {
+                return "Result: Parcel(00000000 ffffffff   '........')\n";
+            }
+            List<uint> words = new List<uint> { 0, (uint)value.Length };
+            for (int i = 0; i <= value.Length; i += 2)
+            {
+                words.Add((i < value.Length ? value[i] : 0u) | (i + 1 < value.Length ? (uint)value[i + 1] << 16 : 0u));
+            }
+            StringBuilder text = new StringBuilder("Result: Parcel(\n");
+            for (int i = 0; i < words.Count; i += 4)
+            {
+                text.AppendFormat("  0x{0:x8}:", i * 4);
+                for (int j = i; j < i + 4 && j < words.Count; j++)
+                {
+                    text.AppendFormat(" {0:x8}", words[j]);
+                }
+                text.Append(i + 4 >= words.Count ? " '...')\n" : " '...'\n");
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// monkey -p package ...: starts the app when it is installed.
+        /// </summary>
+        private string Monkey(List<string> args)
+        {
+            int p = args.IndexOf("-p");
+            string name = p >= 0 && p + 1 < args.Count ? args[p + 1] : null;
+            if (name == null || ReadPackages().Find(package => package.Name == name) == null)
+            {
+                return "** No activities found to run, monkey aborted.\n";
+            }
+            return "Events injected: 1\n## Network stats: elapsed time=12ms (0ms mobile, 0ms wifi, 12ms not connected)\n";
         }
 
         private string Battery()
