@@ -29,7 +29,7 @@ namespace InstallCheckUtils {
         /// <summary>
         /// 轮询的时间间隔
         /// </summary>
-        private const int INERVAL_TIME = 30000;
+        private static int INERVAL_TIME = 30000;
         /// <summary>
         /// 是否工作
         /// </summary>

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Runtime.CompilerServices;
 using MobileBaseLib;
+using Newtonsoft.Json;
 
 namespace MobileUtil2
 {
@@ -16,14 +17,24 @@ namespace MobileUtil2
 			ANDROIDMOBILE,
 			SYMBIANMMOBILE,
 			WINMOBILE,
-			IPHONE
+			IPHONE,
+			IOS = IPHONE,
+			ANDROID = ANDROIDMOBILE
 		}
 
+		/// <summary>
+		/// CONNECT_STATUS_NORMAL, Mobile and Connected are the later names of CONNECTED (a phone is
+		/// set), WAITINGFORCONNECTION that of DISCONNECT (the phone went away).
+		/// </summary>
 		public enum ConnectStatus
 		{
 			INIT,
 			CONNECTED,
-			DISCONNECT
+			DISCONNECT,
+			CONNECT_STATUS_NORMAL = CONNECTED,
+			Mobile = CONNECTED,
+			Connected = CONNECTED,
+			WAITINGFORCONNECTION = DISCONNECT
 		}
 
 		private Mobile mobile;
@@ -452,12 +463,65 @@ namespace MobileUtil2
 				{
 					return null;
 				}
+#if IPHONE
+				// IphoneMobile joins the build with the iPhone step (which defines IPHONE).
 				IphoneMobile iphoneMobile = mobile as IphoneMobile;
 				if (iphoneMobile != null)
 				{
 					return iphoneMobile.GetBatteryInfo();
 				}
+#endif
 				return null;
+			}
+		}
+
+		/// <summary>
+		/// All apps of the phone as JSON (a list of VelrinixAppInfo), read from the phone on each
+		/// call; null when no phone is set or the list cannot be read. The same for the user and
+		/// the system apps below.
+		/// </summary>
+		public string AllAppInfoJsonStr
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ListAppsJson("all");
+			}
+		}
+
+		public string UserAppInfoJsonStr
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ListAppsJson(SpecialPackageName.USER_APP);
+			}
+		}
+
+		public string SystemAppInfoJsonStr
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return ListAppsJson(SpecialPackageName.SYSTEM_APP);
+			}
+		}
+
+		/// <summary>
+		/// The Android phone's running processes as JSON (AndroidMobile.GetRunningProcessJson),
+		/// read on each call; null for other phones, when no phone is set, or when ps cannot be read.
+		/// </summary>
+		public string RunningProcessJsonStr
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				AndroidMobile androidMobile = mobile as AndroidMobile;
+				if (androidMobile == null)
+				{
+					return null;
+				}
+				return androidMobile.GetRunningProcessJson();
 			}
 		}
 
@@ -470,8 +534,9 @@ namespace MobileUtil2
 			// Marks the phone connected without probing it. Connectstatu is never reset by this
 			// class, so a caller has to set DISCONNECT itself.
 			Connectstatu = ConnectStatus.CONNECTED;
-			// Mobile.Type is compared to the enum member names exactly. An unmatched string leaves
-			// OsType at its earlier value, which is ANDROIDMOBILE on a new instance.
+			// Mobile.Type is compared exactly: "android" (AndroidMobile) and "iPhone" (IphoneMobile).
+			// An unmatched string leaves OsType at its earlier value, which is ANDROIDMOBILE on a new
+			// instance.
 			if (mobile.Type == "SYMBIANMMOBILE")
 			{
 				OsType = OsTypes.SYMBIANMMOBILE;
@@ -480,17 +545,38 @@ namespace MobileUtil2
 			{
 				OsType = OsTypes.WINMOBILE;
 			}
-			else if (mobile.Type == "ANDROIDMOBILE")
+			else if (mobile.Type == "android")
 			{
 				OsType = OsTypes.ANDROIDMOBILE;
 			}
-			else if (mobile.Type == "IPHONE")
+			else if (mobile.Type == "iPhone")
 			{
 				OsType = OsTypes.IPHONE;
 			}
 			// Clears any battery reading stored for the previous phone, so a stale value is never
 			// shown for the new one.
 			BatteryInfo = null;
+		}
+
+		/// <summary>
+		/// Both phone types answer ListApps before it returns.
+		/// </summary>
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private string ListAppsJson(string type)
+		{
+			if (mobile == null)
+			{
+				return null;
+			}
+			string json = null;
+			mobile.ListApps(type, (bool isSuccess, object data) =>
+			{
+				if (isSuccess)
+				{
+					json = JsonConvert.SerializeObject(data);
+				}
+			});
+			return json;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

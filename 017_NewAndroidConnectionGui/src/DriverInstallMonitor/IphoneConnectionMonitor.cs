@@ -33,7 +33,7 @@ namespace DriverInstallMonitor
     public IphoneConnectionMonitor(Action<string, Dictionary<string, string>> setConnectionStatus)
     {
       this.restartCount = 3;
-      aTOUUjFik = setConnectionStatus;
+      SetConnectionStatus = setConnectionStatus;
       // The timer is created stopped; only a USB removal starts it, and a trust prompt stops it
       // again.
       this.restartTimer = new System.Threading.Timer(this.OnRestartTimer, null, -1, -1);
@@ -98,7 +98,7 @@ namespace DriverInstallMonitor
             data.Add(StringLookup.O6mpnnsCI(2924), StringLookup.O6mpnnsCI(2950));
           }
           //调用处理
-          aTOUUjFik(StringLookup.O6mpnnsCI(2990), data);
+          SetConnectionStatus(StringLookup.O6mpnnsCI(2990), data);
         }
         catch (Exception ex)
         {
@@ -130,7 +130,7 @@ namespace DriverInstallMonitor
         Dictionary<string, string> data
           = new Dictionary<string, string>();
         data.Add(StringLookup.O6mpnnsCI(3178), StringLookup.O6mpnnsCI(3196));
-        aTOUUjFik(StringLookup.O6mpnnsCI(3226), data);
+        SetConnectionStatus(StringLookup.O6mpnnsCI(3226), data);
       }
       catch (Exception ex)
       {

@@ -18,10 +18,12 @@ namespace NewAndroidConnectionGui
     ///   Android连接向导
     /// </summary>
     private AndroidDriverSetup.AndroidDriverInstaller AndroidConnectionWizard;
+#if IPHONE
     /// <summary>
     ///   ios设备连接向导对象
     /// </summary>
     private DriverInstallMonitor.IphoneConnectionMonitor IosConnectionWizard;
+#endif
     /// <summary>
     ///   锁
     /// </summary>
@@ -42,9 +44,11 @@ namespace NewAndroidConnectionGui
       //创建Android处理向导
       this.AndroidConnectionWizard
     = new AndroidDriverSetup.AndroidDriverInstaller(this.SetStatus);
+#if IPHONE
       //创建ios处理向导
       this.IosConnectionWizard
     = new DriverInstallMonitor.IphoneConnectionMonitor(this.SetStatus);
+#endif
     }
 
     /// <summary>
@@ -77,15 +81,19 @@ namespace NewAndroidConnectionGui
     {
       try
       {
+        // The Android monitor passes on connector results only while this is "android".
+        MTools.mTools.SetDeviceType(mobile.Type);
         // Mobiles that are neither Android nor iPhone get no monitor.
         if (mobile is AndroidMobile)
         {
           AndroidConnectionWizard.AttachConnector(mobile.Connector);
         }
+#if IPHONE
         else if (mobile is IphoneMobile)
         {
           IosConnectionWizard.AttachConnector(mobile.Connector);
         }
+#endif
       }
       catch (Exception ex)
       {
