@@ -57,6 +57,11 @@ namespace ClientUtils
 
         #region 监测网络连接相关
         /// <summary>
+        /// 检测网络用的网页，设置 NetCheckUrl
+        /// </summary>
+        public static string NetCheckUrl = System.Configuration.ConfigurationManager.AppSettings["NetCheckUrl"] ?? "http://www.netcheck.example:8082/websamp/test/netConnectTest/netConnect.html";
+
+        /// <summary>
         /// 根据网络连接状态返回true or false
         /// </summary>
         /// <returns></returns>
@@ -69,7 +74,7 @@ namespace ClientUtils
             {
                 try
                 {
-                    string strURL = "http://www.netcheck.example:8082/websamp/test/netConnectTest/netConnect.html";
+                    string strURL = NetCheckUrl;
                     HttpWebRequest request;
                     request = (HttpWebRequest)WebRequest.Create(strURL);
                     // The timeout is 30 seconds, so this call can block the calling thread that
@@ -552,12 +557,12 @@ namespace ClientUtils
                 string strRegPath = string.Empty;//xp                
                 string check3264 = Tools.CheckWinVersion.Detect3264();//判断是32位还是64位系统
 
-                // Any Detect3264 result other than "32" or "64" leaves the registry path empty.
-                if (check3264 == "32")
+                // Any Detect3264 result other than "x86" or "x64" leaves the registry path empty.
+                if (check3264 == "x86")
                 {
                     strRegPath = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
                 }
-                else if (check3264 == "64")
+                else if (check3264 == "x64")
                 {
                     strRegPath = "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run";
                 }
@@ -610,11 +615,11 @@ namespace ClientUtils
             string strRegPath = string.Empty;//xp   
             string check3264 = Tools.CheckWinVersion.Detect3264();//判断是32位还是64位系统
 
-            if (check3264 == "32")
+            if (check3264 == "x86")
             {
                 strRegPath = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run";
             }
-            else if (check3264 == "64")
+            else if (check3264 == "x64")
             {
                 strRegPath = "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run";
             }

@@ -9,7 +9,6 @@ using System.Runtime.Remoting;
 using Newtonsoft.Json;
 
 using ClientUtils;
-using ClientUtils.MsgCenter;
 using Logger;
 using System.Threading;
 using Microsoft.Win32;
@@ -18,7 +17,6 @@ using WebDataType;
 using System.Xml.Serialization;
 using TaskManagerUtils;
 using System.Windows;
-using DataProvider;
 
 namespace ClientUtils
 {

@@ -16,11 +16,9 @@ using TaskManagerUtils;
 using Logger;
 using WebDataType;
 using ClientUtils;
-using ClientUtils.MsgCenter;
 
 using System.Xml.Serialization;
 
-using DataProvider;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 

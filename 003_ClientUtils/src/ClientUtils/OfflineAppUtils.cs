@@ -7,9 +7,7 @@ using System.Data;
 using System.Data.SQLite;
 using System.Threading;
 using Tools;
-using log4net;
 using Logger;
-using ClientUtils.Operation;
 using System.Net;
 using Newtonsoft.Json;
 using System.Windows.Forms;
@@ -493,11 +491,11 @@ namespace ClientUtils
         /// </summary>
         public void Start()
         {
-            AppLib.DownloadAndInstallManager.GetInstance().SubmitAppExtraMessage +=
-                new AppLib.DownloadAndInstallManager.SubmitAppExtraMessageEventHandler(OfflineAppUtils_SubmitAppExtraMessage);
+            DownloadAndInstallManager.GetInstance().SubmitAppExtraMessage +=
+                new DownloadAndInstallManager.SubmitAppExtraMessageEventHandler(OfflineAppUtils_SubmitAppExtraMessage);
 
-            AppLib.DownloadAndInstallManager.GetInstance().SubmitPackageExtraMessage +=
-                new AppLib.DownloadAndInstallManager.SubmitPackageExtraMessageEventHandler(OfflineAppUtils_SubmitPackageExtraMessage);
+            DownloadAndInstallManager.GetInstance().SubmitPackageExtraMessage +=
+                new DownloadAndInstallManager.SubmitPackageExtraMessageEventHandler(OfflineAppUtils_SubmitPackageExtraMessage);
         }
 
         /// <summary>
@@ -1575,11 +1573,11 @@ namespace ClientUtils
                 int num1 = nOffSet + nPageSize;
                 appTemplateType = "4";
                 string recAppTable = "recPackApp";
-                string recAppTemplateTable = "recPackAppTemplate";
+                string recAppTemplateTableName = "recPackAppTemplate";
                 if (modelId.Equals(IPHONE_MODELID))
                 {
                     recAppTable = "recPackIOSApp";
-                    recAppTemplateTable = "recPackAppIOSTemplate";
+                    recAppTemplateTableName = "recPackAppIOSTemplate";
                 }
                 ResultBeanRec resultBean = new ResultBeanRec();
                 try
@@ -1598,11 +1596,11 @@ namespace ClientUtils
                                 List<AppResultRec> recAppList = new List<AppResultRec>();
                                 PackResultRec packResultRec = new PackResultRec();
                                 string packId = row["PackId"].ToString();
-                                cmd.CommandText = "select * from AppTemplate where TemplateId in (select templateId from " + recAppTemplateTable + " where PackId=@packId)";
+                                cmd.CommandText = "select * from AppTemplate where TemplateId in (select templateId from " + recAppTemplateTableName + " where PackId=@packId)";
                                 SQLiteParameter packIdParameter = new SQLiteParameter("@packId", packId);
                                 DataTable recAppTemplateTable = SQLiteUtil2.ExecuteDataTable(cmd, packIdParameter);
 
-                                cmd.CommandText = "select seat,show from " + recAppTemplateTable + " where PackId=@packId";
+                                cmd.CommandText = "select seat,show from " + recAppTemplateTableName + " where PackId=@packId";
                                 DataTable twoIndex = SQLiteUtil2.ExecuteDataTable(cmd, new SQLiteParameter("@packId", packId));
                                 // seat and show are read in link-table row order into parallel
                                 // arrays, indexed by m in the loop below.

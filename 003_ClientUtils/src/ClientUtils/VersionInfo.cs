@@ -75,7 +75,7 @@ namespace ClientUtils
             try
             {
                 DirectoryInfo di = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-                string updateFileName = di.Parent.FullName + @"\AutoUpgrade\configuration.xml";
+                string updateFileName = Path.Combine(di.Parent.FullName, "AutoUpgrade", "configuration.xml");
                 if (File.Exists(updateFileName))
                 {
                     sCachedVersionInfo = new VersionInfo();
@@ -152,10 +152,9 @@ namespace ClientUtils
             #region 获取版本信息
 
             DirectoryInfo di = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            string updateFileName = di.Parent.FullName + @"\AutoUpgrade\configuration.xml";
+            string updateFileName = Path.Combine(di.Parent.FullName, "AutoUpgrade", "configuration.xml");
             if (File.Exists(updateFileName))
             {
-                sCachedVersionInfo = new VersionInfo();
                 sCachedVersionInfo = GetCurrentVersionInfo();
             }
             else

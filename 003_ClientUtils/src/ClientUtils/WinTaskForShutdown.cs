@@ -198,7 +198,7 @@ namespace ClientUtils
             bool b = ShutdownByCmd(10);
             if (!b)
             {
-                Logger.Logger.GetLogger(typeof(Shutdown)).Error("尝试关机不成功");
+                Logger.Logger.GetLogger(typeof(WinTaskForShutdown)).Error("尝试关机不成功");
             }
             return b;
         }

@@ -3,7 +3,6 @@ using System.Windows;
 using Newtonsoft.Json.Linq;
 
 using ClientUtils;
-using DataProvider;
 using WebDataType;
 using VeldeLor;
 
