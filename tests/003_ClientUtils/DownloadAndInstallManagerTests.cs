@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using AssistantDataProvider;
@@ -77,9 +76,7 @@ namespace Tests.ClientUtils
                     Assert.True(File.Exists(Path.Combine(root, "app", "apps", app.MD5 + ".apk")));
                     Assert.True(statuses.IndexOf("T7 Downloading") < statuses.IndexOf("T7 WaitingInstall"));
 
-                    // The outbox folder is fixed when the outbox is first used.
-                    object outbox = OrderOutbox.GetInstance();
-                    string outboxDir = (string)outbox.GetType().GetField("mDir", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(outbox);
+                    string outboxDir = Path.Combine(Environment.CurrentDirectory, "OrderOutbox");
                     Directory.CreateDirectory(outboxDir);
                     List<string> before = new List<string>(Directory.GetFiles(outboxDir));
                     manager.Stop();

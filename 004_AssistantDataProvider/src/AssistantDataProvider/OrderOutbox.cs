@@ -13,7 +13,10 @@ namespace AssistantDataProvider
 
         private static OrderOutbox mInstance;
 
-        private readonly string mDir = Path.Combine(Environment.CurrentDirectory, "OrderOutbox");
+        private string mDir
+        {
+            get { return Path.Combine(Environment.CurrentDirectory, "OrderOutbox"); }
+        }
 
         public static OrderOutbox GetInstance()
         {
