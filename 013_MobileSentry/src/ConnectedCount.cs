@@ -16,6 +16,11 @@ namespace MobileSentry
     {
         private DateTime _connectedTime;
 
+        /// <summary>
+        /// Base address of the web handler the stay is reported to (setting ConnectedCountHost).
+        /// </summary>
+        public static string ConnectedCountHost = System.Configuration.ConfigurationManager.AppSettings["ConnectedCountHost"] ?? "http://203.0.113.1:23315";
+
         public string UsbId { get; private set; }
 
         public ConnectedCount(string usbId)
@@ -58,7 +63,7 @@ namespace MobileSentry
 
                         MonitorInfo monitorInfo = MonitorInfo.GetInstance();
 
-                        string host = "http://203.0.113.1:23315";
+                        string host = ConnectedCountHost;
                         // Values are inserted as they are, without URL encoding, and the whole
                         // path is passed as the url parameter of the handler.
                         string url = string.Format("/Monitor/Connected?machineCode={0}&mac={1}&userId={2}&mobileVendorName={3}&mobileModelName={4}&usbId={5}&startTime={6}&endTime={7}",

@@ -356,6 +356,25 @@ namespace MobileUtil2
             return errno == AdbErrno.OK;
         }
 
+        /// <summary>
+        /// Reads the battery (dumpsys battery); null when the phone does not answer.
+        /// </summary>
+        public BatteryInformation GetBatteryInfo()
+        {
+            string output;
+            if (!Shell("dumpsys battery", out output))
+            {
+                return null;
+            }
+            Match level = Regex.Match(output, @"^\s*level:\s*(\d+)", RegexOptions.Multiline);
+            return new BatteryInformation
+            {
+                Level = level.Success ? int.Parse(level.Groups[1].Value) : -1,
+                Status = Regex.Match(output, @"^\s*status:\s*(\S+)", RegexOptions.Multiline).Groups[1].Value,
+                Health = Regex.Match(output, @"^\s*health:\s*(\S+)", RegexOptions.Multiline).Groups[1].Value,
+            };
+        }
+
         private PhoneDescription RefreshDescription()
         {
             if (mFunction == null || PhoneDes == null)

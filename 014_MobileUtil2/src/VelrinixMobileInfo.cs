@@ -553,9 +553,9 @@ namespace MobileUtil2
 			{
 				OsType = OsTypes.IPHONE;
 			}
-			// Clears any battery reading stored for the previous phone, so a stale value is never
-			// shown for the new one.
-			BatteryInfo = null;
+			// Replaces the battery reading of the previous phone with the new Android phone's own,
+			// so a stale value is never shown for the new one.
+			BatteryInfo = mobile is AndroidMobile ? ((AndroidMobile)mobile).GetBatteryInfo() : null;
 		}
 
 		/// <summary>

@@ -38,6 +38,7 @@ namespace WebServer
             server.mRoutes["/files/"] = server.ServeFile;
             server.RegisterSoap();
             server.RegisterLogin();
+            server.RegisterMonitor();
             server.mListener.Prefixes.Add(server.BaseUrl);
             server.mListener.Start();
             new Thread(server.Listen) { IsBackground = true }.Start();
@@ -52,6 +53,8 @@ namespace WebServer
         partial void RegisterSoap();
 
         partial void RegisterLogin();
+
+        partial void RegisterMonitor();
 
         private void Listen()
         {
