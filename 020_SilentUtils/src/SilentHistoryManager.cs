@@ -1,12 +1,10 @@
 using System;
-using System.Linq;
 using System.Threading;
 
 using Tools;
 
 using System.Data.SQLite;
 using System.IO;
-using Logger;
 
 namespace SilentUtils
 {

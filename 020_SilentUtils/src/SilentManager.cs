@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Tools;
 
 using InstallerManagerUtils;
@@ -9,7 +8,6 @@ using MobileUtil2;
 
 using SilentTaskUtils;
 using TransferFilesManagerUtils;
-using System.IO;
 
 
 namespace SilentUtils

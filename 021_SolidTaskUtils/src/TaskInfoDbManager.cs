@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SQLite;
 using System.Text;
 using System.Threading;
-using Logger;
 using Newtonsoft.Json;
 using Tools;
 

@@ -43,7 +43,9 @@ namespace SolidTaskUtils
         {
             FullyAutomatic,
             SemiAutomatic,
-            NotAutomatic
+            NotAutomatic,
+            Auto = FullyAutomatic,
+            WaitTaskAdd = NotAutomatic
         }
         public InstallModeEnum InstallMode { get; set; }
         public string CustomPhoneNumber
@@ -409,7 +411,7 @@ namespace SolidTaskUtils
                             || task.IsTargetDownloadStatus(NewTask.DownloadTaskStatus.CONNECTING)
                             || task.IsTargetDownloadStatus(NewTask.DownloadTaskStatus.DOWNLOADING)
                             || task.IsTargetDownloadStatus(NewTask.DownloadTaskStatus.FAILED)
-                            || task.IsTargetDownloadStatus(NewTask.DownloadTaskStatus.DOWNLOADING))
+                            || task.IsTargetDownloadStatus(NewTask.DownloadTaskStatus.DOWNLOAD_PAUSE))
                         {
                             mTaskInfoManager.AddHistoryUnfinishedTask(task);
                             mDownloadFilesManager.AddPauseTask(task);

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Data.SQLite;
 
 namespace Tools
@@ -21,6 +22,40 @@ namespace Tools
         public SQLiteConnection CreateSQLiteConnection()
         {
             return new SQLiteConnection(mConnectionString);
+        }
+
+        /// <summary>
+        /// 执行一条不返回结果的语句，返回受影响的行数
+        /// </summary>
+        public int ExecuteNonQuery(string sql)
+        {
+            using (SQLiteConnection connection = CreateSQLiteConnection())
+            {
+                connection.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand(sql, connection))
+                {
+                    return cmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        /// <summary>
+        /// 执行查询；返回的 reader 拥有自己的连接，关闭 reader 时连接一并关闭
+        /// </summary>
+        public SQLiteDataReader ExecuteReader(string sql)
+        {
+            SQLiteConnection connection = CreateSQLiteConnection();
+            try
+            {
+                connection.Open();
+                SQLiteCommand cmd = new SQLiteCommand(sql, connection);
+                return cmd.ExecuteReader(CommandBehavior.CloseConnection);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
         }
 
         /// <summary>
