@@ -51,7 +51,19 @@ namespace Tests.Adb
         public void Dispose()
         {
             Server.Stop();
-            Directory.Delete(Dir, true);
+            // A connection still being served may write into the folder for a moment.
+            WaitFor(() =>
+            {
+                try
+                {
+                    Directory.Delete(Dir, true);
+                    return true;
+                }
+                catch (IOException)
+                {
+                    return false;
+                }
+            });
         }
 
         private static void Copy(string from, string to)
