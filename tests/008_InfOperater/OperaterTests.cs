@@ -11,8 +11,8 @@ namespace Tests.InfOperater
         {
             string dir = Path.Combine(Path.GetTempPath(), "infoperater-" + Path.GetRandomFileName()) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(dir);
-            string inf = "[Standard.NTx86]\r\n%DeviceDesc%=DriverInstall, USB\\VID_18D1&PID_4EE2\r\n"
-                + "[Standard.NTamd64]\r\n%DeviceDesc%=DriverInstall, USB\\VID_18D1&PID_4EE2\r\n";
+            string inf = "[Standard.NTx86]\r\n%DeviceDesc%=DriverInstall, USB\\VID_0BB4&PID_0C02\r\n"
+                + "[Standard.NTamd64]\r\n%DeviceDesc%=DriverInstall, USB\\VID_0BB4&PID_0C02\r\n";
             File.WriteAllText(dir + "android.inf", inf);
             Operater op = Operater.GetInstance();
 
@@ -21,7 +21,7 @@ namespace Tests.InfOperater
             Assert.False(File.Exists(dir + "android.inf"));
             Assert.NotEqual(inf, File.ReadAllText(dir + "android.inf.lx"));
             Assert.True(File.Exists(dir + "Dictionary5.md5.lx"));
-            Assert.Equal(dir + "android.inf.lx", op.GetDriverPathAndInstall(dir + "Dictionary5.md5.lx", "USB\\VID_18D1&PID_4EE2"));
+            Assert.Equal(dir + "android.inf.lx", op.GetDriverPathAndInstall(dir + "Dictionary5.md5.lx", "USB\\VID_0BB4&PID_0C02"));
             Assert.Null(op.GetDriverPathAndInstall(dir + "Dictionary5.md5.lx", "USB\\VID_0000&PID_0000"));
             Assert.True(op.UnEncryptionFiles(dir + "android.inf.lx"));
             Assert.Equal(inf, File.ReadAllText(dir + "android.inf"));
