@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
-using AutoUpgradeUtils;
+using ClientUtils;
 using Logger;
 
 namespace NewAutoUpgrade
@@ -16,7 +16,7 @@ namespace NewAutoUpgrade
             mMessageDictionaryHandling = messageDictionaryHandling;
             ProcChannel.OnReceiveMessageDictionary = new ProcChannel.MessageDictionaryEventHandler(ReceiveMessageDictionary);
             IpcChannel ipcChannel = new IpcChannel("AutoUpgradeChannel");
-            ChannelServices.RegisterChannel(ipcChannel, true);
+            ChannelServices.RegisterChannel(ipcChannel, (object)ipcChannel is ISecurableChannel);
             System.Runtime.Remoting.RemotingConfiguration.RegisterWellKnownServiceType(typeof(ProcChannel), "RemoteObject.rem", System.Runtime.Remoting.WellKnownObjectMode.Singleton);
         }
 
@@ -41,7 +41,7 @@ namespace NewAutoUpgrade
             try
             {
                 IpcChannel ipcChannel = new IpcChannel("ClientChannel");
-                ChannelServices.RegisterChannel(ipcChannel, true);
+                ChannelServices.RegisterChannel(ipcChannel, (object)ipcChannel is ISecurableChannel);
                 mProcChannel = (IProcChannel)Activator.GetObject(typeof(IProcChannel), "ipc://AutoUpgradeChannel/RemoteObject.rem");
             }
             catch (Exception e)

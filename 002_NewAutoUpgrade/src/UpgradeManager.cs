@@ -125,7 +125,7 @@ namespace NewAutoUpgrade
         {
             this.isPub = isPub;
             mCurrentVersionInfo = VersionInfo.GetCurrentVersionInfo(String.Empty);
-            if (mCurrentVersionInfo == null && ShowNoUpgrade != null)
+            if (mCurrentVersionInfo == null)
             {
                 String errMsg = "读取本地配置文件出错。";
                 Logger.Logger.GetLogger(this).Error(errMsg);
@@ -135,7 +135,7 @@ namespace NewAutoUpgrade
             }
 
             DirectoryInfo directory = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            mSavePath = directory.Parent.FullName + "\\UpgradeFile\\";
+            mSavePath = Path.Combine(directory.Parent.FullName, "UpgradeFile") + Path.DirectorySeparatorChar;
             UpgradeStatus = UpgradeStatus.Waiting;
             mAutoUpgradeTimer = new System.Threading.Timer((param) =>
             {
@@ -284,7 +284,7 @@ namespace NewAutoUpgrade
                 Logger.Logger.GetLogger(this).Error("升级包错误的不包含Installer");
                 return false;
             }
-            String installerPath = mSavePath + "\\Installer\\";
+            String installerPath = Path.Combine(mSavePath, "Installer") + Path.DirectorySeparatorChar;
             String autoInstallFilePath = Path.Combine(installerPath, "Installer.exe");
             mInstallerFile = autoInstallFilePath;
             String zipFilePath = mSavePath + install.Type + "_" + install.VersionCode + ".zip";
@@ -439,7 +439,7 @@ namespace NewAutoUpgrade
             if (zipFilePath == string.Empty || !File.Exists(zipFilePath)) return result;
 
             if (unZipDir == string.Empty) unZipDir = zipFilePath.Replace(Path.GetFileName(zipFilePath), "");
-            if (!unZipDir.EndsWith("\\")) unZipDir += "\\";
+            if (!unZipDir.EndsWith(Path.DirectorySeparatorChar.ToString())) unZipDir += Path.DirectorySeparatorChar;
             if (!Directory.Exists(unZipDir)) Directory.CreateDirectory(unZipDir);
 
             try

@@ -87,5 +87,18 @@ namespace Tools
                 Logger.Logger.GetLogger(typeof(CommonHelper)).Error("DeleteWhaterverOnExist " + path, e);
             }
         }
+
+        /// <summary>
+        /// 我的文档目录；取不到或不存在时为程序所在磁盘的根目录
+        /// </summary>
+        public static string GetMyDocumentPathOrCurrentDrivePath()
+        {
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            if (string.IsNullOrEmpty(path) || !Directory.Exists(path))
+            {
+                path = getCurrentDiskPath();
+            }
+            return path;
+        }
     }
 }

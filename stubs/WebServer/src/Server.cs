@@ -39,6 +39,7 @@ namespace WebServer
             server.RegisterSoap();
             server.RegisterLogin();
             server.RegisterMonitor();
+            server.RegisterUpgrade();
             server.mListener.Prefixes.Add(server.BaseUrl);
             server.mListener.Start();
             new Thread(server.Listen) { IsBackground = true }.Start();
@@ -55,6 +56,8 @@ namespace WebServer
         partial void RegisterLogin();
 
         partial void RegisterMonitor();
+
+        partial void RegisterUpgrade();
 
         private void Listen()
         {
