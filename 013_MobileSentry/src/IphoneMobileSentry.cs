@@ -81,13 +81,14 @@ namespace MobileSentry
         {
             try
             {
+                DetectDeviceType.Instance.UsbConnected -= DetectDeviceType_UsbConnected;
+                DetectDeviceType.Instance.UsbDisconnected -= DetectDeviceType_UsbDisconnected;
                 DetectDeviceType.Instance.Stop();
                 if (connector != null)
                 {
                     connector.Stop();
                     connector = null;
                 }
-                // Listeners are not subscribed off here, so events keep arriving after Stop.
                 this.mobile = null;
             }
             catch

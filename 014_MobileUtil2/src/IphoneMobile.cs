@@ -341,27 +341,27 @@ namespace MobileUtil2
             string s = null;
             if (storageInGByte < TWO_PWOER_3)
             {
-                s = "4G";
+                s = "8G";
             }
             else if (storageInGByte < TWO_PWOER_4)
             {
-                s = "8G";
+                s = "16G";
             }
             else if (storageInGByte < TWO_PWOER_5)
             {
-                s = "16G";
+                s = "32G";
             }
             else if (storageInGByte < TWO_PWOER_6)
             {
-                s = "32G";
+                s = "64G";
             }
             else if (storageInGByte < TWO_PWOER_7)
             {
-                s = "64G";
+                s = "128G";
             }
             else if (storageInGByte < TWO_PWOER_8)
             {
-                s = "128G";
+                s = "256G";
             }
             return s;
         }
@@ -449,7 +449,7 @@ namespace MobileUtil2
             string strDir = Path.GetTempPath();
             // The package is copied into the temp folder under its own file name, so the later
             // install call refers to it only by that name.
-            string strPath = strDir + "\\" + name;
+            string strPath = Path.Combine(strDir, name);
 
             try
             {

@@ -463,14 +463,11 @@ namespace MobileUtil2
 				{
 					return null;
 				}
-#if IPHONE
-				// IphoneMobile joins the build with the iPhone step (which defines IPHONE).
 				IphoneMobile iphoneMobile = mobile as IphoneMobile;
 				if (iphoneMobile != null)
 				{
 					return iphoneMobile.GetBatteryInfo();
 				}
-#endif
 				return null;
 			}
 		}

@@ -63,9 +63,7 @@ namespace MobileManagerUtil
         {
             NewAdbDeviceWatcher.NewAdbDeviceWatcher.getInstance().start();
             mSentries.Add(new MobileSentry.AndroidMobileSentry());
-#if IPHONE
             mSentries.Add(new MobileSentry.IphoneMobileSentry());
-#endif
             foreach (MobileSentry.MobileSentry sentry in mSentries)
             {
                 sentry.OnMobileAdd += OnSentryMobileAdd;

@@ -164,4 +164,42 @@ namespace MobileConnector
         {
         }
     }
+
+    /// <summary>
+    /// How the Apple driver (Apple Mobile Device Support, which comes with iTunes) is to be put on
+    /// the PC: installed again (it is there but does not run), or downloaded and installed.
+    /// </summary>
+    public enum InstallIphoneDriverMode
+    {
+        INSTALL,
+        DOWNLOAD_INSTALL
+    }
+
+    /// <summary>
+    /// The Apple driver is missing or does not run: the user is asked to install it.
+    /// </summary>
+    public class NotifyUserInstallIphoneDriver : MobileConnectionArgs
+    {
+        public NotifyUserInstallIphoneDriver(string message, InstallIphoneDriverMode mode)
+            : base(message)
+        {
+            InstallIphoneDriverMode = mode;
+        }
+
+        public InstallIphoneDriverMode InstallIphoneDriverMode { get; private set; }
+    }
+
+    /// <summary>
+    /// An iPhone connected, or failed to: the phone.
+    /// </summary>
+    public class IphoneConnectingDoneArgs : MobileConnectionArgs
+    {
+        public IphoneConnectingDoneArgs(string message, IphoneMobileCore.iPhone iphone)
+            : base(message)
+        {
+            Iphone = iphone;
+        }
+
+        public IphoneMobileCore.iPhone Iphone { get; private set; }
+    }
 }

@@ -18,12 +18,10 @@ namespace NewAndroidConnectionGui
     ///   Android连接向导
     /// </summary>
     private AndroidDriverSetup.AndroidDriverInstaller AndroidConnectionWizard;
-#if IPHONE
     /// <summary>
     ///   ios设备连接向导对象
     /// </summary>
     private DriverInstallMonitor.IphoneConnectionMonitor IosConnectionWizard;
-#endif
     /// <summary>
     ///   锁
     /// </summary>
@@ -44,11 +42,9 @@ namespace NewAndroidConnectionGui
       //创建Android处理向导
       this.AndroidConnectionWizard
     = new AndroidDriverSetup.AndroidDriverInstaller(this.SetStatus);
-#if IPHONE
       //创建ios处理向导
       this.IosConnectionWizard
     = new DriverInstallMonitor.IphoneConnectionMonitor(this.SetStatus);
-#endif
     }
 
     /// <summary>
@@ -88,12 +84,10 @@ namespace NewAndroidConnectionGui
         {
           AndroidConnectionWizard.AttachConnector(mobile.Connector);
         }
-#if IPHONE
         else if (mobile is IphoneMobile)
         {
           IosConnectionWizard.AttachConnector(mobile.Connector);
         }
-#endif
       }
       catch (Exception ex)
       {
