@@ -92,7 +92,7 @@ namespace WelraLix
          /// 获取实例
          /// </summary>
 
-        public static VelrinixClient GetInstance(BeginHttpGetHandler onBeginHttpGet, VersionInfo versionInfo, bool isOpenIphone = true)
+        public static VelrinixClient GetInstance(ClientUtils.BeginHttpGetHandler onBeginHttpGet, VersionInfo versionInfo, bool isOpenIphone = true)
         {
             // The check is not locked, so concurrent first calls could each build an instance.
             // Once an instance exists, later arguments are ignored.
@@ -302,6 +302,9 @@ namespace WelraLix
                             SilentManager.SetInstalledString(json);
                         });
 
+#if TCP_TUNNEL
+                        // AndroidMobile.TcpTunnel (014) is not there yet; the build that adds it
+                        // defines TCP_TUNNEL.
                         // 建立TCP隧道
                         if (mobile.TcpTunnel.IsConnected)
                         {
@@ -313,6 +316,7 @@ namespace WelraLix
                         // A handler is added on every add event. If the same AndroidMobile
                         // instance comes back, it would end up with more than one subscription.
                         mobile.TcpTunnel.Successed += new EventHandler<SuccessEventArgs>(OnMobileTcpTunnelSuccessed);
+#endif
                     }
                 }
             }
@@ -391,7 +395,9 @@ namespace WelraLix
                             Logger.Logger.GetLogger("VelrinixClient").Info("参数IsConnected为false");
                             FileUploadManager.Stop();
                             Logger.Logger.GetLogger("VelrinixClient").Info("停止推送客户端");
+#if TCP_TUNNEL
                             (curMobile as AndroidMobile).TcpTunnel.Close();
+#endif
                         }
 
                         ClientUtils.Uninstaller.GetInstance().SetMobile(null);
@@ -882,8 +888,12 @@ namespace WelraLix
         {
             if (curMobile != null && curMobile is AndroidMobile)
             {
+#if TCP_TUNNEL
                 var mobile = curMobile as AndroidMobile;
                 mobile.TcpTunnel.Start(1);
+#else
+                Logger.Logger.GetLogger(this).Error("启动TcpTunnel失败，手机没有TcpTunnel");
+#endif
             }
             else
             {
@@ -899,8 +909,12 @@ namespace WelraLix
         {
             if (curMobile != null && curMobile is AndroidMobile)
             {
+#if TCP_TUNNEL
                 var mobile = curMobile as AndroidMobile;
                 mobile.TcpTunnel.Reset();
+#else
+                Logger.Logger.GetLogger(this).Error("重置TcpTunnel失败，手机没有TcpTunnel");
+#endif
             }
             else
             {
@@ -922,7 +936,7 @@ namespace WelraLix
                 return;
             }
 
-            var task = new DownloadFilesManager();
+            var task = new TaskManagerUtils.DownloadFilesManager();
             task.Start();
             // The handler is attached after Start, so a task that completes very quickly relies on
             // AddTask being what begins the work.
@@ -939,9 +953,8 @@ namespace WelraLix
 
                 config.Save(@"AndroidDaemon.xml");
                 // When the downloaded pem cannot be loaded, the just-saved xml and the pem are
-                // both deleted. The download is saved under .\NewDaemonSetting, while this check
-                // reads AndroidDaemon.pem from the working directory.
-                var newDaemonFile = AndroidDaemonConfig2.Create(@"AndroidDaemon.pem");
+                // both deleted.
+                var newDaemonFile = AndroidDaemonConfig2.Create(@".\NewDaemonSetting\AndroidDaemon.pem");
                 if (newDaemonFile == null)
                 {
                     try
@@ -951,9 +964,9 @@ namespace WelraLix
                         {
                             System.IO.File.Delete(@"AndroidDaemon.xml");
                         }
-                        if (System.IO.File.Exists(@"AndroidDaemon.pem"))
+                        if (System.IO.File.Exists(@".\NewDaemonSetting\AndroidDaemon.pem"))
                         {
-                            System.IO.File.Delete(@"AndroidDaemon.pem");
+                            System.IO.File.Delete(@".\NewDaemonSetting\AndroidDaemon.pem");
                         }
                     }
                     catch (Exception ex)
