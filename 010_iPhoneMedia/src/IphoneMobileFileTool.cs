@@ -456,7 +456,7 @@ namespace iPhoneMedia
         {
             if (!this.isConnected)
             {
-                if (this.mobole.StartService(this.Sname, out this.afcSocket))
+                if (this.mobole.StartService(this.Sname, ref this.afcSocket))
                 {
                     // The socket number is passed to the connection call as a pointer-sized value.
                     IntPtr tmpPtr = new System.IntPtr(this.afcSocket);

@@ -1,6 +1,5 @@
 namespace iPhoneMedia
 {
-	using MCTool;
 	
 	
 	[LibResource()]

@@ -12,6 +12,7 @@ using Microsoft.Win32.SafeHandles;
 using System.ComponentModel;
 using System.Security;
 using Microsoft.Win32;
+using Nt.Tool;
 using System.Management;
 
 

@@ -3,7 +3,6 @@ using System.Web;
 using System.Windows.Forms;
 using System.Management;
 using System.Net.NetworkInformation;
-using Nt.SQLLite;
 using Nt.Tool;
 using ID3;
 using System.Data.SQLite;

@@ -1,4 +1,3 @@
-using Nt.ComponentModel.Design;
 
 namespace iPhoneMedia
 {

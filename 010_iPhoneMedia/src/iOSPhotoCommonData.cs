@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Nt.SQLLite;
 using System.Windows.Forms;
 using System.Threading;
-using iThmbDB;
 namespace iPhoneMedia
 {
     public class iOSPhotoCommonData
@@ -100,7 +98,7 @@ namespace iPhoneMedia
             this.Buckets = new List<iOSBucket>();
             this.AllBucket = new iOSBucket();
 
-            this.ithmbInfo = new List<IthmbInfo>();
+            this.ithmbInfo = new List<iThmbDB.IthmbInfo>();
             // The -shm and -wal files go with the database, since writes not yet checkpointed live
             // in the WAL and copying only Photos.sqlite would miss them.
             this.SqliteFiles = new String[]{

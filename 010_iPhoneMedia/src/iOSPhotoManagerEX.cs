@@ -1,8 +1,4 @@
 using ID3;
-using iPhoneMedia.PhotoManager;
-using IPhoneConnector;
-using IPhoneLib.Connector;
-using Nt.SQLLite;
 using Nt.Tool;
 using System;
 using System.Collections.Generic;
@@ -13,10 +9,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Threading;
 
-using ProviderHelper = IPhoneMedia.ProviderCommonHelper;
 using System.ComponentModel;
-using Nt.LibIPhoneLib.Files;
-using IPhoneLib.MediaHelper;
 
 namespace iPhoneMedia
 {
@@ -591,10 +584,9 @@ namespace iPhoneMedia
                 {
                     return image;
                 }
-                // OpenWrite is used even though this path only reads. Note that the existence
-                // check above uses ThumbDirectory, while the stream is opened on
-                // ThumbDirectoryUSB.
-                using (System.IO.Stream fileStream = iPhoneFile.OpenWrite(this._device.IphonePrt, this._device.FileTool.afcHandle, iOSPhotoCommonData.I.ThumbDirectoryUSB + info.FileName))
+                // Note that the existence check above uses ThumbDirectory, while the stream is
+                // opened on ThumbDirectoryUSB.
+                using (System.IO.Stream fileStream = iPhoneFile.Open(this._device.IphonePrt, this._device.FileTool.afcHandle, iOSPhotoCommonData.I.ThumbDirectoryUSB + info.FileName, FileAccess.Read))
                 {
                     image = iThmbDB.iThmb2Img(fileStream, info, imageIndex);
                 }
@@ -1337,7 +1329,7 @@ namespace iPhoneMedia
                     {
                         continue;
                     }
-                    using (System.IO.Stream fileStream = iPhoneFile.OpenWrite(this._device.IphonePrt, this._device.FileTool.afcHandle, iOSPhotoCommonData.I.ThumbDirectoryUSB + info.FileName))
+                    using (System.IO.Stream fileStream = iPhoneFile.Open(this._device.IphonePrt, this._device.FileTool.afcHandle, iOSPhotoCommonData.I.ThumbDirectoryUSB + info.FileName, FileAccess.ReadWrite))
                     {
                         image2 = iThmbDB.WriteIthmb(fileStream, img, info, idx, uuid, erase);
                     }

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.IO;
-using MusicBeeIPod;
 using MusicBeeIPod.IPodDevice.FileSystems;
 
 using Nt.Tool;
@@ -163,7 +162,7 @@ namespace iPhoneMedia
                 _isNeedSync = false;
 
                 //删除截图删除不成功的问题
-                string tempPhotoPrefsPath = Mobile.CommPath.iTunes_Control_Folder + "/iTunes/PhotosFolderPrefs";
+                string tempPhotoPrefsPath = Mobile.CommPath.iTunesControlFolder + "/iTunes/PhotosFolderPrefs";
                 // The prefs file is removed on every sync that actually runs, whatever the type.
                 if (Mobile.FileTool.Exists(tempPhotoPrefsPath))
                 {

@@ -1,5 +1,3 @@
-using Amib.Threading;
-using MusicBeePlugin;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -9,7 +7,6 @@ using System.IO.Compression;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
-using iPhoneConnector;
 
 namespace iPhoneMedia
 {

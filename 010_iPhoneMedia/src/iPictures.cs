@@ -1,4 +1,3 @@
-using iPhoneMedia.Utilities;
 using System;
 using System.Data.SQLite;
 using System.IO;

@@ -197,17 +197,9 @@ namespace iPhoneMedia
             bmp.Dispose();
 
             outThumbImg = newBmp;
-            // Locking in Format16bppRgb555 makes GDI+ convert to 5-5-5, so the returned bytes are
-            // the stored pixel format. Stride is rounded up to 4 bytes per row. For an even width
-            // it equals width*2, so the buffer is exactly the pixel part of a record.
-            System.Drawing.Imaging.BitmapData bmpData =
-                newBmp.LockBits(new Rectangle(0, 0, newBmp.Width, newBmp.Height),
-                                System.Drawing.Imaging.ImageLockMode.ReadOnly,
-                                System.Drawing.Imaging.PixelFormat.Format16bppRgb555);
-            byte[] pixels = new byte[bmpData.Stride*bmpData.Height];
-            Marshal.Copy(bmpData.Scan0, pixels, 0, bmpData.Stride*bmpData.Height);
-            newBmp.UnlockBits(bmpData);
-            return pixels;
+            // GDI+ under Mono cannot lock a bitmap in Format16bppRgb555, so the pixels are packed to
+            // 5-5-5 here: rows of width*2 bytes, the pixel part of a record (the widths are even).
+            return Img2iThmb(newBmp);
         }
 
         /// <summary>
@@ -372,14 +364,8 @@ namespace iPhoneMedia
             }
 
             //decode data into bitmap
-            Bitmap newBmp = new Bitmap(info.Width, info.Height, System.Drawing.Imaging.PixelFormat.Format16bppRgb555);
-            System.Drawing.Imaging.BitmapData bmpData =
-                newBmp.LockBits(new Rectangle(0, 0, info.Width, info.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite,
-                                System.Drawing.Imaging.PixelFormat.Format16bppRgb555);
-            // Copies the bytes linearly, which assumes the bitmap's stride is exactly Width*2,
-            // i.e. an even width.
-            Marshal.Copy(src, 0, bmpData.Scan0, src.Length);
-            newBmp.UnlockBits(bmpData);
+            // Unpacked from 5-5-5 here, as GDI+ under Mono cannot lock a bitmap in Format16bppRgb555.
+            Bitmap newBmp = (Bitmap)iThmb2Img(src, info.Width, info.Height);
 
             //crop to actual size
             Bitmap newBmp2 = new Bitmap(info.RealWidth, info.RealHeight);

@@ -83,7 +83,7 @@ namespace Tests.MobileUtil2
                 {
                     mobile.connect();
                     Assert.True(TestPhone.WaitFor(() => prompts.Count > 0));
-                    Assert.NotEmpty(pageCalls);
+                    Assert.True(TestPhone.WaitFor(() => pageCalls.Count > 0));
                     Assert.False(mobile.IsPhoneConnected);
 
                     phone.Set("trusted", "true");
