@@ -302,9 +302,6 @@ namespace WelraLix
                             SilentManager.SetInstalledString(json);
                         });
 
-#if TCP_TUNNEL
-                        // AndroidMobile.TcpTunnel (014) is not there yet; the build that adds it
-                        // defines TCP_TUNNEL.
                         // 建立TCP隧道
                         if (mobile.TcpTunnel.IsConnected)
                         {
@@ -316,7 +313,6 @@ namespace WelraLix
                         // A handler is added on every add event. If the same AndroidMobile
                         // instance comes back, it would end up with more than one subscription.
                         mobile.TcpTunnel.Successed += new EventHandler<SuccessEventArgs>(OnMobileTcpTunnelSuccessed);
-#endif
                     }
                 }
             }
@@ -395,9 +391,7 @@ namespace WelraLix
                             Logger.Logger.GetLogger("VelrinixClient").Info("参数IsConnected为false");
                             FileUploadManager.Stop();
                             Logger.Logger.GetLogger("VelrinixClient").Info("停止推送客户端");
-#if TCP_TUNNEL
                             (curMobile as AndroidMobile).TcpTunnel.Close();
-#endif
                         }
 
                         ClientUtils.Uninstaller.GetInstance().SetMobile(null);
@@ -888,12 +882,8 @@ namespace WelraLix
         {
             if (curMobile != null && curMobile is AndroidMobile)
             {
-#if TCP_TUNNEL
                 var mobile = curMobile as AndroidMobile;
                 mobile.TcpTunnel.Start(1);
-#else
-                Logger.Logger.GetLogger(this).Error("启动TcpTunnel失败，手机没有TcpTunnel");
-#endif
             }
             else
             {
@@ -909,12 +899,8 @@ namespace WelraLix
         {
             if (curMobile != null && curMobile is AndroidMobile)
             {
-#if TCP_TUNNEL
                 var mobile = curMobile as AndroidMobile;
                 mobile.TcpTunnel.Reset();
-#else
-                Logger.Logger.GetLogger(this).Error("重置TcpTunnel失败，手机没有TcpTunnel");
-#endif
             }
             else
             {

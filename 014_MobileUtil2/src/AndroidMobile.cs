@@ -6,6 +6,7 @@ using Adb;
 using MobileBaseLib;
 using MobileConnector;
 using Newtonsoft.Json;
+using TcpTunnelLibrary;
 using Tools;
 
 namespace MobileUtil2
@@ -40,6 +41,11 @@ namespace MobileUtil2
         /// Raised after the connection, once PhoneDes holds the storage sizes and the SD card.
         /// </summary>
         public event EventHandler OnFullPhoneDesGot;
+
+        /// <summary>
+        /// The TCP tunnel to the phone helper app, over the phone's AdbClient; set when the phone connects.
+        /// </summary>
+        public TcpTunnel TcpTunnel { get; private set; }
 
         public AndroidMobile(MobileConnector.MobileConnector connector)
         {
@@ -95,6 +101,7 @@ namespace MobileUtil2
         private void OnConnectSucceeded(object sender, ConnectSucceededArgs args)
         {
             mFunction = args.AndroidFunction;
+            TcpTunnel = new TcpTunnel(mFunction.AdbClient);
             mInstalledAppPackage = null;
             PhoneDes = args.PhoneDescription;
             IsPhoneConnected = true;
