@@ -100,5 +100,45 @@ namespace Tools
             }
             return path;
         }
+
+        /// <summary>
+        /// 把字节数（文本）写成便于阅读的大小，如 "512B"、"1.5K"、"3.2M"、"1.05G"；不是数字时原样返回
+        /// </summary>
+        public static string formatSize(string size)
+        {
+            long bytes;
+            if (!long.TryParse(size, out bytes))
+            {
+                return size;
+            }
+            string[] units = { "B", "K", "M", "G", "T" };
+            double value = bytes;
+            int unit = 0;
+            while (Math.Abs(value) >= 1024 && unit < units.Length - 1)
+            {
+                value /= 1024;
+                unit++;
+            }
+            return value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + units[unit];
+        }
+
+        /// <summary>
+        /// 交给页面的结果：{"result": 是否成功, "data": 数据}
+        /// </summary>
+        public static string getJsonStrForObL(bool result, object data)
+        {
+            System.Collections.Generic.Dictionary<string, object> json = new System.Collections.Generic.Dictionary<string, object>();
+            json.Add("result", result);
+            json.Add("data", data);
+            return Newtonsoft.Json.JsonConvert.SerializeObject(json);
+        }
+
+        /// <summary>
+        /// 把对象原样写成 JSON
+        /// </summary>
+        public static string getJsonStrForOb(object data)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(data);
+        }
     }
 }
