@@ -68,22 +68,7 @@ namespace iPhoneMedia
         /// </summary>
         public static void iPictureToPhotoItem(iPictures pic, iOSPhoto photo)
         {
-            photo.Key = pic.ThumbiPath;
-            photo.ID = pic.primaryKey.ToString();
-            photo.Name = pic.title;
-            photo.RemotePath = pic.PiciPath;
-            photo.Thumbnail.RemotePath = pic.ThumbiPath;
-            photo.LocalPath = pic.PicLocPath;
-            photo.Thumbnail.LocalPath = pic.ThumbLocPath;
-            photo.Orientation = pic.orientation;
-            photo.Size = new Size(pic.width, pic.height);
-            photo.LastWriteTime_OnDB = pic.lastWriteDate_OnDB;
-            photo.zmodificationdate = pic.zmodificationdate;
-            photo.FileSize = pic.FileSize;
-            photo.GPS_Latitude = pic.GPS_Latitude;
-            photo.GPS_Longitude = pic.GPS_Longitude;
-            photo.uuid = pic.uuid = pic.UUID.ToString();
-            photo.Tag = pic;
+            iOSPhotoReader.iPictureToPhotoItem(pic, photo);
         }
 
         /// <summary>

@@ -293,7 +293,7 @@ namespace iPhoneMedia
             return dao;
         }
 
-        private void iPictureToPhotoItem(iPictures pic, iOSPhoto photo)
+        internal static void iPictureToPhotoItem(iPictures pic, iOSPhoto photo)
         {
             photo.Key = pic.ThumbiPath;
             photo.ID = pic.primaryKey.ToString();
