@@ -625,7 +625,7 @@ namespace VELRINIX.BLL
                     if (mThemeResourcePackage == null)
                     {
                         this.mThemeResourcePackage = new ThemeResourcePackage();
-                        this.mThemeResourcePackage.ResourcePackageProgress += new ResourcePackage.ResourcePackageProgressEventHandler(mThemeResourcePackage_ResourcePackageProgress);
+                        this.mThemeResourcePackage.ResourcePackageProgress += new ResourcePackage.ResourcePackageProgressEventHandler(mResourcePackageProgress);
                         this.mThemeResourcePackage.ToJsonDataString = ToJsonDataString;
                     }
                     string downloadUrl = jsonInfo["downloadUrl"].ToString();

@@ -187,7 +187,7 @@ namespace VELRINIX.BLL
                 {
                     string getvalue = string.Empty;
                     //开启开机启动
-                    if (CommonApi.SetBootProgram(true, Version.Name, PCHelperVersion.Directory.FullName + "\\" + Version.Name + ".exe -runfrom AV_Mobile -bootstart", ref getvalue))
+                    if (CommonApi.SetBootProgram(true, Version.Name, PCHelperVersion.Directory.FullName + "\\" + Version.Name + ".exe -runfrom AV_Mobile -bootstart", out getvalue))
                     {
                         response = ToCallBackSuccessResult(true, null);
                     }
@@ -201,7 +201,7 @@ namespace VELRINIX.BLL
                 else
                 {
                     string getvalue = string.Empty;
-                    if (CommonApi.SetBootProgram(false, Version.Name, PCHelperVersion.Directory.FullName + "\\" + Version.Name + ".exe -runfrom AV_Mobile -bootstart", ref getvalue))
+                    if (CommonApi.SetBootProgram(false, Version.Name, PCHelperVersion.Directory.FullName + "\\" + Version.Name + ".exe -runfrom AV_Mobile -bootstart", out getvalue))
                     {
                         response = ToCallBackSuccessResult(true, null);
                     }

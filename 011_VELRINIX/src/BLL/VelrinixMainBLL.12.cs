@@ -1,31 +1,8 @@
-using Android;
-using Android.Devices;
-using Android.PerformanceAnalysis;
-using CefSharp;
-using CefSharp.WinForms;
 using ClientUtils;
-using CloudTransfer;
-using CloudTransfer.Handler;
-using Common.MsgHelper;
-using DBOperate;
 using WelraLix;
-using HtmlConverterGenerateUtil;
-using Identify;
-using iPhone;
-using iTunesLib;
-using JsonUtils;
-using JsonUtils.Common;
-using JsonUtils.CountlyJson;
-using JsonUtils.GotoPageJson;
-using LitJson;
-using LitJson.Extension;
 using Logger;
-using Microsoft.JScript;
-using Microsoft.JScript.Vsa;
-using MobileFileManage;
 using MobileUtil2;
 using Newtonsoft.Json;
-using psUtil;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
@@ -37,13 +14,8 @@ using System.Windows.Forms;
 using Tools;
 using UiResource;
 using UserLogin;
-using VarLog;
 using System.Net.Sockets;
-using CreateBackUp;
 using System.Collections.Concurrent;
-using static SilentUtils.SilentService;
-using static SilentUtils.SilentMessageCenter;
-using static SilentUtils.MobileAssistantSilentService;
 using System.Diagnostics;
 using System.IO;
 
@@ -157,7 +129,7 @@ namespace VELRINIX.BLL
                     {
                         task.SetDownloadStatus(NewTask.DownloadTaskStatus.DownloadSucceed);
 
-                        this.PackageTaskManagerImp.InsertDownloadedTaskByExternalApp(0, task, ref insertedTask);
+                        this.PackageTaskManagerImp.InsertDownloadedTaskByExternalApp(0, task, out insertedTask);
 
                         if (insertedTask != null)
                         {

@@ -1,25 +1,17 @@
 using System;
 using System.Collections.Generic;
-using UserLogin.DAL;
-using VELRINIX.DAL.Client;
-using VELRINIX.DAL;
 using FileManager;
 using Tools;
 using SilentUtils;
-using VELRINIX.Util;
-using VELRINIX.Services;
 using System.Xml.XPath;
 using System.Net.NetworkInformation;
 using Logger;
 using System.ServiceProcess;
 using NewAndroidConnectionGui;
-using VELRINIX.DAL.Model;
 using System.Timers;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using VELRINIX.Domain.ConfigInfo;
 using CountlySDK;
-using Silent.UtilsHelper;
 
 namespace VELRINIX.BLL
 {

@@ -12,13 +12,9 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using iPhoneMedia;
 using System.Linq;
-using MobileUtil.Communcation;
-using MobileUtil;
 using NewAndroidConnectionGui;
 using NewAndroidConnection;
 using Logger;
-using log4net;
-using Tools.Updaters;
 using MusicBeeIPod.Parsers.iTunesDB;
 namespace VELRINIX.BLL
 {
@@ -36,11 +32,11 @@ namespace VELRINIX.BLL
                 // The handlers are added on every call whose first entry has a name, even when
                 // that name is not NEW_MOBILE_DRIVER. Repeated calls therefore stack up duplicate
                 // subscriptions.
-                IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentStart += new EventHandler<DownloadIphoneComponentArgs>(VelrinixMainBLL_DownloadIphoneComponentStart);
-                IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentProgress += new EventHandler<DownloadIphoneComponentArgs>(VelrinixMainBLL_DownloadIphoneComponentProgress);
-                IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentFinished += new EventHandler<DownloadIphoneComponentArgs>(VelrinixMainBLL_DownloadIphoneComponentFinished);
-                IphoneComponent.IphoneDriverManager.GetInstance().BeginInstallingIphoneDriver += new EventHandler<InstallingIphoneDriverArgs>(VelrinixMainBLL_BeginInstallingIphoneDriver);
-                IphoneComponent.IphoneDriverManager.GetInstance().EndInstallingIphoneDriver += new EventHandler<InstallingIphoneDriverArgs>(VelrinixMainBLL_EndInstallingIphoneDriver);
+                IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentStart += new EventHandler<DownloadIphoneComponentArgs>(package_DownloadIphoneComponentArgsDelegate);
+                IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentProgress += new EventHandler<DownloadIphoneComponentArgs>(package_ComponentProgressChangedDelegate);
+                IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentFinished += new EventHandler<DownloadIphoneComponentArgs>(package_DownloadIphoneDriverDelegate);
+                IphoneComponent.IphoneDriverManager.GetInstance().BeginInstallingIphoneDriver += new EventHandler<InstallingIphoneDriverArgs>(package_InstallingIphoneDriverDelegate);
+                IphoneComponent.IphoneDriverManager.GetInstance().EndInstallingIphoneDriver += new EventHandler<InstallingIphoneDriverArgs>(package_ReinstallingIphoneDriverDelegate);
                 switch (platforms[0]["name"])
                 {
                     case NEW_MOBILE_DRIVER:
@@ -57,11 +53,11 @@ namespace VELRINIX.BLL
             // Removing with a new delegate works because delegates compare equal when they share a
             // target and method. Each call removes only one of the subscriptions added by
             // StartDownloadInstallPlatformComponent.
-            IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentStart -= new EventHandler<DownloadIphoneComponentArgs>(VelrinixMainBLL_DownloadIphoneComponentStart);
-            IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentProgress -= new EventHandler<DownloadIphoneComponentArgs>(VelrinixMainBLL_DownloadIphoneComponentProgress);
-            IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentFinished -= new EventHandler<DownloadIphoneComponentArgs>(VelrinixMainBLL_DownloadIphoneComponentFinished);
-            IphoneComponent.IphoneDriverManager.GetInstance().BeginInstallingIphoneDriver -= new EventHandler<InstallingIphoneDriverArgs>(VelrinixMainBLL_BeginInstallingIphoneDriver);
-            IphoneComponent.IphoneDriverManager.GetInstance().EndInstallingIphoneDriver -= new EventHandler<InstallingIphoneDriverArgs>(VelrinixMainBLL_EndInstallingIphoneDriver);
+            IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentStart -= new EventHandler<DownloadIphoneComponentArgs>(package_DownloadIphoneComponentArgsDelegate);
+            IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentProgress -= new EventHandler<DownloadIphoneComponentArgs>(package_ComponentProgressChangedDelegate);
+            IphoneComponent.IphoneDriverManager.GetInstance().DownloadIphoneComponentFinished -= new EventHandler<DownloadIphoneComponentArgs>(package_DownloadIphoneDriverDelegate);
+            IphoneComponent.IphoneDriverManager.GetInstance().BeginInstallingIphoneDriver -= new EventHandler<InstallingIphoneDriverArgs>(package_InstallingIphoneDriverDelegate);
+            IphoneComponent.IphoneDriverManager.GetInstance().EndInstallingIphoneDriver -= new EventHandler<InstallingIphoneDriverArgs>(package_ReinstallingIphoneDriverDelegate);
             IphoneComponent.IphoneDriverManager.GetInstance().Stop();
             CallJs(callbackStr, ConvertStatus(true));
         }

@@ -296,7 +296,7 @@ namespace VELRINIX.BLL
 
                 // The loop starts from the stored Index rather than 0. This lets the retry and
                 // skip entry points resume at a chosen file.
-                for (var i = GLCyOf9Xwf.Index, length = GLCyOf9Xwf.Files.Length; i < length; i++)
+                for (int i = GLCyOf9Xwf.Index, length = GLCyOf9Xwf.Files.Length; i < length; i++)
                 {
                     var file = GLCyOf9Xwf.Files[i];
                     // Cancel is checked before each file. This check returns without sending any

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.IO;
 using iPhoneMedia;
 using WelraLix;
-using WelraLix.Model;
 using System.Threading;
 
 namespace VELRINIX.BLL
@@ -320,7 +319,7 @@ namespace VELRINIX.BLL
             // Skip moves the resume index forward by one from its saved value, then continues the
             // loop.
             m_actionState.Index += 1 ;
-            DoImportPhotoFolderLoop();
+            ImportPhotoFolderLoop();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -10,24 +10,15 @@ using Tools;
 using Logger;
 
 using Newtonsoft.Json;
-using VELRINIX.BLL.conn;
 using System.Windows.Forms;
 using VELRINIX.UI;
-using CefSharp;
 using System.Runtime.CompilerServices;
 using MobileUtil2;
-using WelraLix.Installer;
 using ClientUtils;
-using DataManager;
-using WelraLix.DataSaver;
-using VELRINIX.UI.LocalApp;
 using SilentUtils;
 using FileManager;
-using FileManager.Controller;
-using iOSUpdateUtility;
 using System.Drawing;
 using System.Drawing.Imaging;
-using WelraLix.Model;
 using System.Diagnostics.Eventing.Reader;
 using SilentTaskUtils;
 using SolidTaskUtils;
@@ -230,13 +221,13 @@ namespace VELRINIX.BLL
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UninstallMobileApps(String packageName, String callbackStr)
         {
-            // The page always receives exactly one callback: result "-1" if UninstallApp throws,
+            // The page always receives exactly one callback: result "-1" if Uninstall throws,
             // "1" otherwise.
             ThreadPool.QueueUserWorkItem(new WaitCallback(o =>
             {
                 try
                 {
-                    JtSywty72t.UninstallApp(packageName);
+                    JtSywty72t.Uninstall(packageName, out string errMsg);
                 }
                 catch (Exception e)
                 {
@@ -277,7 +268,7 @@ namespace VELRINIX.BLL
                 {
                     // The result contract matches UninstallMobileApps: "-1" on exception, "1"
                     // otherwise.
-                    JtSywty72t.MoveAppTo(packageName, to);
+                    JtSywty72t.MoveAppTo(packageName, to, out string errMsg);
                 }
                 catch (Exception e)
                 {

@@ -4,16 +4,13 @@ using Tools;
 using System.Threading;
 using System.Windows.Forms;
 using System.IO;
-using log4net;
 using Logger;
 using WelraLix;
 using Newtonsoft.Json;
-using VELRINIX.Windows;
 using UserLogin;
 using NewAndroidConnectionGui;
 using SolidTaskUtils;
 using NewAndroidConnection;
-using CefSharp;
 using ClientUtils;
 using Tools.KeyValueDbUtils;
 

@@ -104,7 +104,7 @@ namespace VELRINIX.BLL
         private ICommonDb mInsAppDataDbManager;
 
         private ICommonDb mFirewareownLoadDBManager;
-        private ThemeResourcePackage mThemResourcePackage;
+        private ThemeResourcePackage mThemeResourcePackage;
         
         /// <summary>
         /// 资源解压管理
@@ -126,6 +126,59 @@ namespace VELRINIX.BLL
         int mTcpLinkPort = 0;
 
         /// <summary>
+        /// 服务器下载根地址（页面SetXFolder设置）
+        /// </summary>
+        private string P3EyYXn08f;
+
+        /// <summary>
+        /// 登录后第一次静默下载前清空静默任务列表
+        /// </summary>
+        private bool CO4yHIxTqf;
+
+        #region 其他文件使用的字段名
+        private VelrinixClient JtSywty72t { get { return mVelrinixClient; } }
+        private VelrinixClient m_fc { get { return mVelrinixClient; } }
+        private TaskManager AwoyvJV1gs { get { return mTaskManager; } }
+        private TaskManager PackageTaskManagerImp { get { return mTaskManager; } }
+        private SilentManager sSCy1UYrOg { get { return mSilentManager; } }
+        private FileUploadManager vX4yN2DasF { get { return fileUploadManager; } }
+        private LoginInfo OxXyB8Hkyw { get { return mLoginInfo; } set { mLoginInfo = value; } }
+        private LoginInfo loginInfo { get { return mLoginInfo; } }
+        private Form1 nSgymnnPsR { get { return mForm; } set { mForm = value; } }
+        private Form1 m_phone { get { return mForm; } }
+        private iOSPhotoProvider BJAyT3qs0F { get { return photoProvider; } set { photoProvider = value; } }
+        private iOSPhotoProvider m_PhotoHelper { get { return photoProvider; } }
+        private ActionState OVoyqoNm6q { get { return SilentInstallState; } set { SilentInstallState = value; } }
+        private ActionState GLCyOf9Xwf { get { return AppInstallState; } set { AppInstallState = value; } }
+        private ActionState m_actionState { get { return FirmwareInstallState; } set { FirmwareInstallState = value; } }
+        private System.Windows.Forms.Timer Tocyp8axfF { get { return ImageTimer; } }
+        private string KodyobGfH3 { get { return mloginGuid; } set { mloginGuid = value; } }
+        private string Yg0yQYkV14 { get { return mAppSavePath; } }
+        private string JBXyWcmtTu { get { return mFirmwareSavePath; } }
+        private KeyValueDbManager kn8y066T4p { get { return mKeyValueDbManager; } }
+        private RomDownloadManager Uu0ycbDfgj { get { return mRomDownloadManager; } }
+        private UiResourcePackage zxMyeYfH3S { get { return mResourcePackage; } set { mResourcePackage = value; } }
+        private FileDownload hCmy7h90FI { get { return ipkDownload; } set { ipkDownload = value; } }
+        private FileDownload BeOyJ9Z669 { get { return jdFileDownload; } set { jdFileDownload = value; } }
+        private object c1ZykNGQx5 { get { return lockObj; } }
+        private ICommonDb mMobileBackupDb { get { return mInsAppDataDbManager; } set { mInsAppDataDbManager = value; } }
+        private ICommonDb mMobileRecoverDb { get { return mFirewareownLoadDBManager; } set { mFirewareownLoadDBManager = value; } }
+        #endregion
+
+        /// <summary>
+        /// 应用和固件的保存路径、固件下载管理和键值数据库，都在客户端的数据目录下
+        /// </summary>
+        protected VelrinixMainBLL()
+        {
+            string dataFolder = ClientProfile.GetMobileAssistantViaDataFolder();
+            Directory.CreateDirectory(dataFolder);
+            mAppSavePath = Path.Combine(dataFolder, "Apps");
+            mFirmwareSavePath = Path.Combine(dataFolder, "Firmware");
+            mRomDownloadManager = new RomDownloadManager(mFirmwareSavePath);
+            mKeyValueDbManager = new KeyValueDbManager(Path.Combine(dataFolder, "KeyValue.db"));
+        }
+
+        /// <summary>
         /// 获取手机图片Url
         /// </summary>
         /// <returns></returns>
@@ -140,7 +193,7 @@ namespace VELRINIX.BLL
         /// </summary>
         /// <param name="BeginHttpGet"></param>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected void Init(BeginHttpGetHandler BeginHttpGet)
+        protected void Init(ClientUtils.BeginHttpGetHandler BeginHttpGet)
         {
             NewAndroidConnectionGui.HtmlConnectionWizard.GetInstance().CallJSMethedHandler = new Action<string, object>((methed, value) =>
                 {
@@ -172,15 +225,15 @@ namespace VELRINIX.BLL
             mTaskManager.LoadHistoryTask();
 
             mTaskManager.DownloadSucceeded += mTaskManager_DownloadSucceeded;
-            mTaskManager.DownloadFailed += mTaskManager_DownloadFailed;
+            mTaskManager.DownloadFailed += task_ErrorMessageEvent;
             mTaskManager.DownloadPaused += mTaskManager_DownloadPaused;
             mTaskManager.DownloadWaiting += new EventHandler<TaskArgs>(mTaskManager_DownloadWaiting);
-            mTaskManager.Downloading += new EventHandler<TasksArgs>(mTaskManager_Downloading);
+            mTaskManager.Downloading += new EventHandler<TasksArgs>(task_TasksHandler);
 
-            mTaskManager.InstallWaiting += new EventHandler<TaskArgs>(mTaskManager_InstallWaiting);
-            mTaskManager.Installing += new EventHandler<TaskArgs>(mTaskManager_Installing);
-            mTaskManager.InstallSucceeded += mTaskManager_InstallSucceeded;
-            mTaskManager.InstallFailed += mTaskManager_InstallFailed;
+            mTaskManager.InstallWaiting += new EventHandler<TaskArgs>(task_TaskInstalling);
+            mTaskManager.Installing += new EventHandler<TaskArgs>(task_Installing);
+            mTaskManager.InstallSucceeded += task_Installed;
+            mTaskManager.InstallFailed += task_DownLoaded;
             mTaskManager.InstallPaused += mTaskManager_InstallPaused;
             mTaskManager.BeforeStopInstaller += new EventHandler(mTaskManager_BeforeStopInstaller);
 
@@ -189,15 +242,15 @@ namespace VELRINIX.BLL
 
             ImageTimer.Tick += ImageTimer_Tick;
             ImageTimer.Interval = 500;
-            mRomDownloadManager.RomDownloadProgress += new Action<List<RomDownloadInfo>>(mRomDownloadManager_RomDownloadProgress);
-            mVelrinixClient.TcpTunnelSuccessed += mVelrinixClient_TcpTunnelSuccessed;
+            mRomDownloadManager.RomDownloadProgress += new Action<List<RomDownloadInfo>>(OnRomDownloadProgress);
+            mVelrinixClient.TcpTunnelSuccessed += OnSuccess;
             fileUploadManager = mVelrinixClient.GetFileUploadManager();
 
             CefDependency.CefWrapper.GetInstance().RegisterActionHandler(handleAction);
             CefDependency.CefWrapper.GetInstance().DragDrop += new EventHandler<CefDependency.CefWrapper.DragDropEventArgs>(VELRINIXMainForm_DragDrop);
-            Uninstaller.GetInstance().Uninstalling += new EventHandler<UninstallTaskArgs>(Uninstalling);
-            Uninstaller.GetInstance().UninstallFailed += new EventHandler<UninstallTaskArgs>(UninstallFailed);
-            Uninstaller.GetInstance().UninstallSuccess += new EventHandler<UninstallTaskArgs>(UninstallSuccess);
+            Uninstaller.GetInstance().Uninstalling += new EventHandler<UninstallTaskArgs>(OnUninstallTaskUpdated);
+            Uninstaller.GetInstance().UninstallFailed += new EventHandler<UninstallTaskArgs>(OnUninstallTaskStatusChanged);
+            Uninstaller.GetInstance().UninstallSuccess += new EventHandler<UninstallTaskArgs>(OnUninstallTaskFinished);
 
             //客户端
 
@@ -379,7 +432,7 @@ namespace VELRINIX.BLL
         {
 
             string fileID = parameters[StringConsts.ResourceId];
-            string filePath = System.IO.Path.Combine(MobilePictureSavePath, fileID);
+            string filePath = System.IO.Path.Combine(getMobilePictureSavePath(), fileID);
             if (System.IO.File.Exists(filePath))
             {
                 CefDependency.ActionResult result = new CefDependency.ActionResult("image/jpg", System.IO.File.OpenRead(filePath));

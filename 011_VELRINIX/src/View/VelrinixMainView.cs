@@ -32,6 +32,19 @@ namespace VELRINIX.View
         private Point mouseOffset;//鼠标偏移位置
 
         #region 初始化
+        /// <summary>
+        /// 创建页面调用的对象：版本信息、程序目录、HTTP GET，然后初始化业务层
+        /// </summary>
+        public VelrinixMainView(VelrinixMainForm frmMain, ClientUtils.BeginHttpGetHandler beginHttpGet)
+        {
+            m_frmMain = frmMain;
+            beginHttpGetHandler = beginHttpGet;
+            mVersionInfo = ClientUtils.VersionInfo.GetCurrentVersionInfo();
+            mDirinfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            ClientUtils.HttpAjaxAgent.GetInstance().SetWebkitHttpGetMsg(BeginHttpGet);
+            Init(beginHttpGet);
+        }
+
         public void Init()
         {
             // The window is positioned and the waiting window closed only when the layout is not
