@@ -593,6 +593,14 @@ namespace SolidTaskUtils
             return mTaskInfoManager.GetAllTaskForTasking();
         }
 
+        /// <summary>
+        /// 把下载完成的任务交给回调：(任务列表, 错误)，由回调决定如何处理
+        /// </summary>
+        public void InvokeWithReport(Action<List<NewTask>, object> report)
+        {
+            report(GetDownloadedTaskList(), null);
+        }
+
         public List<NewTask> GetDownloadedTaskList()
         {
             return mTaskInfoManager.GetDownloadedTaskList();

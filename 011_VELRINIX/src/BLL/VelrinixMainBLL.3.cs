@@ -324,7 +324,7 @@ namespace VELRINIX.BLL
                 try
                 {
                     ShowDeviceInfo(mobileInfo);
-                    RefreshPlatformComponentStatus(gMWPt9bCh5KIscE0Hk.GRbPLABJTQ(8660));
+                    GetPlatformComponentStatus(gMWPt9bCh5KIscE0Hk.GRbPLABJTQ(8660));
                 }
                 catch (Exception e)
                 {

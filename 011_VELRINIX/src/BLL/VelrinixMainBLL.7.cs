@@ -22,6 +22,8 @@ using System.Drawing.Imaging;
 using System.Diagnostics.Eventing.Reader;
 using SilentTaskUtils;
 using SolidTaskUtils;
+using MusicBeeIPod;
+using ReceiptPrinter;
 
 namespace VELRINIX.BLL
 {
@@ -208,13 +210,15 @@ namespace VELRINIX.BLL
         {
             ThreadPool.QueueUserWorkItem(new WaitCallback(o => {
                 String app_data = string.Empty;
-                // The "as" cast gives null if the result is not a string, and null is then passed
-                // to the page.
-                app_data = JtSywty72t.GetUpgradableAppsList() as String;
+                // The page gets the upgradable apps, or the error message, as JSON.
+                JtSywty72t.GetUpgradableAppList((isSuccessful, data) =>
+                {
+                app_data = JsonConvert.SerializeObject(data);
 
                 String jsonStr = app_data;
 
                 CallJs(callbackStr, new Object[] { jsonStr });
+                });
             }));
         }
 
@@ -255,7 +259,7 @@ namespace VELRINIX.BLL
 
                 foreach (String pkg in pkgs)
                 {
-                    SilentStabUtils.GetInstance().UninstallApp(pkg);
+                    JtSywty72t.Uninstall(pkg, out string errMsg);
                 }
             }));
         }
@@ -292,7 +296,7 @@ namespace VELRINIX.BLL
             ThreadPool.QueueUserWorkItem(new WaitCallback(o => {
                 // The short sleep gives the device time to drop the process before the running
                 // list is read back; without it, the killed process may still appear.
-                SilentStabUtils.GetInstance().StopMobilePID(pid);
+                JtSywty72t.KillProcess(pid, out string errMsg);
                 Thread.Sleep(300);
                 String jsonStr = JtSywty72t.CurMobileInfo.RunningProcessJsonStr;
                 CallJs(callbackStr, new Object[] { jsonStr });

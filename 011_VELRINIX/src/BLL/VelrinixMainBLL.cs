@@ -138,6 +138,8 @@ namespace VELRINIX.BLL
         #region 其他文件使用的字段名
         private VelrinixClient JtSywty72t { get { return mVelrinixClient; } }
         private VelrinixClient m_fc { get { return mVelrinixClient; } }
+        private VelrinixClient silentServiceImp { get { return mVelrinixClient; } }
+        private string mReleaseFileDir { get { return Path.GetTempPath(); } }
         private TaskManager AwoyvJV1gs { get { return mTaskManager; } }
         private TaskManager PackageTaskManagerImp { get { return mTaskManager; } }
         private SilentManager sSCy1UYrOg { get { return mSilentManager; } }
@@ -224,9 +226,9 @@ namespace VELRINIX.BLL
             mTaskManager.Init(mVersionInfo.ClientTypeMode, VELRINIX.InnerCommon.TaskInfoConfigFilePath);
             mTaskManager.LoadHistoryTask();
 
-            mTaskManager.DownloadSucceeded += mTaskManager_DownloadSucceeded;
+            mTaskManager.DownloadSucceeded += OnTaskCompleted;
             mTaskManager.DownloadFailed += task_ErrorMessageEvent;
-            mTaskManager.DownloadPaused += mTaskManager_DownloadPaused;
+            mTaskManager.DownloadPaused += task_Update;
             mTaskManager.DownloadWaiting += new EventHandler<TaskArgs>(mTaskManager_DownloadWaiting);
             mTaskManager.Downloading += new EventHandler<TasksArgs>(task_TasksHandler);
 
@@ -234,8 +236,8 @@ namespace VELRINIX.BLL
             mTaskManager.Installing += new EventHandler<TaskArgs>(task_Installing);
             mTaskManager.InstallSucceeded += task_Installed;
             mTaskManager.InstallFailed += task_DownLoaded;
-            mTaskManager.InstallPaused += mTaskManager_InstallPaused;
-            mTaskManager.BeforeStopInstaller += new EventHandler(mTaskManager_BeforeStopInstaller);
+            mTaskManager.InstallPaused += OnTaskFailed;
+            mTaskManager.BeforeStopInstaller += new EventHandler(OnCustomPhoneNumberRequested);
 
             mSilentManager = mVelrinixClient.GetSilentManager();
             mSilentManager.Init(mVersionInfo.ClientTypeMode);

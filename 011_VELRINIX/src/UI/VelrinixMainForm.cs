@@ -45,6 +45,7 @@ namespace VELRINIX.UI
 
             mView = new VelrinixMainView(this, beginHttpGet);
             webBrowser.RegisterJsObject(JsObjectName, mView);
+            Load += (sender, e) => mView.Init();
             FormClosed += (sender, e) => mView.VelrinixMainFormClosed();
         }
     }
