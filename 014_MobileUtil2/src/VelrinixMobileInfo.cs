@@ -10,7 +10,7 @@ namespace MobileUtil2
 	/// Read-only view over the attached phone, set through SetCurrentMobile. Until a phone is set,
 	/// every getter returns null, 0 or false instead of throwing.
 	/// </summary>
-	public class VelrinixMobileInfo
+	public partial class VelrinixMobileInfo
 	{
 		public enum OsTypes
 		{
