@@ -180,7 +180,7 @@ namespace VELRINIX.BLL
                     Thread.Sleep(200);
                     status = JtSywty72t.CurMobileInfo;
                 }
-                data.Add(statu_lable_mobile_status, status.Statu.ToString());
+                data.Add(statu_lable_mobile_status, status.Connectstatu.ToString());
                 if (!string.IsNullOrEmpty(status.Cpu))
                 {
                     data.Add(statu_lable_mobile_cpu, status.Cpu);
@@ -208,7 +208,7 @@ namespace VELRINIX.BLL
                     data.Add(statu_label_mobile_version, status.Androidversioninfo.Release == null ? string.Empty : status.Androidversioninfo.Release);
                 }
                 data.Add(statu_label_mobile_detailstatus, string.Format("{0}-{1}", status.ConnectStatusV2, status.HaveRoot.ToString()));
-                data.Add(statu_label_mobile_mobiletype, status.MobileType.ToString());
+                data.Add(statu_label_mobile_mobiletype, status.OsType.ToString());
                 resultStr = ConvertStatus(true, data);
                 CallJs(callbackStr, resultStr);
             });

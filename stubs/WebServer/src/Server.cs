@@ -40,6 +40,7 @@ namespace WebServer
             server.RegisterLogin();
             server.RegisterMonitor();
             server.RegisterUpgrade();
+            server.RegisterMobileLogin();
             server.mListener.Prefixes.Add(server.BaseUrl);
             server.mListener.Start();
             new Thread(server.Listen) { IsBackground = true }.Start();
@@ -58,6 +59,8 @@ namespace WebServer
         partial void RegisterMonitor();
 
         partial void RegisterUpgrade();
+
+        partial void RegisterMobileLogin();
 
         private void Listen()
         {
