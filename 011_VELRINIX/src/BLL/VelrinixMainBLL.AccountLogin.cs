@@ -152,14 +152,6 @@ namespace VELRINIX.BLL
         }
 
         /// <summary>
-        /// 重新把平台组件的状态交给页面
-        /// </summary>
-        private void RefreshPlatformComponentStatus(string callbackStr)
-        {
-            GetPlatformComponentStatus(callbackStr);
-        }
-
-        /// <summary>
         /// 文件的签名证书（指纹）；没有文件或没有签名时为null
         /// </summary>
         private string GetCommonNetUrlCertificate(string path)
