@@ -44,8 +44,34 @@ namespace iPhoneMedia
             IsConnected = true;
             CommPath = new iPhonePath(VersionNumber, false, (Value("DeviceClass") ?? "") == "iPad");
             ATCClient = new ATCClient();
-            filesytme = new DeviceFileSystem(path => FileTool.DeleteFile(path));
+            filesytme = new DeviceFileSystem(path => FileTool.DeleteFile(path), (local, path) => FileTool.CopyToPhone(local, path, null),
+                (path, local) => FileTool.DownFromPhone(path, local), path => FileTool.CreateDirectory(path));
         }
+
+        /// <summary>
+        /// Loads Apple's device library before a form is made: 0 (kAMDSuccess) when Apple Mobile
+        /// Device Support is installed and running, else the library's error number.
+        /// </summary>
+        public static int PreLoadSomething()
+        {
+            SupportState support = MobileDevice.GetSupportState();
+            Logger.Logger.GetLogger(typeof(Form1)).Info("Apple Mobile Device Support: " + support);
+            return support == SupportState.Installed ? AMDError.kAMDSuccess : AMDError.kAMDNotConnectedError;
+        }
+
+        /// <summary>
+        /// Opens the iPhone's music and video database (MediaData); the form's load handler.
+        /// </summary>
+        public void MediaInit(object sender, EventArgs e)
+        {
+            MediaData = new MediaData(this);
+            Logger.Logger.GetLogger(this).Info("iPod database opened: " + MediaData.IPodCmmand.Tracks.Count + " tracks");
+        }
+
+        /// <summary>
+        /// The iPhone's music and videos, set by MediaInit.
+        /// </summary>
+        public MediaData MediaData { get; private set; }
 
         /// <summary>
         /// Whether the form holds a connected iPhone.

@@ -1181,20 +1181,20 @@ namespace VELRINIX.BLL
             // form is created only once and reused afterwards.
             int result = Form1.PreLoadSomething();
 
-            if (nSgymnnPsR == null)
+            if (mForm == null)
             {
-                nSgymnnPsR = new Form1();
+                mForm = new Form1();
             }
 
             // Blocks the calling thread, checking every 500 ms, until the form reports it is
             // connected. There is no upper bound on the wait.
-            while (!nSgymnnPsR.IsConnected)
+            while (!mForm.IsConnected)
             {
                 System.Threading.Thread.Sleep(500);
             }
 
-            nSgymnnPsR.MediaInit(null, null);
-            BJAyT3qs0F = new iOSPhotoProvider(nSgymnnPsR);
+            mForm.MediaInit(null, null);
+            photoProvider = new iOSPhotoProvider(mForm);
 
             return result;
         }
@@ -1214,7 +1214,7 @@ namespace VELRINIX.BLL
 
         public void iPhoneMediaDestory()
         {
-            nSgymnnPsR = null;
+            mForm = null;
         }
 
         private MediaInfo ConvertITunesTrackToMediaInfo(Track track)
@@ -1246,7 +1246,7 @@ namespace VELRINIX.BLL
         {
             List<MediaInfo> result = new List<MediaInfo>();
 
-            foreach (Track track in nSgymnnPsR.MediaData.IPodCmmand.Tracks)
+            foreach (Track track in mForm.MediaData.IPodCmmand.Tracks)
             {
                 // Only audio tracks are listed. Other media types in the library are skipped.
                 if (track.MediaType != MediaType.Audio)
@@ -1283,7 +1283,7 @@ namespace VELRINIX.BLL
                 // folder.
                 progress["status"] = 2;
                 CallJs(progress_callback, ConvertStatus(true, progress));
-                nSgymnnPsR.MediaData.AddTrackPlaylistToIPod(MediaType.Audio, new string[] { file });
+                mForm.MediaData.AddTrackPlaylistToIPod(MediaType.Audio, new string[] { file });
                 progress["message"] = "finished";
                 progress["status"] = 4;
                 CallJs(progress_callback, ConvertStatus(true, progress));
@@ -1315,9 +1315,9 @@ namespace VELRINIX.BLL
 
             // A new import state replaces the previous one, which resets Index to its default and
             // discards any cancel flag set earlier.
-            OVoyqoNm6q = new ActionState();
-            OVoyqoNm6q.Files = realFiles;
-            OVoyqoNm6q.Callback = progress_callback;
+            SilentInstallState = new ActionState();
+            SilentInstallState.Files = realFiles;
+            SilentInstallState.Callback = progress_callback;
             ImportMusicsFolderLoop();
         }
 
@@ -1337,19 +1337,19 @@ namespace VELRINIX.BLL
             progress.Add("detail", null);
             // An empty folder sends one status 6 report with a totalCount of 0, and the loop below
             // then runs zero times.
-            if (OVoyqoNm6q.Files.Length == 0)
+            if (SilentInstallState.Files.Length == 0)
             {
                 progress["status"] = 6;
                 progress["totalCount"] = 0;
-                CallJs(OVoyqoNm6q.Callback, ConvertStatus(true, progress));
+                CallJs(SilentInstallState.Callback, ConvertStatus(true, progress));
             }
             // The loop starts at the saved Index, so calling ImportMusicFolderRetry resumes at the
             // first file that was not reported finished. Files already imported are not added
             // again.
-            for (int i = OVoyqoNm6q.Index, count = OVoyqoNm6q.Files.Length; i < count; i++)
+            for (int i = SilentInstallState.Index, count = SilentInstallState.Files.Length; i < count; i++)
             {
-                string file = OVoyqoNm6q.Files[i];
-                if (OVoyqoNm6q.IsCancel)
+                string file = SilentInstallState.Files[i];
+                if (SilentInstallState.IsCancel)
                 {
                     return;
                 }
@@ -1360,29 +1360,29 @@ namespace VELRINIX.BLL
                     progress["totalCount"] = count;
                     progress["message"] = "start";
                     progress["status"] = 2;
-                    CallJs(OVoyqoNm6q.Callback, ConvertStatus(true, progress));
-                    nSgymnnPsR.MediaData.AddTrackPlaylistToIPod(MediaType.Audio, new string[] { file });
+                    CallJs(SilentInstallState.Callback, ConvertStatus(true, progress));
+                    mForm.MediaData.AddTrackPlaylistToIPod(MediaType.Audio, new string[] { file });
                     // A cancel that arrives while a file is being added stops the loop only after
                     // the add. That file never gets a "finished" report and Index is not advanced
                     // for it.
-                    if (OVoyqoNm6q.IsCancel)
+                    if (SilentInstallState.IsCancel)
                     {
                         break;
                     }
                     progress["message"] = "finished";
                     progress["status"] = 4;
-                    CallJs(OVoyqoNm6q.Callback, ConvertStatus(true, progress));
+                    CallJs(SilentInstallState.Callback, ConvertStatus(true, progress));
                     // Index moves forward only after a file is added and reported finished. A file
                     // that fails, or is interrupted by a cancel, stays at Index and is attempted
                     // again on retry.
-                    OVoyqoNm6q.Index += 1;
+                    SilentInstallState.Index += 1;
                 }
                 catch (Exception)
                 {
                     // A failure stops the loop. Index stays on the failed file, so a retry starts
                     // there again.
                     progress["status"] = 3;
-                    CallJs(OVoyqoNm6q.Callback, ConvertStatus(true, progress));
+                    CallJs(SilentInstallState.Callback, ConvertStatus(true, progress));
                     break;
                 }
             }

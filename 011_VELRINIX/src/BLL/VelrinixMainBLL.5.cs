@@ -16,7 +16,7 @@ namespace VELRINIX.BLL
         /// </summary>
         public void ImportMusicFolderSkip()
         {
-            OVoyqoNm6q.Index++;
+            SilentInstallState.Index++;
             ImportMusicFolderRetry();
         }
 
@@ -24,7 +24,7 @@ namespace VELRINIX.BLL
         {
             // Only sets a flag. Work already running stops at its next check of IsCancel; nothing
             // is rolled back.
-            OVoyqoNm6q.IsCancel = true;
+            SilentInstallState.IsCancel = true;
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace VELRINIX.BLL
 
                     // A non-numeric id makes long.Parse throw. The catch below reports that as
                     // code 3, the same as a missing track.
-                    var track = nSgymnnPsR.MediaData.FindTrackById(long.Parse(id));
+                    var track = mForm.MediaData.FindTrackById(long.Parse(id));
                     if (track == null)
                     {
                         throw new FileNotFoundException();
@@ -72,7 +72,7 @@ namespace VELRINIX.BLL
                     // Builds the device-side path with forward slashes. For example,
                     // "\Music\F00\ABCD.mp3" becomes "/iTunes_Control/Music/F00/ABCD.mp3".
                     var fileNameOrg = ("/iTunes_Control" + track.FilePath).Replace(@"\", "/");
-                    ((Mobole)nSgymnnPsR).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
+                    ((Mobole)mForm).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
 
                     // Only the single export reports the destination path. The batch export leaves
                     // current_file_dst null.
@@ -135,7 +135,7 @@ namespace VELRINIX.BLL
                         args[0] = stateJson;
                         CallJs(progress_callback, args);
 
-                        var track = nSgymnnPsR.MediaData.FindTrackById(long.Parse(id));
+                        var track = mForm.MediaData.FindTrackById(long.Parse(id));
                         if (track == null)
                         {
                             throw new FileNotFoundException();
@@ -145,7 +145,7 @@ namespace VELRINIX.BLL
                         var fileName = ToExportFileName(track.Title) + ext;
                         var tmpFileName = Path.Combine(folder, fileName);
                         var fileNameOrg = ("/iTunes_Control" + track.FilePath).Replace(@"\", "/");
-                        ((Mobole)nSgymnnPsR).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
+                        ((Mobole)mForm).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
 
                         state["message"] = ExportSuccessfulyMsg;
                         state["code"] = 4;
@@ -170,18 +170,18 @@ namespace VELRINIX.BLL
         public void DeleteMusic(string id)
         {
             // A single id is wrapped in an array because the delete call takes a batch.
-            nSgymnnPsR.MediaData.DeleteTrackFromIpod(new long[] {long.Parse(id)});
+            mForm.MediaData.DeleteTrackFromIpod(new long[] {long.Parse(id)});
         }
 
         public List<MediaInfo> GetVideos()
         {
             var result = new List<MediaInfo>();
             // Keeps only video tracks, in the order they appear in Tracks.
-            foreach (var track in nSgymnnPsR.MediaData.IPodCmmand.Tracks)
+            foreach (var track in mForm.MediaData.IPodCmmand.Tracks)
             {
                 if (track.MediaType == MediaType.MediaTypeVideo)
                 {
-                    var mediaInfo = FillVideo(track);
+                    var mediaInfo = ConvertITunesTrackToMediaInfo(track);
                     result.Add(mediaInfo);
                 }
             }
@@ -222,7 +222,7 @@ namespace VELRINIX.BLL
 
                 // The file path is wrapped in a one-element array because the add call takes a
                 // batch.
-                nSgymnnPsR.MediaData.AddTrackPlaylistToIPod(MediaType.MediaTypeVideo, new[] {file});
+                mForm.MediaData.AddTrackPlaylistToIPod(MediaType.MediaTypeVideo, new[] {file});
 
                 state["current_file"] = file;
                 state["total_file_count"] = 1;
@@ -260,9 +260,9 @@ namespace VELRINIX.BLL
 
             // A new state object replaces the file list, index and cancel flag of any earlier run.
             // Retry, skip and cancel act on this object.
-            GLCyOf9Xwf = new ActionState();
-            GLCyOf9Xwf.Files = videos;
-            GLCyOf9Xwf.Callback = progress_callback;
+            AppInstallState = new ActionState();
+            AppInstallState.Files = videos;
+            AppInstallState.Callback = progress_callback;
             ImportVideoFolderWindowsRetry();
         }
 
@@ -284,24 +284,24 @@ namespace VELRINIX.BLL
                 object[] args = new object[1];
                 // An empty folder is reported once with code 6 and a total of 0. The loop below
                 // then runs zero times.
-                if (GLCyOf9Xwf.Files.Length == 0)
+                if (AppInstallState.Files.Length == 0)
                 {
                     state["code"] = 6;
                     state["total_file_count"] = 0;
 
                     stateJson = toJson(true, state);
                     args[0] = stateJson;
-                    CallJs(GLCyOf9Xwf.Callback, args);
+                    CallJs(AppInstallState.Callback, args);
                 }
 
                 // The loop starts from the stored Index rather than 0. This lets the retry and
                 // skip entry points resume at a chosen file.
-                for (int i = GLCyOf9Xwf.Index, length = GLCyOf9Xwf.Files.Length; i < length; i++)
+                for (int i = AppInstallState.Index, length = AppInstallState.Files.Length; i < length; i++)
                 {
-                    var file = GLCyOf9Xwf.Files[i];
+                    var file = AppInstallState.Files[i];
                     // Cancel is checked before each file. This check returns without sending any
                     // report.
-                    if (GLCyOf9Xwf.IsCancel)
+                    if (AppInstallState.IsCancel)
                         return;
 
                     try
@@ -313,13 +313,13 @@ namespace VELRINIX.BLL
                         state["code"] = 2;
                         stateJson = toJson(true, state);
                         args[0] = stateJson;
-                        CallJs(GLCyOf9Xwf.Callback, args);
+                        CallJs(AppInstallState.Callback, args);
 
-                        nSgymnnPsR.MediaData.AddTrackPlaylistToIPod(MediaType.MediaTypeVideo, new[] {file});
+                        mForm.MediaData.AddTrackPlaylistToIPod(MediaType.MediaTypeVideo, new[] {file});
 
                         // Cancel is checked again after the add. A file that was added just before
                         // the cancel gets no code 4 report.
-                        if (GLCyOf9Xwf.IsCancel)
+                        if (AppInstallState.IsCancel)
                         {
                             break;
                         }
@@ -328,7 +328,7 @@ namespace VELRINIX.BLL
                         state["code"] = 4;
                         stateJson = toJson(true, state);
                         args[0] = stateJson;
-                        CallJs(GLCyOf9Xwf.Callback, args);
+                        CallJs(AppInstallState.Callback, args);
                     }
                     catch (Exception)
                     {
@@ -337,7 +337,7 @@ namespace VELRINIX.BLL
                         state["code"] = 3;
                         stateJson = toJson(true, state);
                         args[0] = stateJson;
-                        CallJs(GLCyOf9Xwf.Callback, args);
+                        CallJs(AppInstallState.Callback, args);
 
                         // Unlike the batch export, a failed import stops the whole run. It
                         // continues only when the screen calls retry or skip.
@@ -358,14 +358,14 @@ namespace VELRINIX.BLL
         public void ImportVideoFolderSkip()
         {
             // Advances past the failed file, then resumes the loop.
-            GLCyOf9Xwf.Index++;
+            AppInstallState.Index++;
             ImportVideoFolderWindowsRetry();
         }
 
         public void ImportVideoFolderCancel()
         {
             // The flag is read by the running loop before each file and after each add.
-            GLCyOf9Xwf.IsCancel = true;
+            AppInstallState.IsCancel = true;
         }
 
         /// <summary>
@@ -394,7 +394,7 @@ namespace VELRINIX.BLL
                     args[0] = stateJson;
                     CallJs(progress_callback, args);
 
-                    var track = nSgymnnPsR.MediaData.FindTrackById(long.Parse(id));
+                    var track = mForm.MediaData.FindTrackById(long.Parse(id));
                     if (track == null)
                     {
                         throw new FileNotFoundException();
@@ -404,7 +404,7 @@ namespace VELRINIX.BLL
                     var fileName = ToExportFileName(track.Title) + ext;
                     var tmpFileName = Path.Combine(folder, fileName);
                     var fileNameOrg = ("/iTunes_Control" + track.FilePath).Replace(@"\", "/");
-                    ((Mobole)nSgymnnPsR).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
+                    ((Mobole)mForm).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
 
                     state["current_file_dst"] = tmpFileName;
                     state["message"] = ExportSuccessfulyMsg;
@@ -458,7 +458,7 @@ namespace VELRINIX.BLL
                         args[0] = stateJson;
                         CallJs(progress_callback, args);
 
-                        var track = nSgymnnPsR.MediaData.FindTrackById(long.Parse(id));
+                        var track = mForm.MediaData.FindTrackById(long.Parse(id));
                         if (track == null)
                         {
                             throw new FileNotFoundException();
@@ -468,7 +468,7 @@ namespace VELRINIX.BLL
                         var fileName = ToExportFileName(track.Title) + ext;
                         var tmpFileName = Path.Combine(folder, fileName);
                         var fileNameOrg = ("/iTunes_Control" + track.FilePath).Replace(@"\", "/");
-                        ((Mobole)nSgymnnPsR).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
+                        ((Mobole)mForm).FileTool.DownFromPhone(fileNameOrg, tmpFileName);
 
                         state["message"] = ExportSuccessfulyMsg;
                         state["code"] = 4;
@@ -491,7 +491,7 @@ namespace VELRINIX.BLL
         public void DeleteVideo(string id)
         {
             // Videos and music are deleted through the same track-id call.
-            nSgymnnPsR.MediaData.DeleteTrackFromIpod(new long[] {long.Parse(id)});
+            mForm.MediaData.DeleteTrackFromIpod(new long[] {long.Parse(id)});
         }
 
         /// <summary>

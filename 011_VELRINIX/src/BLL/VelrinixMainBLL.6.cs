@@ -18,9 +18,9 @@ namespace VELRINIX.BLL
         public List<MediaInfo> GetPhotos()
         {
             // Reloads the buckets from the device so the list reflects the current photo set.
-            m_PhotoHelper.DoLoading();
+            photoProvider.DoLoading();
             List<MediaInfo> ret = new List<MediaInfo>();
-            foreach (IBucket bucket in m_PhotoHelper.Buckets)
+            foreach (IBucket bucket in photoProvider.Buckets)
             {
                 foreach (IPhoto photo in bucket.Photos)
                 {
@@ -57,7 +57,7 @@ namespace VELRINIX.BLL
             // The thumbnail is fetched from the device thumbs directory. The photo's own path is
             // appended and ".JPG" is added to it.
             String piciPath = "/private/var/mobile/Media/PhotoData/Thumbs" + iObj.PiciPath + ".JPG";                        
-            m_phone.FileTool.DownFromPhone(piciPath, iObj.ThumbLocPath);
+            mForm.FileTool.DownFromPhone(piciPath, iObj.ThumbLocPath);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -70,7 +70,7 @@ namespace VELRINIX.BLL
                 throw ex;
             }
             iPictures iObj = iphoto.Tag as iPictures;
-            m_phone.FileTool.DownFromPhone(iObj.PiciPath, iObj.PicLocPath);
+            mForm.FileTool.DownFromPhone(iObj.PiciPath, iObj.PicLocPath);
         }
 
         #endregion  private method
@@ -159,7 +159,7 @@ namespace VELRINIX.BLL
                 dynamic[] args = new dynamic[1];
                 args[0] = result;
                 CallJs(progress_callback, args);
-                m_PhotoHelper.NewOnePhonePhoto(null, file);
+                photoProvider.NewOnePhonePhoto(null, file);
                 dic["action"] = MyLanguageBLL.GetInstanace().Arrangeing;
                 dic["status"] = 4;
                 result = ToJson(true, dic);
@@ -223,9 +223,9 @@ namespace VELRINIX.BLL
 
             // A new ActionState replaces any earlier run's state, so Index and IsCancel start
             // fresh for this folder.
-            m_actionState = new ActionState();
-            m_actionState.Files = vedios;
-            m_actionState.Callback = progress_callback;
+            FirmwareInstallState = new ActionState();
+            FirmwareInstallState.Files = vedios;
+            FirmwareInstallState.Callback = progress_callback;
             ImportPhotoFolderLoop();
         }
 
@@ -245,26 +245,26 @@ namespace VELRINIX.BLL
                 dic.Add("msg", null);
                 // An empty file list reports status 6 once. The loop below then runs zero times,
                 // so nothing else is sent.
-                if (m_actionState.Files.Length == 0)
+                if (FirmwareInstallState.Files.Length == 0)
                 {
                     dic["status"] = 6;
                     dic["action"] = 0;
                     String result0 = ToJson(true, dic);
                     dynamic[] args0 = new dynamic[1];
                     args0[0] = result0;
-                    CallJs(m_actionState.Callback, args0);
+                    CallJs(FirmwareInstallState.Callback, args0);
                 }
-                // Resumes from m_actionState.Index, which only the skip path advances. A retry
+                // Resumes from FirmwareInstallState.Index, which only the skip path advances. A retry
                 // therefore restarts at the saved index, not at the file that failed.
-                int index = m_actionState.Index;
-                int count = m_actionState.Files.Length;
-                // The loop never writes the loop position back into m_actionState.Index. After a
+                int index = FirmwareInstallState.Index;
+                int count = FirmwareInstallState.Files.Length;
+                // The loop never writes the loop position back into FirmwareInstallState.Index. After a
                 // failure at file i, a retry begins again at the saved index and re-imports the
                 // files before i that had already succeeded.
                 for (int i = index; i < count; i++)
                 {
-                    String file = m_actionState.Files[i];
-                    if (m_actionState.IsCancel)
+                    String file = FirmwareInstallState.Files[i];
+                    if (FirmwareInstallState.IsCancel)
                     {
                         break;
                     }
@@ -278,11 +278,11 @@ namespace VELRINIX.BLL
                         String result = ToJson(true, dic);
                         dynamic[] args = new dynamic[1];
                         args[0] = result;
-                        CallJs(m_actionState.Callback, args);
-                        m_PhotoHelper.NewOnePhonePhoto(null, file);
+                        CallJs(FirmwareInstallState.Callback, args);
+                        photoProvider.NewOnePhonePhoto(null, file);
                         // Cancel is checked again after the import. A file that finished while
                         // cancel was being requested gets no status 4 report.
-                        if (m_actionState.IsCancel)
+                        if (FirmwareInstallState.IsCancel)
                         {
                             break;
                         }
@@ -290,7 +290,7 @@ namespace VELRINIX.BLL
                         dic["status"] = 4;
                         result = ToJson(true, dic);
                         args[0] = result;
-                        CallJs(m_actionState.Callback, args);
+                        CallJs(FirmwareInstallState.Callback, args);
                     }
                     catch (Exception)
                     {
@@ -298,7 +298,7 @@ namespace VELRINIX.BLL
                         String result = ToJson(true, dic);
                         dynamic[] args = new dynamic[1];
                         args[0] = result;
-                        CallJs(m_actionState.Callback, args);
+                        CallJs(FirmwareInstallState.Callback, args);
                         // The first failure stops the loop after reporting status 3. The UI is
                         // then expected to call retry, skip or cancel to continue.
                         break;
@@ -318,7 +318,7 @@ namespace VELRINIX.BLL
         {
             // Skip moves the resume index forward by one from its saved value, then continues the
             // loop.
-            m_actionState.Index += 1 ;
+            FirmwareInstallState.Index += 1 ;
             ImportPhotoFolderLoop();
         }
 
@@ -327,7 +327,7 @@ namespace VELRINIX.BLL
         {
             // This only sets a flag. The running loop sees it before the next file or right after
             // the current import, and an import already in progress is not interrupted.
-            m_actionState.IsCancel = true;
+            FirmwareInstallState.IsCancel = true;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -368,7 +368,7 @@ namespace VELRINIX.BLL
                 // The file is saved under the device filename inside the chosen folder. An
                 // existing file with the same name is handled however DownFromPhone handles it.
                 String path = Path.Combine(folder, iObj.filename);
-                m_phone.FileTool.DownFromPhone(piciPath, path);
+                mForm.FileTool.DownFromPhone(piciPath, path);
 
                 dic["fileName"] = path;
                 dic["status"] = 4;
@@ -403,14 +403,14 @@ namespace VELRINIX.BLL
                 throw new NotSupportedException(MyLanguageBLL.GetInstanace().RollAlbumCannotBeDelete);
             }
 
-            m_PhotoHelper.DeleteOnePhoto(iphoto);
+            photoProvider.DeleteOnePhoto(iphoto);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private iOSPhoto GetPhotosIPictures(String id)
         {
             IPhoto photo = null;
-            foreach (IBucket bucket in m_PhotoHelper.Buckets)
+            foreach (IBucket bucket in photoProvider.Buckets)
             {
                 foreach (IPhoto p in bucket.Photos)
                 {
@@ -481,7 +481,7 @@ namespace VELRINIX.BLL
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void RefreshStorageInfo(String callback)
         {
-            StorageInfo storageInfo = m_fc.RefreshStorageInfo();
+            StorageInfo storageInfo = mVelrinixClient.RefreshStorageInfo();
             dynamic[] args = new dynamic[1];
             Dictionary<String, String> ht = new Dictionary<String, String>();
 

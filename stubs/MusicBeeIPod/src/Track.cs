@@ -1,5 +1,6 @@
 // Stand-in for the track types of the iPod database parser (MusicBeeIPod.Parsers.iTunesDB) of the MusicBee iPod
-// library: a plain holder of the fields the program reads from an iTunesDB track; it parses nothing.
+// library: a plain holder of the fields the program reads from an iTunesDB track (IPod.cs reads and
+// writes the database).
 using System;
 
 namespace MusicBeeIPod.Parsers.iTunesDB
