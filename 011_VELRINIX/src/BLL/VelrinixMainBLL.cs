@@ -137,7 +137,6 @@ namespace VELRINIX.BLL
 
         #region 其他文件使用的字段名
         private VelrinixClient JtSywty72t { get { return mVelrinixClient; } }
-        private VelrinixClient m_fc { get { return mVelrinixClient; } }
         private VelrinixClient silentServiceImp { get { return mVelrinixClient; } }
         private string mReleaseFileDir { get { return Path.GetTempPath(); } }
         private TaskManager AwoyvJV1gs { get { return mTaskManager; } }
@@ -146,13 +145,6 @@ namespace VELRINIX.BLL
         private FileUploadManager vX4yN2DasF { get { return fileUploadManager; } }
         private LoginInfo OxXyB8Hkyw { get { return mLoginInfo; } set { mLoginInfo = value; } }
         private LoginInfo loginInfo { get { return mLoginInfo; } }
-        private Form1 nSgymnnPsR { get { return mForm; } set { mForm = value; } }
-        private Form1 m_phone { get { return mForm; } }
-        private iOSPhotoProvider BJAyT3qs0F { get { return photoProvider; } set { photoProvider = value; } }
-        private iOSPhotoProvider m_PhotoHelper { get { return photoProvider; } }
-        private ActionState OVoyqoNm6q { get { return SilentInstallState; } set { SilentInstallState = value; } }
-        private ActionState GLCyOf9Xwf { get { return AppInstallState; } set { AppInstallState = value; } }
-        private ActionState m_actionState { get { return FirmwareInstallState; } set { FirmwareInstallState = value; } }
         private System.Windows.Forms.Timer Tocyp8axfF { get { return ImageTimer; } }
         private string KodyobGfH3 { get { return mloginGuid; } set { mloginGuid = value; } }
         private string Yg0yQYkV14 { get { return mAppSavePath; } }
