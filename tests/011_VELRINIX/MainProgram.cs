@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
+using Tests.Adb;
 
 namespace Tests.VELRINIX
 {
@@ -20,22 +23,36 @@ namespace Tests.VELRINIX
 
         private readonly List<string> mLines = new List<string>();
 
-        public MainProgram(int adbPort, string serverUrl)
+        public MainProgram()
         {
             Root = Path.Combine(Path.GetTempPath(), "t011_" + Guid.NewGuid().ToString("N"));
-            string build = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "011_VELRINIX", "bin"));
-            Copy(build, Root);
-            BinDir = Path.Combine(Root, "Debug");
-            if (Directory.Exists(Path.Combine(BinDir, "data")))
+            Phone = new TestPhone("device");
+            TestPhone.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(Root, "server"));
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server = WebServer.Server.Start(port, Path.Combine(Root, "server"));
+            string serverUrl = Server.BaseUrl;
+            string build = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "011_VELRINIX"));
+            TestPhone.Copy(Path.Combine(build, "bin"), Path.Combine(Root, "bin"));
+            TestPhone.Copy(Path.Combine(build, "AutoUpgrade"), Path.Combine(Root, "AutoUpgrade"));
+            BinDir = Path.Combine(Root, "bin", "Debug");
+            // What earlier runs of the build wrote is not part of it.
+            foreach (string written in new string[] { Path.Combine(BinDir, "data"), Path.Combine(BinDir, "Log"), Path.Combine(Root, "bin", "Log") })
             {
-                Directory.Delete(Path.Combine(BinDir, "data"), true);
+                if (Directory.Exists(written))
+                {
+                    Directory.Delete(written, true);
+                }
             }
+            string upgradeServer = "<add key=\"upgradeServer\" value=\"" + serverUrl.Replace("http://", "") + "welralix/api/update/pubapi/checkupdate\"/>";
+            File.WriteAllText(Path.Combine(Root, "bin", "升级长风助手.exe.config"), "<configuration><appSettings>" + upgradeServer + "</appSettings></configuration>");
             File.WriteAllText(Path.Combine(BinDir, "VELRINIX.exe.config"),
-                "<configuration><appSettings>"
-                + "<add key=\"AdbPort\" value=\"" + adbPort + "\"/>"
+                "<configuration><appSettings>" + upgradeServer
+                + "<add key=\"AdbPort\" value=\"" + Phone.Port + "\"/>"
                 + "<add key=\"SampOutWebServiceUrl\" value=\"" + serverUrl + "SampOutWebService.asmx\"/>"
-                + "<add key=\"upgradeServer\" value=\"" + serverUrl.Replace("http://", "") + "welralix/api/update/pubapi/checkupdate\"/>"
-                + "<add key=\"UsbPhoneDirs\" value=\"\"/>"
+                + "<add key=\"UsbPhoneDirs\" value=\"" + Phone.Dir + "\"/>"
                 + "</appSettings></configuration>");
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDir, "VELRINIX.exe") + "\"");
             start.WorkingDirectory = BinDir;
@@ -57,6 +74,10 @@ namespace Tests.VELRINIX
         }
 
         public string Root { get; private set; }
+
+        public TestPhone Phone { get; private set; }
+
+        public WebServer.Server Server { get; private set; }
 
         public string BinDir { get; private set; }
 
@@ -98,12 +119,25 @@ namespace Tests.VELRINIX
             return mProcess.WaitForExit(60000);
         }
 
+        /// <summary>
+        /// Ends the program and what it started from its folder (the upgrader), and the stand-ins.
+        /// </summary>
         public void Dispose()
         {
             if (!mProcess.HasExited)
             {
                 mProcess.Kill();
             }
+            foreach (Process process in Process.GetProcesses())
+            {
+                string commandLine = Path.Combine("/proc", process.Id.ToString(), "cmdline");
+                if (File.Exists(commandLine) && File.ReadAllText(commandLine).Contains(Root))
+                {
+                    process.Kill();
+                }
+            }
+            Server.Stop();
+            Phone.Dispose();
             try
             {
                 Directory.Delete(Root, true);
@@ -123,19 +157,6 @@ namespace Tests.VELRINIX
                     throw new TimeoutException("program output:\n" + string.Join("\n", Lines()));
                 }
                 Thread.Sleep(50);
-            }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
             }
         }
     }

@@ -235,7 +235,7 @@ namespace VELRINIX.BLL
             else
             {
                 FileInfo PCHelperVersion = new FileInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
-                if (CommonApi.GetBootProgram(Version.Name, PCHelperVersion.Directory.FullName + "\\" + Version.Name + ".exe"))
+                if (CommonApi.GetBootProgram(Version.Name, PCHelperVersion.Directory.FullName + "\\" + Version.Name + ".exe -runfrom AV_Mobile -bootstart"))
                 {
                     dic.Add("isbootup", "开机启动状态为开启");
                     response = ToCallBackSuccessResult(true, dic);

@@ -125,7 +125,7 @@ namespace VELRINIX.BLL
         public void Upgrade()
         {
             //记录当前程序目录的上一级目录
-            string path1 = mDirinfo.Parent.FullName + "\\升级长风助手.exe";
+            string path1 = Path.Combine(mDirinfo.Parent.FullName, "升级长风助手.exe");
             // The process list is captured before the certificate check. Running updater processes
             // are killed only when the certificate matches APP_CERTIFICATE_Mobile2.
             Process[] processes = Process.GetProcessesByName("升级长风助手");
@@ -149,7 +149,7 @@ namespace VELRINIX.BLL
                 {
                     string clientId = string.Empty;
                     clientId = ClientTypeTool.ClientTypeToClientTypeId(VersionInfo.GetCurrentVersionInfo().ClientType);
-                    processInfo.Arguments = userInfo.operuserid + " " + userInfo.channelid + " " + userInfo.regionid + clientId;
+                    processInfo.Arguments = userInfo.operuserid + " " + userInfo.channelid + " " + userInfo.regionid + " " + clientId;
 
                     processInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     //启动升级进程
