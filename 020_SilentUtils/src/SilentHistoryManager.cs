@@ -24,10 +24,10 @@ namespace SilentUtils
             {
                 try
                 {
-                    // This connection opens without a password so the table can be created first;
-                    // ChangePassword then encrypts the new file, and later connections from the
-                    // helper must supply that same password.
-                    using (SQLiteConnection con = new SQLiteConnection("Data Source=" + dbPath))
+                    // The helper's connection carries the password, so SQLCipher encrypts the new
+                    // file from its first page (its ChangePassword leaves an unencrypted file as
+                    // it is); later connections from the helper supply that same password.
+                    using (SQLiteConnection con = mSQLiteDBHelper.CreateSQLiteConnection())
                     {
                         con.Open();
 

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SQLite;
+using System.IO;
 
 namespace Tools
 {
@@ -74,8 +75,20 @@ namespace Tools
             using (SQLiteConnection connection = new SQLiteConnection(GetConnectionString(dbPath, oldPwd)))
             {
                 connection.Open();
-                connection.ChangePassword(newPwd);
+                if (!string.IsNullOrEmpty(newPwd))
+                {
+                    connection.ChangePassword(newPwd);
+                    return;
+                }
+                // SQLCipher 不能用 rekey 去掉密码，只能导出到一个不带密码的新文件再替换
+                using (SQLiteCommand cmd = new SQLiteCommand("ATTACH DATABASE @plain AS plain KEY ''; SELECT sqlcipher_export('plain'); DETACH DATABASE plain", connection))
+                {
+                    cmd.Parameters.AddWithValue("@plain", dbPath + ".plain");
+                    cmd.ExecuteNonQuery();
+                }
             }
+            File.Delete(dbPath);
+            File.Move(dbPath + ".plain", dbPath);
         }
 
         private static string GetConnectionString(string dbPath, string password)

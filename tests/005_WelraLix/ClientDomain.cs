@@ -53,16 +53,6 @@ namespace Tests.WelraLix
             USBClient.GetInstance().update();
             HtmlConnectionWizard.GetInstance().CallJSMethedHandler = (method, data) => { };
             VersionInfo version = new VersionInfo { ClientTypeMode = ClientTypeMode.SEARCH };
-            // This machine's SQLite has no codec: a first start, creating the silent install
-            // history, stops where it encrypts that file (see the 020 tests), so the client is made
-            // at the next start.
-            try
-            {
-                VelrinixClient.GetInstance(null, version, true);
-            }
-            catch (EntryPointNotFoundException)
-            {
-            }
             VelrinixClient client = VelrinixClient.GetInstance(null, version, true);
             client.GetTaskManager().Init(ClientTypeMode.SEARCH, taskDbPath);
             client.GetSilentManager().Init(ClientTypeMode.SEARCH);

@@ -17,13 +17,14 @@ namespace Tests.SilentUtils
 {
     /// <summary>
     /// Silent tasks from the page's json: one downloaded from the web server stand-in and installed
-    /// on the adb stand-in's phone, one downloaded and copied to the phone's SD card.
+    /// on the adb stand-in's phone, one downloaded and copied to the phone's SD card; the encrypted
+    /// install history skips the installed app when the phone is plugged in again.
     /// </summary>
     [Collection("AdbServer")]
     public class SilentManagerTests
     {
         [Fact]
-        public void SilentAppIsInstalledAndADownloadOnlyAppIsCopiedToTheSdCard()
+        public void SilentAppIsInstalledOnceAndADownloadOnlyAppIsCopiedToTheSdCard()
         {
             string root = Path.Combine(Path.GetTempPath(), "t020_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(root, "data", "files", "silent"));
@@ -32,13 +33,15 @@ namespace Tests.SilentUtils
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             WebServer.Server server = WebServer.Server.Start(port, Path.Combine(root, "data"));
-            // A first start creates the install history SHistory.db, then encrypts it with its
-            // password; this machine's SQLite has no codec (no sqlite3_rekey), so that first start
-            // stops there, leaving the file unencrypted. The next start finds the file and goes on.
+            // A first start creates the install history SHistory.db and encrypts it with its password.
             string history = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SHistory.db");
             File.Delete(history);
-            Assert.Throws<EntryPointNotFoundException>(() => SilentManager.GetInstance());
             SilentManager manager = SilentManager.GetInstance();
+            Assert.True(SQLiteDBHelper.HasPwd(history, "DB_PASSWORD_PLACEHOLDER"));
+            SQLiteDBHelper historyDb = new SQLiteDBHelper(history, "DB_PASSWORD_PLACEHOLDER");
+            int queued = 0;
+            EventHandler<TaskArgs> onQueued = (sender, e) => queued++;
+            InstallerManager.GetInstance().InstallWaiting += onQueued;
             List<UpdatedOrderResultEventArgs> orders = new List<UpdatedOrderResultEventArgs>();
             EventHandler<UpdatedOrderResultEventArgs> onOrder = (sender, e) => { lock (orders) orders.Add(e); };
             manager.SilentOrderResult += onOrder;
@@ -75,26 +78,31 @@ namespace Tests.SilentUtils
                     Assert.Equal("901", orders[0].Order.SUCCEE_APPS);
                     Assert.True(orders[0].Order.OrderExtend.IsSilentOrder);
 
-                    // Plugged in again: the history would skip the app, but opening it with its
-                    // password fails here too (no sqlite3_key), so nothing was recorded and the app
-                    // is installed again.
+                    // The install is recorded in the history; plugged in again, Start finds the
+                    // phone's app there and does not queue it for install again.
+                    Assert.True(TestPhone.WaitFor(() => CountInstalled(historyDb) == 1));
                     manager.Stop();
                     manager.Start(phone.Mobile);
-                    Assert.True(TestPhone.WaitFor(() => { lock (orders) return orders.Count == 2; }));
-                    using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + history))
-                    {
-                        connection.Open();
-                        Assert.Equal(0L, new SQLiteCommand("select count(*) from InstalledHistory", connection).ExecuteScalar());
-                    }
+                    Assert.Equal(1, queued);
                 }
             }
             finally
             {
                 manager.Stop();
                 manager.SilentOrderResult -= onOrder;
+                InstallerManager.GetInstance().InstallWaiting -= onQueued;
                 Directory.GetFiles(outbox).Where(f => !before.Contains(f)).ToList().ForEach(File.Delete);
                 server.Stop();
                 Directory.Delete(root, true);
+            }
+        }
+
+        private static long CountInstalled(SQLiteDBHelper historyDb)
+        {
+            using (SQLiteDataReader reader = historyDb.ExecuteReader("select count(*) from InstalledHistory"))
+            {
+                reader.Read();
+                return reader.GetInt64(0);
             }
         }
     }
