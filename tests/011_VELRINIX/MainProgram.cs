@@ -23,7 +23,8 @@ namespace Tests.VELRINIX
 
         private readonly List<string> mLines = new List<string>();
 
-        public MainProgram()
+        /// <param name="settings">more settings of the program, key=value</param>
+        public MainProgram(params string[] settings)
         {
             Root = Path.Combine(Path.GetTempPath(), "t011_" + Guid.NewGuid().ToString("N"));
             Phone = new TestPhone("device");
@@ -53,6 +54,8 @@ namespace Tests.VELRINIX
                 + "<add key=\"AdbPort\" value=\"" + Phone.Port + "\"/>"
                 + "<add key=\"SampOutWebServiceUrl\" value=\"" + serverUrl + "SampOutWebService.asmx\"/>"
                 + "<add key=\"UsbPhoneDirs\" value=\"" + Phone.Dir + "\"/>"
+                + "<add key=\"MobileLoginUrl\" value=\"" + serverUrl + "mobilelogin\"/>"
+                + string.Concat(settings.Select(setting => "<add key=\"" + setting.Split('=')[0] + "\" value=\"" + setting.Substring(setting.IndexOf('=') + 1) + "\"/>"))
                 + "</appSettings></configuration>");
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDir, "VELRINIX.exe") + "\"");
             start.WorkingDirectory = BinDir;
