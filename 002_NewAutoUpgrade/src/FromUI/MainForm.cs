@@ -4,6 +4,8 @@ using System.ComponentModel;
 using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using AutoUpgradeUtils;
 using Logger;
@@ -254,11 +256,29 @@ namespace NewAutoUpgrade.FromUI
             // counts, whatever its path.
             var ProcessName = Process.GetCurrentProcess().ProcessName;
             var procList = Process.GetProcessesByName(ProcessName);
-            if (procList.Length > 1)
+            if (procList.Length > 1 || Directory.Exists("/proc") && Process.GetProcesses().Any(IsOtherMonoCopy))
             {
                 existed = true;
             }
             return existed;
+        }
+
+        /// <summary>
+        /// Mono 下其他副本的进程名是 mono（mono-sgen），按 /proc/&lt;pid&gt;/cmdline 中 mono 运行的程序集文件名识别
+        /// </summary>
+        private static bool IsOtherMonoCopy(Process process)
+        {
+            try
+            {
+                string[] args = File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0');
+                string assembly = args.Skip(1).FirstOrDefault(a => !a.StartsWith("-"));
+                return process.Id != Process.GetCurrentProcess().Id && Path.GetFileName(args[0]).StartsWith("mono") && assembly != null
+                    && Path.GetFileName(assembly).Equals(Path.GetFileName(Application.ExecutablePath), StringComparison.OrdinalIgnoreCase);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>
