@@ -46,7 +46,7 @@ namespace Tests.VELRINIX
         }
 
         [Fact]
-        public void WindowTakesThePageSizeAndHidesToTheTray()
+        public void WindowTakesThePageSizeAndZoomAndHidesToTheTray()
         {
             mProgram.Call("[\"SetWindowSize\",\"900\",\"700\"]");
             int width = WindowWidth();
@@ -55,6 +55,8 @@ namespace Tests.VELRINIX
             // A size the page gets wrong leaves the window as it is.
             mProgram.Call("[\"SetWindowSize\",\"wide\",\"700\"]");
             Assert.Equal(width + 100, WindowWidth());
+            mProgram.Call("[\"SetZoom\",\"1100\",\"700\"]");
+            Assert.Equal(width + 200, WindowWidth());
             mProgram.Call("[\"Tray\"]");
             Assert.Contains("IsUnMapped", WindowInfo());
             mProgram.Call("[\"NormalWindow\"]");
