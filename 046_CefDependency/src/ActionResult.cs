@@ -20,11 +20,14 @@ namespace CefDependency
         public Stream Stream { get; private set; }
 
         /// <summary>
-        /// 取得地址的动作名（authority）和查询参数；没有动作名时返回false
+        /// 取得地址的动作名（authority，保持原来的大小写）和查询参数；没有动作名时返回false
         /// </summary>
         public static bool getActionName(Uri uri, out string actionName, out IDictionary<string, string> parameters)
         {
-            actionName = uri.Authority;
+            string address = uri.OriginalString;
+            int start = address.IndexOf("://", StringComparison.Ordinal) + 3;
+            int end = address.IndexOfAny(new char[] { '/', '?' }, start);
+            actionName = end < 0 ? address.Substring(start) : address.Substring(start, end - start);
             parameters = new Dictionary<string, string>();
             string query = uri.Query.TrimStart('?');
             foreach (string pair in query.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries))

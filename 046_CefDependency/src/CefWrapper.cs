@@ -9,6 +9,11 @@ namespace CefDependency
     {
         private static readonly CefWrapper mInstance = new CefWrapper();
 
+        /// <summary>
+        /// 页面自定义地址的协议名：velrinix://动作名/?参数
+        /// </summary>
+        public const string ActionScheme = "velrinix";
+
         private Func<Uri, ActionResult> mActionHandler;
 
         public static CefWrapper GetInstance()
@@ -27,6 +32,11 @@ namespace CefDependency
         public void RegisterActionHandler(Func<Uri, ActionResult> actionHandler)
         {
             mActionHandler = actionHandler;
+            CefSharp.Cef.RegisterSchemeHandlerFactory(ActionScheme, uri =>
+            {
+                ActionResult result = mActionHandler(uri);
+                return result == null ? null : CefSharp.ResourceHandler.FromStream(result.Stream, result.MimeType);
+            });
         }
 
         /// <summary>

@@ -384,7 +384,7 @@ namespace VELRINIX.BLL
 
             ProcChannel.OnReceiveMessageDictionary = ReceiveMessageDictionary;
             IpcChannel channel = new IpcChannel(channelName);
-            ChannelServices.RegisterChannel(channel, true);
+            ChannelServices.RegisterChannel(channel, (object)channel is ISecurableChannel);
             RemotingConfiguration.RegisterWellKnownServiceType(typeof(ProcChannel), "ProcChannel", WellKnownObjectMode.SingleCall);
         }
 

@@ -63,13 +63,14 @@ namespace VELRINIX.BLL
         }
 
         /// <summary>
-        /// 按名调用本对象的公共方法（参数个数相同的第一个）。方法返回字典时原样返回，
+        /// 按名调用本对象的方法（公共的和私有的，参数个数相同的第一个）。方法返回字典时原样返回，
         /// 否则为 {"result": 是否成功, "data": 返回值}；找不到方法或出错时 result 为false
         /// </summary>
         private Dictionary<string, Object> CallThisFunction(string method, object[] args)
         {
             Dictionary<string, Object> result = new Dictionary<string, Object>();
             MethodInfo info = GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .Concat(typeof(VelrinixMainBLL).GetMethods(BindingFlags.NonPublic | BindingFlags.Instance))
                 .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
             if (info == null)
             {
@@ -95,6 +96,37 @@ namespace VELRINIX.BLL
                 result["result"] = false;
                 result["error"] = inner.Message;
             }
+            return result;
+        }
+
+        /// <summary>
+        /// 手机端的打开手机（登录）：当前手机上有帐号时成功
+        /// </summary>
+        private Dictionary<string, Object> VELRINIX_Mobile_Open()
+        {
+            return MobileAccountFound();
+        }
+
+        /// <summary>
+        /// 手机端的加帐号：当前手机上有帐号时成功
+        /// </summary>
+        private Dictionary<string, Object> VELRINIX_Mobile_Add_Account()
+        {
+            return MobileAccountFound();
+        }
+
+        /// <summary>
+        /// 手机端的新注册帐号：当前手机上有帐号时成功
+        /// </summary>
+        private Dictionary<string, Object> VELRINIX_Mobile_Open_NewAddAccount()
+        {
+            return MobileAccountFound();
+        }
+
+        private Dictionary<string, Object> MobileAccountFound()
+        {
+            Dictionary<string, Object> result = new Dictionary<string, Object>();
+            result.Add("result", JtSywty72t.CurMobileInfo.PhoneHelper.GetAccountInfo().Name != null);
             return result;
         }
 

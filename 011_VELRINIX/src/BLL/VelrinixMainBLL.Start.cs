@@ -15,6 +15,8 @@ namespace VELRINIX.BLL
     /// </summary>
     public abstract partial class VelrinixMainBLL
     {
+        private ProcessMessageListener mProcessMessageListener;
+
         /// <summary>
         /// 手机的完整信息读到后，重新把手机信息发给页面
         /// </summary>
@@ -72,6 +74,40 @@ namespace VELRINIX.BLL
             });
             myThread.IsBackground = true;
             myThread.Start();
+        }
+
+        /// <summary>
+        /// 接收静默服务转发来的消息（IPC通道：设置 ProcessMessageChannel，默认 VELRINIXProcChannel，
+        /// 地址 ipc://通道名/ProcChannel）
+        /// </summary>
+        private void StartProcessMessageListener()
+        {
+            string channelName = ConfigurationManager.AppSettings["ProcessMessageChannel"] ?? "VELRINIXProcChannel";
+            try
+            {
+                mProcessMessageListener = new ProcessMessageListener(ProcessMessage, channelName);
+                Logger.Logger.GetLogger(this).Info("消息通道：" + channelName);
+            }
+            catch (Exception ex)
+            {
+                Logger.Logger.GetLogger(this).Error("消息通道打开失败：" + channelName, ex);
+            }
+        }
+
+        /// <summary>
+        /// 静默服务的消息 {"method": 方法名, "args": 参数数组}：按名调用本对象的方法（同页面的 __AsyncInvoke）
+        /// </summary>
+        private void ProcessMessage(Dictionary<string, object> message)
+        {
+            object method;
+            object args;
+            if (message == null || !message.TryGetValue("method", out method))
+            {
+                return;
+            }
+            message.TryGetValue("args", out args);
+            Dictionary<string, object> result = CallThisFunction(Convert.ToString(method), args as object[] ?? new object[0]);
+            Logger.Logger.GetLogger(this).Info("消息 " + method + "：" + result["result"]);
         }
 
         /// <summary>

@@ -263,6 +263,8 @@ namespace VELRINIX.BLL
             }
 
             InitTcpLink();
+            DisplaySettingsChangedHelper();
+            StartProcessMessageListener();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -404,7 +406,7 @@ namespace VELRINIX.BLL
 
             if (CefDependency.ActionResult.getActionName(uri, out actionName, out parameters))
             {
-                switch (uri.Authority)
+                switch (actionName)
                 {
                     case "VELRINIXKit_DownloadResourceFile":
                         return handleGetResourceFile(parameters);

@@ -470,7 +470,7 @@ namespace VELRINIX.View
         /// <returns></returns>
         protected override string getMobilePictureSavePath()
         {
-            var path = this.mDirinfo.FullName + @"\" + "help.jpg";
+            var path = System.IO.Path.Combine(this.mDirinfo.FullName, "help.jpg");
             return path;
         }
         private void BeginHttpGet(string text, ClientUtils.HttpAjaxAgent.EndHttpGetMsg target)

@@ -6,6 +6,10 @@
 //   battery.txt   the "key: value" lines of dumpsys battery;
 //   iphonesubinfo.txt  code=value: the string "service call iphonesubinfo code" answers (IMEI, IMSI);
 //   df.txt, ps.txt  what df and ps print;
+//   accounts.txt  the accounts dumpsys account lists, one a line: name type;
+//   contacts.txt  the address book that content query/insert/delete work on
+//                 (content://com.android.contacts/raw_contacts and /data), one line a data row:
+//                 raw_contact_id<TAB>mimetype<TAB>data1 (a line with only an id: a contact without data);
 //   fs/           the phone's file system root.
 // An APK is a zip holding an entry AndroidManifest.txt with the lines package=..., versionName=... and,
 // optionally, signer=... (an update with another signer fails as with another certificate).
@@ -82,7 +86,13 @@ namespace AdbServer
                     case "pm":
                         return Pm(args);
                     case "dumpsys":
+                        if (args.Count > 1 && args[1] == "account")
+                        {
+                            return Accounts();
+                        }
                         return args.Count > 1 && args[1] == "battery" ? Battery() : "Can't find service: " + (args.Count > 1 ? args[1] : "") + "\n";
+                    case "content":
+                        return Content(args);
                     case "df":
                         return Df(args);
                     case "ps":
@@ -281,6 +291,91 @@ namespace AdbServer
             return "Events injected: 1\n## Network stats: elapsed time=12ms (0ms mobile, 0ms wifi, 12ms not connected)\n";
         }
 
+        /// <summary>
+        /// dumpsys account: the accounts of accounts.txt.
+        /// </summary>
+        private string Accounts()
+        {
+            List<string> lines = new List<string>(ReadText("accounts.txt").Split('\n')).FindAll(l => l.Trim() != "" && !l.StartsWith("#"));
+            StringBuilder text = new StringBuilder("User UserInfo{0:Owner:13}:\n  Accounts: " + lines.Count + "\n");
+            foreach (string line in lines)
+            {
+                string[] fields = line.Trim().Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                text.Append("    Account {name=" + fields[0] + ", type=" + (fields.Length > 1 ? fields[1] : "") + "}\n");
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// content query|insert|delete --uri content://com.android.contacts/raw_contacts|data over
+        /// contacts.txt (--bind column:type:value, --projection a:b, --sort "_id DESC").
+        /// </summary>
+        private string Content(List<string> args)
+        {
+            string command = args.Count > 1 ? args[1] : "";
+            int u = args.IndexOf("--uri");
+            string uri = u >= 0 && u + 1 < args.Count ? args[u + 1].Split('?')[0] : "";
+            bool isRaw = uri == "content://com.android.contacts/raw_contacts";
+            if (!isRaw && uri != "content://com.android.contacts/data")
+            {
+                return "Error while accessing provider:" + uri + "\n";
+            }
+            Dictionary<string, string> binds = new Dictionary<string, string>();
+            for (int i = 0; i + 1 < args.Count; i++)
+            {
+                if (args[i] == "--bind")
+                {
+                    string[] bind = args[i + 1].Split(new char[] { ':' }, 3);
+                    binds[bind[0]] = bind.Length > 2 ? bind[2] : "";
+                }
+            }
+            List<string[]> rows = new List<string[]>();
+            foreach (string line in ReadText("contacts.txt").Split('\n'))
+            {
+                if (line.Trim() != "" && !line.StartsWith("#"))
+                {
+                    rows.Add(line.Split('\t'));
+                }
+            }
+            List<int> ids = rows.ConvertAll(r => int.Parse(r[0]));
+            ids = new List<int>(new SortedSet<int>(ids));
+            StringBuilder text = new StringBuilder();
+            if (command == "query" && isRaw)
+            {
+                if (args.Contains("_id DESC"))
+                {
+                    ids.Reverse();
+                }
+                for (int i = 0; i < ids.Count; i++)
+                {
+                    text.Append("Row: " + i + " _id=" + ids[i] + "\n");
+                }
+            }
+            else if (command == "query")
+            {
+                List<string[]> data = rows.FindAll(r => r.Length > 2);
+                for (int i = 0; i < data.Count; i++)
+                {
+                    text.Append("Row: " + i + " raw_contact_id=" + data[i][0] + ", mimetype=" + data[i][1] + ", data1=" + data[i][2] + "\n");
+                }
+            }
+            else if (command == "insert")
+            {
+                string line = isRaw ? ((ids.Count == 0 ? 0 : ids[ids.Count - 1]) + 1).ToString()
+                    : binds["raw_contact_id"] + "\t" + binds["mimetype"] + "\t" + binds["data1"].Replace("\n", " ").Replace("\t", " ");
+                File.AppendAllText(Path.Combine(mDir, "contacts.txt"), line + "\n");
+            }
+            else if (command == "delete" && isRaw)
+            {
+                File.WriteAllText(Path.Combine(mDir, "contacts.txt"), "");
+            }
+            else
+            {
+                return "usage: content [subcommand] [options]\n";
+            }
+            return text.Length == 0 && command == "query" ? "No result found.\n" : text.ToString();
+        }
+
         private string Battery()
         {
             StringBuilder text = new StringBuilder("Current Battery Service state:\n");
@@ -457,13 +552,15 @@ namespace AdbServer
         }
 
         /// <summary>
-        /// Splits a command line into words; quotes group words and are dropped.
+        /// Splits a command line into words; quotes group words and are dropped; outside quotes a
+        /// backslash takes the next character as it is.
         /// </summary>
         private static List<string> Split(string line)
         {
             List<string> words = new List<string>();
             StringBuilder word = null;
             char quote = '\0';
+            bool escaped = false;
             foreach (char c in line)
             {
                 if (quote != '\0' && c != quote)
@@ -474,12 +571,18 @@ namespace AdbServer
                 {
                     quote = '\0';
                 }
-                else if (c == '"' || c == '\'')
+                else if (c == '\\' && !escaped)
+                {
+                    escaped = true;
+                    word = word ?? new StringBuilder();
+                    continue;
+                }
+                else if ((c == '"' || c == '\'') && !escaped)
                 {
                     quote = c;
                     word = word ?? new StringBuilder();
                 }
-                else if (char.IsWhiteSpace(c))
+                else if (char.IsWhiteSpace(c) && !escaped)
                 {
                     if (word != null)
                     {
@@ -491,6 +594,7 @@ namespace AdbServer
                 {
                     (word = word ?? new StringBuilder()).Append(c);
                 }
+                escaped = false;
             }
             if (word != null)
             {

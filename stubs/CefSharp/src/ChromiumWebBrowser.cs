@@ -3,11 +3,15 @@
 // line "js: <script>". Once the program binds its page object (RegisterJsObject), each line read
 // from standard input, a JSON array ["Method", arg1, ...], calls that public method of the bound
 // object on the UI thread and prints "=> <returned value>" ("=> undefined" for a void method,
-// "=> error: <message>" when the call fails). At the end of standard input the page closes the
-// window, as the page's close button would.
+// "=> error: <message>" when the call fails). A line that is an address of a scheme the program
+// registered (Cef.RegisterSchemeHandlerFactory) is a request the page makes: its answer is printed as
+// "<= <mime type> <length> bytes" (": <content>" after it for text) or "<= 404". At the end of
+// standard input the page closes the window, as the page's close button would.
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json;
@@ -83,6 +87,12 @@ namespace CefSharp.WinForms
                     continue;
                 }
                 string answer;
+                Uri address;
+                if (!line.TrimStart().StartsWith("[") && Uri.TryCreate(line.Trim(), UriKind.Absolute, out address) && Cef.HandlerOf(address) != null)
+                {
+                    WriteLine("<= " + Request(address));
+                    continue;
+                }
                 try
                 {
                     JArray call = JArray.Parse(line);
@@ -102,6 +112,22 @@ namespace CefSharp.WinForms
                     form.Close();
                 }
             }));
+        }
+
+        private static string Request(Uri address)
+        {
+            ResourceHandler response = Cef.HandlerOf(address)(address);
+            if (response == null)
+            {
+                return "404";
+            }
+            using (MemoryStream content = new MemoryStream())
+            {
+                response.Stream.CopyTo(content);
+                response.Stream.Dispose();
+                string answer = response.MimeType + " " + content.Length + " bytes";
+                return response.MimeType.StartsWith("text/") ? answer + ": " + Encoding.UTF8.GetString(content.ToArray()) : answer;
+            }
         }
 
         private string CallBoundObject(JArray call)
