@@ -81,7 +81,7 @@ namespace Tests.ClientUtils
         /// A binary AndroidManifest.xml (AXML) as aapt writes it, with the values as plain strings:
         /// &lt;manifest package versionName&gt;&lt;application label icon/&gt;&lt;/manifest&gt;.
         /// </summary>
-        private static byte[] Manifest(string package, string versionName, string label, string icon)
+        internal static byte[] Manifest(string package, string versionName, string label, string icon)
         {
             // The first three names are android attributes, listed in the resource map by their ids.
             string[] strings = { "versionName", "label", "icon", "android", "http://schemas.android.com/apk/res/android",

@@ -97,6 +97,16 @@ namespace Tests.VELRINIX
         }
 
         /// <summary>
+        /// Types a line on the page without waiting for its answer (a call that opens a dialog, an
+        /// address the page requests).
+        /// </summary>
+        public void Send(string line)
+        {
+            mProcess.StandardInput.WriteLine(line);
+            mProcess.StandardInput.Flush();
+        }
+
+        /// <summary>
         /// Waits up to 60 s for a script sent to the page that contains the text, and returns it.
         /// </summary>
         public string WaitForScript(string text)
