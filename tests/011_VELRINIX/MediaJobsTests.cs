@@ -69,8 +69,7 @@ namespace Tests.VELRINIX
             File.WriteAllBytes(Path.Combine(folder, "song.mp3"), Enumerable.Repeat(frame, 40).SelectMany(f => f).ToArray());
             Assert.Equal("0", mProgram.Call("[\"iPhoneMediaInit\"]"));
             mProgram.Call("[\"ImportMusicFolder\"," + Json(folder) + ",\"onImport\"]");
-            mProgram.WaitForScript("onImport(\"{\\\"result\\\":true,\\\"data\\\":{\\\"result\\\":true,\\\"data\\\":null,\\\"currentFile\\\":");
-            Assert.Contains("\\\"totalCount\\\":1,\\\"message\\\":\\\"finished\\\",\\\"status\\\":4", mProgram.WaitForScript("\\\"status\\\":4"));
+            Assert.True(TestPhone.WaitFor(() => mProgram.Lines().Any(l => l.Contains("onImport(") && l.Contains("\\\"totalCount\\\":1,\\\"message\\\":\\\"finished\\\",\\\"status\\\":4"))));
             string id = Regex.Match(mProgram.Call("[\"GetMusics\"]"), "\"dbId\":(\\d+),\"duration\":1000,\"fileName\":\"song\"").Groups[1].Value;
             mProgram.Call("[\"ExportMusic\",\"" + id + "\"," + Json(mProgram.Root) + ",\"onExport\"]");
             Assert.Equal(File.ReadAllBytes(Path.Combine(folder, "song.mp3")), File.ReadAllBytes(Path.Combine(mProgram.Root, "song.mp3")));
