@@ -13,7 +13,7 @@ namespace UiResource
         public string DisplayName { get; set; }
 
         /// <summary>
-        /// 主题图标路径，相对 Plugins 目录
+        /// 主题图标路径，相对 Plugins 目录（或完整路径）
         /// </summary>
         public string ThemeIconPath { get; set; }
     }

@@ -7,7 +7,7 @@ namespace UiResource
     /// <summary>
     /// Themes of the UI folder. A theme is a folder themes/&lt;themeName&gt; of the UI folder (unpacked by
     /// <see cref="ThemeResourcePackage"/>); the current theme of each client build is kept in the settings file
-    /// theme.ini of the UI folder, one "&lt;Guid&gt;=&lt;themeName&gt;" line per build.
+    /// theme.ini of the UI folder, one "&lt;Guid&gt;=&lt;themeName&gt;" line per build. A theme's icon is icon.ico in its folder.
     /// </summary>
     public class UiResourceManager
     {
@@ -18,6 +18,7 @@ namespace UiResource
 
         private const string SETTINGS_FILE = "theme.ini";
         private const string THEMES_FOLDER = "themes";
+        private const string THEME_ICON = "icon.ico";
 
         private static readonly UiResourceManager mInstance = new UiResourceManager();
         private readonly object mLock = new object();
@@ -30,6 +31,11 @@ namespace UiResource
         {
             return mInstance;
         }
+
+        /// <summary>
+        /// 主题已切换：主题名称（程序名称）和主题图标
+        /// </summary>
+        public event EventHandler<ThemeArgs> ThemeChanged;
 
         /// <summary>
         /// 客户端版本的标识，设置文件中当前主题的键
@@ -82,6 +88,13 @@ namespace UiResource
                 }
             }
             Logger.Logger.GetLogger(this).Info("主题已切换：" + themeName);
+            if (ThemeChanged != null)
+            {
+                ThemeArgs args = new ThemeArgs();
+                args.DisplayName = ProgramName;
+                args.ThemeIconPath = Path.Combine(GetThemePath(themeName), THEME_ICON);
+                ThemeChanged(this, args);
+            }
             return true;
         }
 

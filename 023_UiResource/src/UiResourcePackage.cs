@@ -13,9 +13,9 @@ namespace UiResource
         /// Downloads and unpacks a UI package; a call while one is running is ignored.
         /// </summary>
         /// <param name="clientName">客户端名称</param>
-        /// <param name="savePath">解压目录（目录 + UI 版本）</param>
-        /// <param name="url">下载地址</param>
-        public override void DownloadResourcePackage(string clientName, string savePath, string url)
+        /// <param name="url">下载地址（服务器地址 + UI 版本）</param>
+        /// <param name="savePath">解压目录</param>
+        public override void DownloadResourcePackage(string clientName, string url, string savePath)
         {
             if (mIsWorking)
             {

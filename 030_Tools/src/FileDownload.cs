@@ -22,11 +22,11 @@ namespace Tools
         public event EventHandler DownloadCancel;
 
         /// <summary>
-        /// 文件 fileId 是否已在 savepath 目录下
+        /// 文件 savepath 是否已下载：文件存在，且 md5 为 fileId（下载任务以它校验；为空时不比较）
         /// </summary>
         public static bool FileIsExists(string savepath, string url, string fileId)
         {
-            return File.Exists(Path.Combine(savepath, fileId));
+            return File.Exists(savepath) && (string.IsNullOrEmpty(fileId) || fileId.Equals(MD5Helper.GetMd5OfFile(savepath), StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>

@@ -72,7 +72,7 @@ namespace Tools
             INSTALL_SUCCESS,
             InstallSuccess = INSTALL_SUCCESS,
             INSTALL_FAILED,
-            AlreadyInstalled,
+            AlreadyInstalled = INSTALL_SUCCESS,
         }
 
         /// <summary>
@@ -141,14 +141,20 @@ namespace Tools
         public string ExtraMessage { get; set; }
         public string Cmd { get; set; }
         public bool IsMatch { get; set; }
-        public bool IsSilent { get; set; }
+        /// <summary>
+        /// 是否静默任务（静默管理器为任务设置了 Silent）
+        /// </summary>
+        public bool IsSilent { get { return Silent != null; } }
         public bool IsCreateIcon { get; set; }
         public SilentInfo Silent { get; set; }
         public int ErrorCount { get; set; }
         public string ErrorInfo { get; set; }
 
         public string IconUrl { get; set; }
-        public string IconAddress { get; set; }
+        /// <summary>
+        /// 图标地址（即 IconUrl）
+        /// </summary>
+        public string IconAddress { get { return IconUrl; } set { IconUrl = value; } }
         public string IconTaskId { get; set; }
         public string IconFilePath { get; set; }
         public string IconRelativePath { get; set; }

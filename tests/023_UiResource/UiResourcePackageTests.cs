@@ -64,7 +64,7 @@ namespace Tests.UiResource
                 }
             };
 
-            package.DownloadResourcePackage("client", Path.Combine(mRoot, "UI", "2.0"), "http://127.0.0.1:" + mPort + "/files/ui_2.0.zip");
+            package.DownloadResourcePackage("client", "http://127.0.0.1:" + mPort + "/files/ui_2.0.zip", Path.Combine(mRoot, "UI", "2.0"));
 
             Assert.True(done.WaitOne(20000));
             Assert.Equal("client 2.0 100", reports[reports.Count - 1]);

@@ -275,7 +275,7 @@ namespace VELRINIX.BLL
                         fileurl = new DirectoryInfo(string.Format("{0}", fileurl)).FullName;
 
                     }
-                    string path = string.Format("{0}\\{1}", fileurl, timestamp);
+                    string path = Path.Combine(fileurl, timestamp);
                     NewTask task = new NewTask(Guid.NewGuid().ToString(), filename, savepath, path,
                         true, NewTask.DownloadTaskType.JsonReq);
 
@@ -342,7 +342,7 @@ namespace VELRINIX.BLL
                     var username = n["username"];
 
                     var filename = n["file_name"];
-                    string fileUrl = string.Format("{0}\\config\\{1}", username, filename);
+                    string fileUrl = Path.Combine(username, "config", filename);
                     if (rev.Equals("N"))
                     {
                         NewTask task = new NewTask(Guid.NewGuid().ToString(), string.Empty, url, fileUrl,

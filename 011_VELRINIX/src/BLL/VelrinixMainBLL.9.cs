@@ -203,11 +203,11 @@ namespace VELRINIX.BLL
                 }
                 else if (resType.Equals("ring", StringComparison.OrdinalIgnoreCase))
                 {
-                    installTask.TaskType = NewTask.DownloadTaskType.ImageDownloadTask;
+                    installTask.TaskType = NewTask.DownloadTaskType.RingDownloadTask;
                 }
                 else if (resType.Equals("wallpaper", StringComparison.OrdinalIgnoreCase))
                 {
-                    installTask.TaskType = NewTask.DownloadTaskType.RingDownloadTask;
+                    installTask.TaskType = NewTask.DownloadTaskType.ImageDownloadTask;
                 }
                 installTask.IsMatch = true;
                 installTask.TemplateId = templateId;
@@ -218,10 +218,10 @@ namespace VELRINIX.BLL
 
                 installTask.Version = version;
                 installTask.Name = appName;
-                installTask.PhoneType = iconUrl;
+                installTask.PhoneType = phoneType;
                 installTask.ResourceType = resType;
-                installTask.ExtraMessage = size;
-                installTask.Size = extraMessage;
+                installTask.ExtraMessage = extraMessage;
+                installTask.Size = size;
                 // With an empty download URL no icon task is created and downloadTask stays null.
                 if (!string.IsNullOrEmpty(downloadUrl))
                 {

@@ -42,6 +42,8 @@ namespace VELRINIX.View
             mVersionInfo = ClientUtils.VersionInfo.GetCurrentVersionInfo();
             mDirinfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             ClientUtils.HttpAjaxAgent.GetInstance().SetWebkitHttpGetMsg(BeginHttpGet);
+            UiResourceManager.GetInstance().ThemeChanged += themeChanged;
+            UiResourceManager.GetInstance().ThemeChanged += themeChangedForSecondTheme;
             Init(beginHttpGet);
         }
 
@@ -74,12 +76,11 @@ namespace VELRINIX.View
                     // C:\App\Plugins.
                     string dir = Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory).Parent.FullName;
 
-                    string path = String.Format(@"{0}\Plugins\{1}", dir, e.ThemeIconPath);
+                    string path = Path.Combine(dir, "Plugins", e.ThemeIconPath);
                     if (File.Exists(path))
                     {
                         Icon icon = new Icon(path);
                         m_frmMain.Icon = icon;
-                        DestroyIcon(icon.Handle);
                     }
                     // An empty display name keeps the current title.
                     if (!string.IsNullOrEmpty(e.DisplayName))
@@ -109,7 +110,7 @@ namespace VELRINIX.View
                 InvokeIfRequired(() =>
                 {
                     string dir = Directory.GetParent(AppDomain.CurrentDomain.BaseDirectory).Parent.FullName;
-                    string path = String.Format(@"{0}\Plugins\{1}", dir, e.ThemeIconPath);
+                    string path = Path.Combine(dir, "Plugins", e.ThemeIconPath);
                     if (File.Exists(path))
                     {
                         Icon icon = new Icon(path);
