@@ -40,12 +40,16 @@ namespace Tests.VELRINIX
             TestPhone.Copy(Path.Combine(build, "AutoUpgrade"), Path.Combine(Root, "AutoUpgrade"));
             BinDir = Path.Combine(Root, "bin", "Debug");
             // What earlier runs of the build wrote is not part of it.
-            foreach (string written in new string[] { Path.Combine(BinDir, "data"), Path.Combine(BinDir, "Log"), Path.Combine(Root, "bin", "Log") })
+            foreach (string written in new string[] { Path.Combine(BinDir, "data"), Path.Combine(BinDir, "Log"), Path.Combine(Root, "bin", "Log"), Path.Combine(Root, "UpgradeFile") })
             {
                 if (Directory.Exists(written))
                 {
                     Directory.Delete(written, true);
                 }
+            }
+            foreach (string written in new string[] { "TaskInfo.db", "SHistory.db", "local_usb_device_cache.velrinix" })
+            {
+                File.Delete(Path.Combine(BinDir, written));
             }
             string upgradeServer = "<add key=\"upgradeServer\" value=\"" + serverUrl.Replace("http://", "") + "welralix/api/update/pubapi/checkupdate\"/>";
             File.WriteAllText(Path.Combine(Root, "bin", "升级长风助手.exe.config"), "<configuration><appSettings>" + upgradeServer + "</appSettings></configuration>");
