@@ -40,7 +40,7 @@ namespace Tests.VELRINIX
             TestPhone.Copy(Path.Combine(build, "AutoUpgrade"), Path.Combine(Root, "AutoUpgrade"));
             BinDir = Path.Combine(Root, "bin", "Debug");
             // What earlier runs of the build wrote is not part of it.
-            foreach (string written in new string[] { Path.Combine(BinDir, "data"), Path.Combine(BinDir, "Log"), Path.Combine(Root, "bin", "Log"), Path.Combine(Root, "UpgradeFile") })
+            foreach (string written in new string[] { Path.Combine(BinDir, "data"), Path.Combine(BinDir, "Log"), Path.Combine(Root, "bin", "Log") })
             {
                 if (Directory.Exists(written))
                 {
