@@ -23,7 +23,7 @@ namespace Tests.VELRINIX
 
         private readonly List<string> mLines = new List<string>();
 
-        /// <param name="settings">more settings of the program, key=value</param>
+        /// <param name="settings">more settings of the program, key=value ({PhoneDir} stands for the phone's folder)</param>
         public MainProgram(params string[] settings)
         {
             Root = Path.Combine(Path.GetTempPath(), "t011_" + Guid.NewGuid().ToString("N"));
@@ -55,7 +55,7 @@ namespace Tests.VELRINIX
                 + "<add key=\"SampOutWebServiceUrl\" value=\"" + serverUrl + "SampOutWebService.asmx\"/>"
                 + "<add key=\"UsbPhoneDirs\" value=\"" + Phone.Dir + "\"/>"
                 + "<add key=\"MobileLoginUrl\" value=\"" + serverUrl + "mobilelogin\"/>"
-                + string.Concat(settings.Select(setting => "<add key=\"" + setting.Split('=')[0] + "\" value=\"" + setting.Substring(setting.IndexOf('=') + 1) + "\"/>"))
+                + string.Concat(settings.Select(setting => "<add key=\"" + setting.Split('=')[0] + "\" value=\"" + setting.Substring(setting.IndexOf('=') + 1).Replace("{PhoneDir}", Phone.Dir) + "\"/>"))
                 + "</appSettings></configuration>");
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDir, "VELRINIX.exe") + "\"");
             start.WorkingDirectory = BinDir;

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -477,12 +477,12 @@ namespace VELRINIX.BLL
             JtSywty72t.GetPackageNameJson(delegate(String jsonargs)
             {
                 Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.ffffff") + "  返回包名 ：" + jsonargs);
-                List<KeyValuePair<double, string>> list_json = new List<KeyValuePair<double, string>>();
+                List<Dictionary<string, string>> list_json = new List<Dictionary<string, string>>();
                 // A null or empty reply becomes an empty list, so the page still gets {result:
-                // []}.
+                // []}. The reply is {"list":[{"packageName":"..."},...]}.
                 if (!string.IsNullOrEmpty(jsonargs))
                 {
-                    list_json = JsonConvert.DeserializeObject<List<KeyValuePair<double, string>>>(jsonargs);
+                    list_json = JsonConvert.DeserializeObject<Dictionary<string, List<Dictionary<string, string>>>>(jsonargs)["list"];
                 }
 
                 // With no callback name, the list is parsed but nothing is sent.

@@ -4,6 +4,7 @@
 //   state.txt     device, unauthorized or offline; missing or "none" means unplugged;
 //   packages.txt  installed apps, one a line: name apkPath system|user versionName [signer];
 //   battery.txt   the "key: value" lines of dumpsys battery;
+//   screen.png    what the screen shows (screencap);
 //   iphonesubinfo.txt  code=value: the string "service call iphonesubinfo code" answers (IMEI, IMSI);
 //   df.txt, ps.txt  what df and ps print;
 //   fs/           the phone's file system root.
@@ -82,7 +83,15 @@ namespace AdbServer
                     case "pm":
                         return Pm(args);
                     case "dumpsys":
+                        if (args.Count > 1 && args[1] == "package")
+                        {
+                            return DumpsysPackage();
+                        }
                         return args.Count > 1 && args[1] == "battery" ? Battery() : "Can't find service: " + (args.Count > 1 ? args[1] : "") + "\n";
+                    case "screencap":
+                        return Screencap(args);
+                    case "am":
+                        return Am(args);
                     case "df":
                         return Df(args);
                     case "ps":
@@ -279,6 +288,56 @@ namespace AdbServer
                 return "** No activities found to run, monkey aborted.\n";
             }
             return "Events injected: 1\n## Network stats: elapsed time=12ms (0ms mobile, 0ms wifi, 12ms not connected)\n";
+        }
+
+        /// <summary>
+        /// dumpsys package: each package's block with its versionName.
+        /// </summary>
+        private string DumpsysPackage()
+        {
+            StringBuilder text = new StringBuilder("Packages:\n");
+            foreach (Package package in ReadPackages())
+            {
+                text.Append("  Package [" + package.Name + "] (" + package.Name.GetHashCode().ToString("x8") + "):\n");
+                text.Append("    codePath=" + package.ApkPath + "\n    versionName=" + package.Version + "\n");
+            }
+            return text.ToString();
+        }
+
+        /// <summary>
+        /// screencap [-p] file: writes screen.png to the file on the phone.
+        /// </summary>
+        private string Screencap(List<string> args)
+        {
+            List<string> files = args.GetRange(1, args.Count - 1).FindAll(a => !a.StartsWith("-"));
+            string screen = Path.Combine(mDir, "screen.png");
+            string local = files.Count > 0 ? LocalPath(files[0]) : null;
+            if (local == null || !File.Exists(screen))
+            {
+                return "Error: screencap needs a file on the phone\n";
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(local));
+            File.Copy(screen, local, true);
+            return "";
+        }
+
+        /// <summary>
+        /// am force-stop package: the app's processes leave ps.txt.
+        /// </summary>
+        private string Am(List<string> args)
+        {
+            if (args.Count < 3 || args[1] != "force-stop")
+            {
+                return "Error: unknown command\n";
+            }
+            List<string> lines = new List<string>(ReadText("ps.txt").TrimEnd('\n').Split('\n'));
+            lines.RemoveAll(line =>
+            {
+                string[] fields = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                return fields.Length > 1 && fields[fields.Length - 1] == args[2];
+            });
+            File.WriteAllText(Path.Combine(mDir, "ps.txt"), string.Join("\n", lines.ToArray()) + "\n");
+            return "";
         }
 
         private string Battery()

@@ -1,9 +1,12 @@
 // Stand-in for the iPhone component manager (IphoneComponent), which downloads Apple's device
 // driver and support components and installs them on Windows. Here the iPhone stand-in needs no
 // driver: Start reports a download that is at once complete (start, progress 100, finished, each
-// with Succeed) and InstallPlatform reports an install that succeeded (begin, end, each with
-// Succeed). Each step is written to the log.
+// with Succeed). InstallPlatform starts Apple's Windows installer (msiexec with the Apple Mobile
+// Device Support package), which cannot start here: the install is reported as not begun (Failed).
+// Each step is written to the log.
 using System;
+using System.ComponentModel;
+using System.Diagnostics;
 
 namespace IphoneComponent
 {
@@ -49,13 +52,24 @@ namespace IphoneComponent
         }
 
         /// <summary>
-        /// Installs (or reinstalls) the driver: nothing to install here.
+        /// Installs (or reinstalls) the driver with Apple's Windows installer; when the installer
+        /// does not start, the install has not begun (Failed) and does not end.
         /// </summary>
         public void InstallPlatform(bool isInstall)
         {
             Logger.Logger.GetLogger(this).Info("iPhone driver: install " + isInstall);
-            BeginInstallingIphoneDriver?.Invoke(this, new InstallingIphoneDriverArgs(InstallingIphoneDriverResult.Succeed));
-            EndInstallingIphoneDriver?.Invoke(this, new InstallingIphoneDriverArgs(InstallingIphoneDriverResult.Succeed));
+            try
+            {
+                Process installer = Process.Start(new ProcessStartInfo("msiexec.exe", (isInstall ? "/i" : "/fa") + " AppleMobileDeviceSupport64.msi /qn") { UseShellExecute = false });
+                BeginInstallingIphoneDriver?.Invoke(this, new InstallingIphoneDriverArgs(InstallingIphoneDriverResult.Succeed));
+                installer.WaitForExit();
+                EndInstallingIphoneDriver?.Invoke(this, new InstallingIphoneDriverArgs(installer.ExitCode == 0 ? InstallingIphoneDriverResult.Succeed : InstallingIphoneDriverResult.Failed));
+            }
+            catch (Win32Exception e)
+            {
+                Logger.Logger.GetLogger(this).Error("iPhone driver: the Windows installer msiexec does not start", e);
+                BeginInstallingIphoneDriver?.Invoke(this, new InstallingIphoneDriverArgs(InstallingIphoneDriverResult.Failed));
+            }
         }
     }
 
