@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -167,10 +166,10 @@ namespace Tests.VELRINIX
             string keyFile = Path.Combine(mProgram.BinDir, "data", "Firmware", "hammerhead.otp");
             File.WriteAllText(keyFile, "key");
             Task<string> choose = Task.Run(() => mProgram.Call("[\"ChooseRomPath\",\"onPath\"]"));
-            Assert.True(TestPhone.WaitFor(() => Run("xdotool", "search --name ^Open$").Length > 0));
-            Run("xdotool", "windowfocus --sync " + Run("xdotool", "search --name ^Open$").Split('\n')[0]);
-            Run("xdotool", "type --delay 50 hammerhead.otp");
-            Run("xdotool", "key Return");
+            Assert.True(TestPhone.WaitFor(() => MainProgram.Tool("xdotool", "search --name ^Open$").Length > 0));
+            MainProgram.Tool("xdotool", "windowfocus --sync " + MainProgram.Tool("xdotool", "search --name ^Open$").Split('\n')[0]);
+            MainProgram.Tool("xdotool", "type --delay 50 hammerhead.otp");
+            MainProgram.Tool("xdotool", "key Return");
             Assert.Contains("{\\\"path\\\":\\\"" + keyFile + "\\\",\\\"result\\\":\\\"\\\"}", mProgram.WaitForScript("onPath"));
             Assert.Equal("undefined", choose.Result);
             // KeyFlash and OpenRomFolder stop where the Windows shell opens the key file with its
@@ -186,7 +185,7 @@ namespace Tests.VELRINIX
         [Fact]
         public void ThemePackageIsInstalledAndItsIconReachesWindowAndTray()
         {
-            string iconBefore = Run("xprop", "-name VELRINIX _NET_WM_ICON");
+            string iconBefore = MainProgram.Tool("xprop", "-name VELRINIX _NET_WM_ICON");
             Call("DownloadThemePackage", JsonConvert.SerializeObject(new { downloadUrl = Files + "themes/blue.zip", fileName = "blue.zip",
                 salt = Md5("themes/blue.zip"), themePackageName = "blue" }));
             mProgram.WaitForScript("themePackageName");
@@ -195,8 +194,8 @@ namespace Tests.VELRINIX
             Call("SetTheme", "VELRINIX", "blue", "android", "onTheme");
             Assert.Contains("{\\\"result\\\":true", mProgram.WaitForScript("onTheme"));
             Assert.Equal("blue", Call("GetCurrentTheme"));
-            Assert.True(TestPhone.WaitFor(() => Run("xprop", "-name VELRINIX _NET_WM_ICON") != iconBefore));
-            Assert.Contains("Icon (48 x 48)", Run("xprop", "-name VELRINIX _NET_WM_ICON"));
+            Assert.True(TestPhone.WaitFor(() => MainProgram.Tool("xprop", "-name VELRINIX _NET_WM_ICON") != iconBefore));
+            Assert.Contains("Icon (48 x 48)", MainProgram.Tool("xprop", "-name VELRINIX _NET_WM_ICON"));
             // Both handlers ran: the window's icon and the tray icon.
             Assert.True(TestPhone.WaitFor(() => Log().Split('\n').Count(l => l.Contains("主窗口已经更改")) == 2));
 
@@ -280,19 +279,6 @@ namespace Tests.VELRINIX
             return JsonConvert.SerializeObject(new[] { new { productName = "Nexus 5", boardId = "hammerhead", filename = Path.GetFileName(url), size = "326",
                 version = "6.0.1", path = url, id = id, md5 = md5, filetype = "zip", description = "" } });
         }
-
-        private static string Run(string program, string arguments)
-        {
-            ProcessStartInfo start = new ProcessStartInfo(program, arguments);
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            using (Process process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
-        }
     }
 
     public class DownloadHistoryTests
@@ -319,24 +305,9 @@ namespace Tests.VELRINIX
                 Assert.True(program.Close());
 
                 // The program started again in the same folder lists the downloaded task.
-                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(program.BinDir, "VELRINIX.exe") + "\"");
-                start.WorkingDirectory = program.BinDir;
-                start.UseShellExecute = false;
-                start.RedirectStandardInput = true;
-                start.RedirectStandardOutput = true;
-                using (Process again = Process.Start(start))
-                using (new Timer(state => again.Kill(), null, 60000, Timeout.Infinite))
-                {
-                    again.StandardInput.WriteLine(DownloadJobsTests.Page("GetDownloadedList", "onHistory"));
-                    again.StandardInput.Flush();
-                    string line;
-                    while ((line = again.StandardOutput.ReadLine()) != null && !line.Contains("onHistory"))
-                    {
-                    }
-                    Assert.Contains("\\\"task_id\\\":\\\"h51\\\"", line);
-                    again.StandardInput.Close();
-                    again.WaitForExit(60000);
-                }
+                program.Restart();
+                program.Call(DownloadJobsTests.Page("GetDownloadedList", "onHistory"));
+                Assert.Contains("\\\"task_id\\\":\\\"h51\\\"", program.WaitForScript("onHistory"));
             }
         }
     }

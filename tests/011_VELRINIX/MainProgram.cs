@@ -19,7 +19,7 @@ namespace Tests.VELRINIX
     /// </summary>
     internal sealed class MainProgram : IDisposable
     {
-        private readonly Process mProcess;
+        private Process mProcess;
 
         private readonly List<string> mLines = new List<string>();
 
@@ -61,23 +61,36 @@ namespace Tests.VELRINIX
                 + "<add key=\"MobileLoginUrl\" value=\"" + serverUrl + "mobilelogin\"/>"
                 + string.Concat(settings.Select(setting => "<add key=\"" + setting.Split('=')[0] + "\" value=\"" + setting.Substring(setting.IndexOf('=') + 1).Replace("{PhoneDir}", Phone.Dir) + "\"/>"))
                 + "</appSettings></configuration>");
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDir, "VELRINIX.exe") + "\"");
-            start.WorkingDirectory = BinDir;
-            start.UseShellExecute = false;
-            start.RedirectStandardInput = true;
-            start.RedirectStandardOutput = true;
-            mProcess = Process.Start(start);
-            mProcess.OutputDataReceived += (sender, e) =>
+            Start();
+        }
+
+        /// <summary>
+        /// Starts the program again in the same folder, once it has ended.
+        /// </summary>
+        public void Restart()
+        {
+            lock (mLines)
             {
-                if (e.Data != null)
-                {
-                    lock (mLines)
-                    {
-                        mLines.Add(e.Data);
-                    }
-                }
-            };
-            mProcess.BeginOutputReadLine();
+                mLines.Clear();
+            }
+            Start();
+        }
+
+        /// <summary>
+        /// Runs an X tool (xwininfo, xprop, xdotool) on the display the tests run with, and gives
+        /// what it prints.
+        /// </summary>
+        public static string Tool(string program, string arguments)
+        {
+            ProcessStartInfo start = new ProcessStartInfo(program, arguments);
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            using (Process tool = Process.Start(start))
+            {
+                string output = tool.StandardOutput.ReadToEnd();
+                tool.WaitForExit();
+                return output.Trim();
+            }
         }
 
         public string Root { get; private set; }
@@ -162,6 +175,27 @@ namespace Tests.VELRINIX
             catch (IOException)
             {
             }
+        }
+
+        private void Start()
+        {
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(BinDir, "VELRINIX.exe") + "\"");
+            start.WorkingDirectory = BinDir;
+            start.UseShellExecute = false;
+            start.RedirectStandardInput = true;
+            start.RedirectStandardOutput = true;
+            mProcess = Process.Start(start);
+            mProcess.OutputDataReceived += (sender, e) =>
+            {
+                if (e.Data != null)
+                {
+                    lock (mLines)
+                    {
+                        mLines.Add(e.Data);
+                    }
+                }
+            };
+            mProcess.BeginOutputReadLine();
         }
 
         private void WaitFor(Func<List<string>, bool> condition)

@@ -1,7 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using Tests.Adb;
 using Xunit;
@@ -119,15 +117,7 @@ namespace Tests.VELRINIX
 
         private static string WindowInfo()
         {
-            ProcessStartInfo start = new ProcessStartInfo("xwininfo", "-name VELRINIX");
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            using (Process xwininfo = Process.Start(start))
-            {
-                string info = xwininfo.StandardOutput.ReadToEnd();
-                xwininfo.WaitForExit();
-                return info;
-            }
+            return MainProgram.Tool("xwininfo", "-name VELRINIX");
         }
 
         private static int WindowWidth()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -127,13 +126,13 @@ namespace Tests.VELRINIX
             string folder = Directory.CreateDirectory(Path.Combine(mProgram.Root, "chosen")).FullName;
             File.WriteAllText(Path.Combine(folder, "a.txt"), "a");
             mProgram.Send("[\"ShowSelectFolderDialog\",\"{\\\"old_path\\\":" + Json(folder).Replace("\"", "\\\"") + "}\",\"onFolder\"]");
-            XdoTool("search", "--sync", "--name", "^Browse For Folder$");
-            XdoTool("key", "--window", XdoTool("search", "--sync", "--name", "^OK$").Split('\n')[0], "Return");
+            MainProgram.Tool("xdotool", "search --sync --name \"^Browse For Folder$\"");
+            MainProgram.Tool("xdotool", "key --window " + MainProgram.Tool("xdotool", "search --sync --name ^OK$").Split('\n')[0] + " Return");
             Assert.Contains("[{\\\"path\\\":" + Json(folder).Replace("\"", "\\\"") + "}]", mProgram.WaitForScript("onFolder("));
             mProgram.Send("[\"ShowSelectFileDialog\",\"{\\\"initial_dir\\\":" + Json(folder).Replace("\"", "\\\"") + "}\",\"onFile\"]");
-            string dialog = XdoTool("search", "--sync", "--name", "^Open$").Split('\n')[0];
-            XdoTool("type", "--window", dialog, "a.txt");
-            XdoTool("key", "--window", dialog, "Return");
+            string dialog = MainProgram.Tool("xdotool", "search --sync --name ^Open$").Split('\n')[0];
+            MainProgram.Tool("xdotool", "type --window " + dialog + " a.txt");
+            MainProgram.Tool("xdotool", "key --window " + dialog + " Return");
             Assert.Contains("[{\\\"files\\\":" + Json(Path.Combine(folder, "a.txt")).Replace("\"", "\\\"") + "}]", mProgram.WaitForScript("onFile("));
             mProgram.Call("[\"ShowBackupDefaultFolder\",\"onBackupFolder\"]");
             Assert.Contains(Path.Combine(mProgram.BinDir, "userdata"), mProgram.WaitForScript("onBackupFolder("));
@@ -203,30 +202,13 @@ namespace Tests.VELRINIX
             // alert shows a message box until its OK is pressed.
             int answers = mProgram.Lines().Count(l => l.StartsWith("=> "));
             mProgram.Send("[\"alert\",\"hello\"]");
-            XdoTool("key", "--window", XdoTool("search", "--sync", "--name", "^OK$").Split('\n')[0], "Return");
+            MainProgram.Tool("xdotool", "key --window " + MainProgram.Tool("xdotool", "search --sync --name ^OK$").Split('\n')[0] + " Return");
             Assert.True(TestPhone.WaitFor(() => mProgram.Lines().Count(l => l.StartsWith("=> ")) > answers));
         }
 
         private static string Json(string text)
         {
             return Newtonsoft.Json.JsonConvert.SerializeObject(text);
-        }
-
-        /// <summary>
-        /// Runs xdotool on the display the tests run with and gives what it prints.
-        /// </summary>
-        private static string XdoTool(params string[] args)
-        {
-            ProcessStartInfo start = new ProcessStartInfo("xdotool", string.Join(" ", args.Select(a => "\"" + a + "\"")));
-            start.UseShellExecute = false;
-            start.RedirectStandardOutput = true;
-            start.RedirectStandardError = true;
-            using (Process xdotool = Process.Start(start))
-            {
-                string output = xdotool.StandardOutput.ReadToEnd();
-                xdotool.WaitForExit();
-                return output.Trim();
-            }
         }
     }
 }

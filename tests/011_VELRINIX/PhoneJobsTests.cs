@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -158,9 +157,9 @@ namespace Tests.VELRINIX
             // Saving: the save dialog opens, the user types a file name.
             string saved = Path.Combine(mProgram.Root, "shot.png");
             Task<string> save = Task.Run(() => mProgram.Call("[\"SaveMobilePicture\"]"));
-            Assert.Equal(0, XDoTool("search --sync --name \"^Save As$\" windowfocus --sync"));
-            Assert.Equal(0, XDoTool("type --delay 20 " + saved));
-            Assert.Equal(0, XDoTool("key Return"));
+            MainProgram.Tool("xdotool", "search --sync --name \"^Save As$\" windowfocus --sync");
+            MainProgram.Tool("xdotool", "type --delay 20 " + saved);
+            MainProgram.Tool("xdotool", "key Return");
             Assert.True(save.Wait(30000));
             Assert.True(TestPhone.WaitFor(() => File.Exists(saved)));
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(saved).Take(4));
@@ -272,17 +271,6 @@ namespace Tests.VELRINIX
             using (StreamWriter writer = new StreamWriter(zip.CreateEntry("AndroidManifest.txt").Open()))
             {
                 writer.Write("package=" + package + "\nversionName=" + version + "\nsigner=example\n");
-            }
-        }
-
-        private static int XDoTool(string arguments)
-        {
-            ProcessStartInfo start = new ProcessStartInfo("xdotool", arguments);
-            start.UseShellExecute = false;
-            using (Process xdotool = Process.Start(start))
-            {
-                xdotool.WaitForExit(30000);
-                return xdotool.ExitCode;
             }
         }
     }
