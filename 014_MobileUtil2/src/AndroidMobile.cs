@@ -102,6 +102,7 @@ namespace MobileUtil2
         {
             mFunction = args.AndroidFunction;
             TcpTunnel = new TcpTunnel(mFunction.AdbClient);
+            TcpTunnel.Start(1);
             mInstalledAppPackage = null;
             PhoneDes = args.PhoneDescription;
             IsPhoneConnected = true;

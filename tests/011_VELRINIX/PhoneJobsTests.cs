@@ -29,7 +29,7 @@ namespace Tests.VELRINIX
                 TestPhone.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iphone"), IphoneDir);
                 File.AppendAllText(Path.Combine(IphoneDir, "device.txt"), "present=false\n");
                 File.WriteAllText(Path.Combine(IphoneDir, "state.txt"), "none");
-                Program = new MainProgram("UsbPhoneDirs={PhoneDir};" + IphoneDir, "IphoneDeviceDir=" + IphoneDir, "AppleMobileDeviceSupport=installed");
+                Program = new MainProgram("UsbPhoneDirs={PhoneDir};" + IphoneDir, "IphoneDeviceDir=" + IphoneDir, "AppleMobileDeviceSupport=installed", "AndroidDaemonPort=12580");
                 Program.WaitForScript("window.WelraLix.8430(");
             }
 
@@ -71,6 +71,9 @@ namespace Tests.VELRINIX
             Assert.Contains("861234567890123", Next("window.WelraLix.8430(", shown));
             // The root tool stand-in roots nothing.
             Assert.Equal("false", mProgram.Call("[\"IsRoot\"]"));
+            // The tunnel to the phone's helper app opened when the phone connected.
+            Assert.Contains("{\\\"port\\\":", mProgram.WaitForScript("tcpPortSuccess("));
+            mProgram.Call("[\"ResetTcpTunnel\"]");
 
             int removed = Count("window.WelraLix.8608(");
             mProgram.Phone.SetState("none");
@@ -83,7 +86,10 @@ namespace Tests.VELRINIX
             Assert.Contains("\\\"7974\\\":\\\"78", iphone);
             SetIphone("false", "none");
             Next("window.WelraLix.8608(", removed + 1);
+            int tunnels = Count("tcpPortSuccess(");
             PlugAndroidBack();
+            // A phone plugged again opens its tunnel again.
+            Next("tcpPortSuccess(", tunnels);
         }
 
         [Fact]

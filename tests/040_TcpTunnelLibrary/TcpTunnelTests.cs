@@ -5,26 +5,29 @@ using Xunit;
 namespace Tests.TcpTunnelLibrary
 {
     /// <summary>
-    /// The tunnel of a connected phone against the adb stand-in, which grants the forward but runs
-    /// no helper app on the phone.
+    /// The tunnel of a connected phone against the adb stand-in, which grants the forward; the
+    /// phone's helper app answers on its port (daemon.txt: 12580) and on no other.
     /// </summary>
     [Collection("AdbServer")]
     public class TcpTunnelTests
     {
         [Fact]
-        public void StartWithoutDaemonOnPhoneDoesNotOpen()
+        public void OpensOnlyWhereTheHelperAppAnswers()
         {
             int daemonPort = TcpTunnel.DaemonPort;
-            TcpTunnel.DaemonPort = 12580;
             try
             {
                 using (AdbPhone phone = new AdbPhone())
                 {
-                    bool isSuccessed = false;
-                    phone.Mobile.TcpTunnel.Successed += (sender, e) => isSuccessed = true;
+                    int port = 0;
+                    phone.Mobile.TcpTunnel.Successed += (sender, e) => port = e.Port;
+                    TcpTunnel.DaemonPort = 12581;
                     phone.Mobile.TcpTunnel.Start(1);
-                    Assert.False(isSuccessed);
                     Assert.False(phone.Mobile.TcpTunnel.IsConnected);
+                    TcpTunnel.DaemonPort = 12580;
+                    phone.Mobile.TcpTunnel.Start(1);
+                    Assert.True(phone.Mobile.TcpTunnel.IsConnected);
+                    Assert.Equal(phone.Mobile.TcpTunnel.connectedPort, port);
                 }
             }
             finally

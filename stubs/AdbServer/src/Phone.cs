@@ -11,6 +11,7 @@
 //   contacts.txt  the address book that content query/insert/delete work on
 //                 (content://com.android.contacts/raw_contacts and /data), one line a data row:
 //                 raw_contact_id<TAB>mimetype<TAB>data1 (a line with only an id: a contact without data);
+//   daemon.txt    the port the phone helper app listens on (a forward to it is answered);
 //   fs/           the phone's file system root.
 // An APK is a zip holding an entry AndroidManifest.txt with the lines package=..., versionName=... and,
 // optionally, signer=... (an update with another signer fails as with another certificate).
@@ -44,6 +45,15 @@ namespace AdbServer
         /// The connection state in state.txt: null when unplugged, "" while the file is empty (being
         /// written), else its text.
         /// </summary>
+        /// <summary>
+        /// The port the phone helper app listens on (daemon.txt), 0 when it does not run.
+        /// </summary>
+        public int HelperAppPort()
+        {
+            int port;
+            return int.TryParse(ReadText("daemon.txt").Trim(), out port) ? port : 0;
+        }
+
         public string ReadState()
         {
             string file = Path.Combine(mDir, "state.txt");

@@ -22,6 +22,7 @@ namespace AdbServer
         private readonly object mStateLock = new object();
         private readonly ManualResetEvent mStopped = new ManualResetEvent(false);
         private TcpListener mListener;
+        private readonly List<TcpListener> mForwards = new List<TcpListener>();
         private volatile bool mIsStopped;
         private string mState;
         private int mStateVersion;
@@ -50,6 +51,7 @@ namespace AdbServer
         {
             mIsStopped = true;
             mListener.Stop();
+            mForwards.ForEach(forward => forward.Stop());
             lock (mStateLock)
             {
                 Monitor.PulseAll(mStateLock);
@@ -250,19 +252,56 @@ namespace AdbServer
         }
 
         /// <summary>
-        /// forward:tcp:a;tcp:b is noted and granted. Nothing runs on the fake phone to answer on the
-        /// forwarded port, so no local port is opened.
+        /// forward:tcp:a;tcp:b is noted and granted. When the phone helper app listens on b
+        /// (daemon.txt), the local port a is opened and its connections are answered by the helper
+        /// app, which echoes what it gets; otherwise nothing answers and no local port is opened.
         /// </summary>
         private void ServeSerial(NetworkStream stream, string request)
         {
             if (request.StartsWith("forward:tcp:"))
             {
                 Console.WriteLine("forward " + request.Substring("forward:".Length));
+                string[] ports = request.Substring("forward:tcp:".Length).Split(new string[] { ";tcp:" }, StringSplitOptions.None);
+                if (ports.Length == 2 && ports[1] == Phone.HelperAppPort().ToString())
+                {
+                    TcpListener forward = new TcpListener(IPAddress.Loopback, int.Parse(ports[0]));
+                    forward.Start();
+                    mForwards.Add(forward);
+                    new Thread(() => AnswerAsHelperApp(forward)) { IsBackground = true }.Start();
+                }
                 Okay(stream);
             }
             else
             {
                 Fail(stream, "unknown host service");
+            }
+        }
+
+        private void AnswerAsHelperApp(TcpListener forward)
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient client = forward.AcceptTcpClient();
+                    new Thread(() =>
+                    {
+                        using (client)
+                        {
+                            NetworkStream stream = client.GetStream();
+                            byte[] buffer = new byte[4096];
+                            int count;
+                            while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                            {
+                                stream.Write(buffer, 0, count);
+                            }
+                        }
+                    }) { IsBackground = true }.Start();
+                }
+            }
+            catch (SocketException)
+            {
+                // The server stopped.
             }
         }
 
