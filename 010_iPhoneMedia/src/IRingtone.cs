@@ -2,6 +2,7 @@ namespace iPhoneMedia
 {
     using System;
     using System.ComponentModel;
+    using ArcMediaLib;
 
     /// <summary>
     /// Read-only apart from RingLib; RingtoneType is the media kind, while Type is a string.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -48,6 +49,22 @@ namespace iPhoneMedia
         protected void WritePadding(BinaryWriter writer)
         {
             writer.Write(new byte[recordPadding]);
+        }
+
+        /// <summary>
+        /// Saves each child record, in order, into one buffer; size is the number of bytes used.
+        /// </summary>
+        protected void SaveChildren(IEnumerable<iPhotoDbBase> children, out byte[] buffer, out int size)
+        {
+            MemoryStream stream = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(stream);
+            foreach (iPhotoDbBase child in children)
+            {
+                child.Save(writer);
+            }
+            writer.Flush();
+            buffer = stream.GetBuffer();
+            size = (int)stream.Length;
         }
 
         protected int ToInt32(byte[] data, int offset)
