@@ -544,14 +544,15 @@ namespace SolidTaskUtils
         }
 
         /// <summary>
-        /// Acts only on downloaded Normal tasks. A task still downloading is left as it is.
+        /// Acts only on downloaded Normal tasks and imported app packages (File). A task still
+        /// downloading is left as it is.
         /// </summary>
         public void RestartTask(string taskId)
         {
             NewTask downloadedTask = mTaskInfoManager.GetDownloadedTask(taskId);
             if(downloadedTask != null)
             {
-                if(downloadedTask.TaskType == NewTask.DownloadTaskType.Normal)
+                if(downloadedTask.TaskType == NewTask.DownloadTaskType.Normal || downloadedTask.TaskType == NewTask.DownloadTaskType.File)
                 {
                     mInstallerManager.ResumeTask(downloadedTask);
                 }

@@ -27,6 +27,18 @@ namespace CefDependency
         public event EventHandler<DragDropEventArgs> DragDrop;
 
         /// <summary>
+        /// 浏览器收到拖放的文件时调用，交给DragDrop
+        /// </summary>
+        public void Drop(string[] files)
+        {
+            EventHandler<DragDropEventArgs> handler = DragDrop;
+            if (handler != null)
+            {
+                handler(this, new DragDropEventArgs(files));
+            }
+        }
+
+        /// <summary>
         /// 注册页面自定义地址（authority为动作名）的处理函数
         /// </summary>
         public void RegisterActionHandler(Func<Uri, ActionResult> actionHandler)

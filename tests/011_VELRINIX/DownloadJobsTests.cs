@@ -128,6 +128,34 @@ namespace Tests.VELRINIX
         }
 
         [Fact]
+        public void DroppedAppPackagesBecomeDownloadedTasksAndOneIsInstalled()
+        {
+            string folder = Path.Combine(mProgram.Root, "dropped");
+            Directory.CreateDirectory(folder);
+            string notes = Path.Combine(folder, "notes.txt");
+            File.WriteAllText(notes, "not an app");
+            mProgram.Send("drop: " + MainProgram.Apk(folder, "com.example.dropa") + ";" + MainProgram.Apk(folder, "com.example.dropb") + ";" + notes);
+
+            int round = 0;
+            string script = null;
+            Assert.True(TestPhone.WaitFor(() =>
+            {
+                round++;
+                Call("GetDownloadedList", "onDropped" + round);
+                script = mProgram.WaitForScript("onDropped" + round + "(");
+                return script.Contains("com.example.dropa") && script.Contains("com.example.dropb");
+            }));
+            string argument = script.Substring(script.IndexOf("onDropped" + round + "(") + ("onDropped" + round + "(").Length).TrimEnd(';', ')');
+            List<Dictionary<string, string>> listed = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(JsonConvert.DeserializeObject<string>(argument));
+            Assert.DoesNotContain(listed, t => t["local_file_path"].EndsWith(".txt"));
+            string id = listed.First(t => t["title"] == "com.example.dropa")["task_id"];
+            Call("RestartTasks", JsonConvert.SerializeObject(new[] { id }));
+            string packages = Path.Combine(mProgram.Phone.Dir, "packages.txt");
+            Assert.True(TestPhone.WaitFor(() => File.ReadAllText(packages).Contains("com.example.dropa")));
+            Assert.DoesNotContain("com.example.dropb", File.ReadAllText(packages));
+        }
+
+        [Fact]
         public void SilentAppIsInstalledWhenThePhoneIsPluggedIn()
         {
             mProgram.Phone.SetState("none");

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -91,6 +92,28 @@ namespace Tests.VELRINIX
                 tool.WaitForExit();
                 return output.Trim();
             }
+        }
+
+        /// <summary>
+        /// Writes folder/package.apk, an app package both the program (its binary manifest) and the
+        /// adb stand-in's phone (its AndroidManifest.txt) read, and gives its path.
+        /// </summary>
+        public static string Apk(string folder, string package)
+        {
+            string apk = Path.Combine(folder, package + ".apk");
+            using (ZipArchive zip = new ZipArchive(File.Create(apk), ZipArchiveMode.Create))
+            {
+                byte[] manifest = Tests.ClientUtils.CustomAppManagerTests.Manifest(package, "2.0", package, "res/icon.png");
+                using (Stream entry = zip.CreateEntry("AndroidManifest.xml").Open())
+                {
+                    entry.Write(manifest, 0, manifest.Length);
+                }
+                using (StreamWriter entry = new StreamWriter(zip.CreateEntry("AndroidManifest.txt").Open()))
+                {
+                    entry.Write("package=" + package + "\nversionName=2.0\n");
+                }
+            }
+            return apk;
         }
 
         public string Root { get; private set; }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
@@ -150,19 +149,7 @@ namespace Tests.VELRINIX
             Assert.True(TestPhone.WaitFor(() => mProgram.Lines().Contains("<= text/plain 13 bytes: activity nine")));
             Assert.Contains("<= image/jpg 321 bytes", mProgram.Lines());
 
-            string apk = Path.Combine(mProgram.Root, "tcpdemo.apk");
-            using (ZipArchive zip = new ZipArchive(File.Create(apk), ZipArchiveMode.Create))
-            {
-                byte[] manifest = Tests.ClientUtils.CustomAppManagerTests.Manifest("com.example.tcpdemo", "2.0", "Tcp Demo", "res/icon.png");
-                using (Stream entry = zip.CreateEntry("AndroidManifest.xml").Open())
-                {
-                    entry.Write(manifest, 0, manifest.Length);
-                }
-                using (StreamWriter entry = new StreamWriter(zip.CreateEntry("AndroidManifest.txt").Open()))
-                {
-                    entry.Write("package=com.example.tcpdemo\nversionName=2.0\n");
-                }
-            }
+            string apk = MainProgram.Apk(mProgram.Root, "com.example.tcpdemo");
             int port = int.Parse(Regex.Match(File.ReadAllText(Path.Combine(mProgram.BinDir, "Log", "VELRINIX.log")), "TCP连接端口：(\\d+)").Groups[1].Value);
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
@@ -170,6 +157,14 @@ namespace Tests.VELRINIX
                 // The install states come back as lines: waiting, the progress, succeeded.
                 Assert.True(TestPhone.WaitFor(() => File.ReadAllText(Path.Combine(mProgram.Phone.Dir, "packages.txt")).Contains("com.example.tcpdemo")));
             }
+            // A path that is no app package is logged, and the program goes on.
+            string missing = Path.Combine(mProgram.Root, "nosuch.apk");
+            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            {
+                client.GetStream().Write(Encoding.UTF8.GetBytes(missing), 0, Encoding.UTF8.GetByteCount(missing));
+                Assert.True(TestPhone.WaitFor(() => File.ReadAllText(Path.Combine(mProgram.BinDir, "Log", "VELRINIX.log")).Contains("TCP客户端发来的不是可读的应用包：" + missing)));
+            }
+            Assert.Equal("3x", mProgram.Call("[\"IntAddString2\",3,\"x\"]"));
 
             IpcClientChannel channel = new IpcClientChannel(new Hashtable { { "name", mStarted.Channel + "_client" } }, null);
             ChannelServices.RegisterChannel(channel, false);

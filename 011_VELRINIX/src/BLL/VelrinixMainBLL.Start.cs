@@ -7,6 +7,8 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using ClientUtils.CustomAppUtils;
+using Tools;
+using Tools.AppInfoUtils;
 
 namespace VELRINIX.BLL
 {
@@ -26,14 +28,18 @@ namespace VELRINIX.BLL
         }
 
         /// <summary>
-        /// 拖到窗口上的文件：作为自定义应用转成任务，加入下载完成列表
+        /// 拖到窗口上的文件：作为自定义应用转成已下载完的任务，加入下载完成列表
         /// </summary>
         private void VELRINIXMainForm_DragDrop(object sender, CefDependency.CefWrapper.DragDropEventArgs e)
         {
             Logger.Logger.GetLogger(this).Info("拖入文件：" + string.Join(";", e.Files));
             CustomAppManager.Instance.AppToTask(new List<string>(e.Files), mAppSavePath, (tasks, error) =>
             {
-                tasks.ForEach(mTaskManager.AddDownloadedTask);
+                foreach (NewTask task in tasks)
+                {
+                    task.SetDownloadStatus(NewTask.DownloadTaskStatus.DownloadSucceed);
+                    mTaskManager.AddDownloadedTask(task);
+                }
             });
         }
 
@@ -116,7 +122,13 @@ namespace VELRINIX.BLL
         private void HandleTcpClientMessage(string message, TcpClient tcpClient)
         {
             string appPath = message.Trim();
-            CustomAppManager.Instance.AppToTask(CustomAppManager.Instance.GetAppInfo(appPath), mAppSavePath, CreateTcpClientInstallHandler(tcpClient));
+            ApkOrIpaInfo appInfo = CustomAppManager.Instance.GetAppInfo(appPath);
+            if (appInfo == null)
+            {
+                Logger.Logger.GetLogger(this).Info("TCP客户端发来的不是可读的应用包：" + appPath);
+                return;
+            }
+            CustomAppManager.Instance.AppToTask(appInfo, mAppSavePath, CreateTcpClientInstallHandler(tcpClient));
         }
 
         private void SendTcpClientMessage(string message, TcpClient tcpClient)

@@ -38,6 +38,9 @@ namespace VELRINIX.UI
             webBrowser = new ChromiumWebBrowser(pageAddress);
             webBrowser.Dock = DockStyle.Fill;
             Controls.Add(webBrowser);
+            webBrowser.AllowDrop = true;
+            webBrowser.DragEnter += (sender, e) => e.Effect = DragDropEffects.Copy;
+            webBrowser.DragDrop += (sender, e) => CefDependency.CefWrapper.GetInstance().Drop((string[])e.Data.GetData(DataFormats.FileDrop));
 
             notifyIcon = new NotifyIcon();
             notifyIcon.Text = Text;

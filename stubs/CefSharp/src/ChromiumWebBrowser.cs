@@ -5,7 +5,9 @@
 // object on the UI thread and prints "=> <returned value>" ("=> undefined" for a void method,
 // "=> error: <message>" when the call fails). A line that is an address of a scheme the program
 // registered (Cef.RegisterSchemeHandlerFactory) is a request the page makes: its answer is printed as
-// "<= <mime type> <length> bytes" (": <content>" after it for text) or "<= 404". At the end of
+// "<= <mime type> <length> bytes" (": <content>" after it for text) or "<= 404". A line
+// "drop: <path>;<path>..." is files dropped on the browser: it raises DragEnter and, when the host
+// accepts them, DragDrop with the paths as a file drop. At the end of
 // standard input the page closes the window, as the page's close button would.
 using System;
 using System.IO;
@@ -88,6 +90,11 @@ namespace CefSharp.WinForms
                 }
                 string answer;
                 Uri address;
+                if (line.StartsWith("drop: "))
+                {
+                    Invoke(new Action(() => Drop(line.Substring(6).Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))));
+                    continue;
+                }
                 if (!line.TrimStart().StartsWith("[") && Uri.TryCreate(line.Trim(), UriKind.Absolute, out address) && Cef.HandlerOf(address) != null)
                 {
                     WriteLine("<= " + Request(address));
@@ -112,6 +119,16 @@ namespace CefSharp.WinForms
                     form.Close();
                 }
             }));
+        }
+
+        private void Drop(string[] files)
+        {
+            DragEventArgs drag = new DragEventArgs(new DataObject(DataFormats.FileDrop, files), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
+            OnDragEnter(drag);
+            if (drag.Effect != DragDropEffects.None)
+            {
+                OnDragDrop(drag);
+            }
         }
 
         private static string Request(Uri address)
