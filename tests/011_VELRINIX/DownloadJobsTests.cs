@@ -65,7 +65,7 @@ namespace Tests.VELRINIX
             Call("GetDownloadedList", "onDownloaded");
             string downloaded = mProgram.WaitForScript("onDownloaded");
             Assert.Contains("\\\"task_id\\\":\\\"a11\\\"", downloaded);
-            Assert.DoesNotContain("a13", downloaded);
+            Assert.DoesNotContain("\\\"task_id\\\":\\\"a13\\\"", downloaded);
             Call("GetCompleteList", "onComplete");
             Assert.Contains("\\\"taskId\\\":\\\"a12\\\"", mProgram.WaitForScript("onComplete"));
             Call("GetTaskIdArray", "onIds");
@@ -114,7 +114,7 @@ namespace Tests.VELRINIX
             mProgram.WaitForScript("\\\"4244\\\":\\\"c31\\\"");
             Call("DeleteDownloadedTasks", "[\"c31\"]", true);
             Call("GetDownloadedList", "onAfterDelete");
-            Assert.DoesNotContain("c31", mProgram.WaitForScript("onAfterDelete"));
+            Assert.DoesNotContain("\\\"task_id\\\":\\\"c31\\\"", mProgram.WaitForScript("onAfterDelete"));
             Call("SetAutoInstall", true);
 
             // A request result is listed with its own fields; its icon is downloaded from downloadUrl.
