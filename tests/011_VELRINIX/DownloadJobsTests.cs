@@ -137,15 +137,16 @@ namespace Tests.VELRINIX
             mProgram.Send("drop: " + MainProgram.Apk(folder, "com.example.dropa") + ";" + MainProgram.Apk(folder, "com.example.dropb") + ";" + notes);
 
             int round = 0;
+            string callback = null;
             string script = null;
             Assert.True(TestPhone.WaitFor(() =>
             {
-                round++;
-                Call("GetDownloadedList", "onDropped" + round);
-                script = mProgram.WaitForScript("onDropped" + round + "(");
+                callback = "onDropped" + ++round;
+                Call("GetDownloadedList", callback);
+                script = mProgram.WaitForScript(callback + "(");
                 return script.Contains("com.example.dropa") && script.Contains("com.example.dropb");
             }));
-            string argument = script.Substring(script.IndexOf("onDropped" + round + "(") + ("onDropped" + round + "(").Length).TrimEnd(';', ')');
+            string argument = script.Substring(script.IndexOf(callback + "(") + callback.Length + 1).TrimEnd(';', ')');
             List<Dictionary<string, string>> listed = JsonConvert.DeserializeObject<List<Dictionary<string, string>>>(JsonConvert.DeserializeObject<string>(argument));
             Assert.DoesNotContain(listed, t => t["local_file_path"].EndsWith(".txt"));
             string id = listed.First(t => t["title"] == "com.example.dropa")["task_id"];
