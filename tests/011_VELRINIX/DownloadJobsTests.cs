@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Threading.Tasks;
@@ -324,12 +325,9 @@ namespace Tests.VELRINIX
                 // Unplugging ends the session: its order goes to the outbox.
                 program.Phone.SetState("none");
                 string outbox = Path.Combine(program.BinDir, "OrderOutbox");
-                Assert.True(TestPhone.WaitFor(() => Directory.Exists(outbox) && Directory.GetFiles(outbox).Length == 1));
-                LocalOrder order;
-                using (FileStream stream = File.OpenRead(Directory.GetFiles(outbox)[0]))
-                {
-                    order = (LocalOrder)new BinaryFormatter().Deserialize(stream);
-                }
+                // The file is read once the program has written all of it.
+                LocalOrder order = null;
+                Assert.True(TestPhone.WaitFor(() => Directory.Exists(outbox) && Directory.GetFiles(outbox).Length == 1 && (order = ReadOrder(Directory.GetFiles(outbox)[0])) != null));
                 Assert.Equal("851", order.SUCCEE_APPS);
                 Assert.True(program.Close());
 
@@ -337,6 +335,25 @@ namespace Tests.VELRINIX
                 program.Restart();
                 program.Call(DownloadJobsTests.Page("GetDownloadedList", "onHistory"));
                 Assert.Contains("\\\"task_id\\\":\\\"h51\\\"", program.WaitForScript("onHistory"));
+            }
+        }
+
+        private static LocalOrder ReadOrder(string file)
+        {
+            try
+            {
+                using (FileStream stream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    return (LocalOrder)new BinaryFormatter().Deserialize(stream);
+                }
+            }
+            catch (SerializationException)
+            {
+                return null;
+            }
+            catch (EndOfStreamException)
+            {
+                return null;
             }
         }
     }
