@@ -6,6 +6,7 @@ using System.Threading;
 using AutoUpgradeUtils;
 using NewAutoUpgrade;
 using Tools;
+using Tests.Adb;
 using Xunit;
 
 namespace Tests.NewAutoUpgrade
@@ -36,7 +37,7 @@ namespace Tests.NewAutoUpgrade
             mConfig = Path.Combine(mParent, "AutoUpgrade", "configuration.xml");
             mKeptConfig = File.Exists(mConfig) ? File.ReadAllText(mConfig) : null;
             DeleteUpgradeFolder();
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(mRoot, "data"));
+            TestPhone.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), Path.Combine(mRoot, "data"));
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -139,19 +140,6 @@ namespace Tests.NewAutoUpgrade
             if (Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
-            }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
             }
         }
     }

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using AssistantDataProvider;
 using WebServer;
+using Tests.Adb;
 using Xunit;
 
 namespace Tests.AssistantDataProvider
@@ -32,7 +33,7 @@ namespace Tests.AssistantDataProvider
         public ServerFixture()
         {
             string data = Path.Combine(mRoot, "data");
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), data);
+            TestPhone.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), data);
             WorkDir = Path.Combine(mRoot, "work");
             Directory.CreateDirectory(Path.Combine(WorkDir, "MobileData"));
             Directory.SetCurrentDirectory(WorkDir);
@@ -67,19 +68,6 @@ namespace Tests.AssistantDataProvider
                 Thread.Sleep(100);
             }
             Assert.True(condition());
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
-            }
         }
     }
 }

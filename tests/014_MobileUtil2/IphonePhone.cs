@@ -26,7 +26,7 @@ namespace Tests.MobileUtil2
         public IphonePhone(bool trusted)
         {
             Dir = Path.Combine(Path.GetTempPath(), "iphone-" + Guid.NewGuid().ToString("N"));
-            Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iphone"), Dir);
+            TestPhone.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iphone"), Dir);
             Set("trusted", trusted ? "true" : "false");
             IphoneMobileConnection.PollInterval = 50;
             MobileDevice.Support = SupportState.Installed;
@@ -107,19 +107,6 @@ namespace Tests.MobileUtil2
             {
                 byte[] bytes = Encoding.UTF8.GetBytes(text);
                 stream.Write(bytes, 0, bytes.Length);
-            }
-        }
-
-        private static void Copy(string from, string to)
-        {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
             }
         }
     }
