@@ -416,7 +416,10 @@ namespace NewAutoUpgrade.FromUI
             Logger.Logger.GetLogger(this).Debug("install");
             mUpgradeManager.InstallUpgrade();
             // The progress window is hidden once installation has been requested.
-            this.mMainForm2.Hide();
+            this.BeginInvoke(new MethodInvoker(() =>
+            {
+                this.mMainForm2.Hide();
+            }));
         }
 
         /// <summary>
