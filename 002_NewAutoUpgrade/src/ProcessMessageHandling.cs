@@ -60,6 +60,7 @@ namespace NewAutoUpgrade
                     lock (mSendMessageLock)
                     {
                         mProcChannel.SendMessage(message);
+                        flag = true;
                     }
                 }
                 catch (Exception e)
