@@ -554,6 +554,7 @@ namespace NewAutoUpgrade
                     if (isFail) break;
                 }
             }
+            if (isFail || String.IsNullOrEmpty(urlRootAddress)) UpgradeStatus = UpgradeStatus.Waiting;
         }
         #endregion
     }
