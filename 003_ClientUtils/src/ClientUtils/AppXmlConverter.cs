@@ -109,11 +109,11 @@ namespace ClientUtils
                             else if (elementName.Equals(RATE))
                             {
                                 // An empty rate leaves Rate at 0; a non-numeric rate throws, and
-                                // double.Parse uses the current culture, so a decimal separator
-                                // can fail on some locales.
+                                // double.Parse uses the invariant culture, so a dot is always
+                                // read as the decimal separator.
                                 if (!String.IsNullOrEmpty(elementInnerText))
                                 {
-                                    app.Rate = double.Parse(elementInnerText); 
+                                    app.Rate = double.Parse(elementInnerText, System.Globalization.CultureInfo.InvariantCulture); 
                                 }
                             }
                         }
