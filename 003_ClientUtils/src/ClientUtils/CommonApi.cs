@@ -623,7 +623,7 @@ namespace ClientUtils
             {
                 strRegPath = "SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run";
             }
-            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRegPath, true);
+            Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRegPath, false);
             // A missing Run key means the program is not set to start at boot.
             if (key == null)
             {
