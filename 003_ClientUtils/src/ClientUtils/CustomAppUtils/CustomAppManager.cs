@@ -232,7 +232,7 @@ namespace ClientUtils.CustomAppUtils
                 String now = DateTime.Now.ToString("yyyyMMddHHmmss");
                 List<NewTask> tasks = new List<NewTask>();
 
-                String appPath = appInfo.ApkOrIpaPath;
+                String appPath = appInfo != null ? appInfo.ApkOrIpaPath : null;
                 if (!String.IsNullOrEmpty(appPath))
                 {
                     try
