@@ -281,7 +281,7 @@ namespace ClientUtils
 
             lock (mAllTaskListLock)
             {
-                taskList = mAllTaskList;
+                taskList = new List<Task>(mAllTaskList);
             }
 
             return taskList;
@@ -341,7 +341,7 @@ namespace ClientUtils
                     // and a new one can be started for newly queued work.
                     lock (mDownloadThreadListLock)
                     {
-                        if (idleTime >= maxIdleTime)
+                        if (idleTime >= maxIdleTime && !hasIdleTask())
                         {
                             //线程退出
                             for (int i = mDownloadThreadList.Count - 1; i >= 0; i--)
@@ -694,6 +694,14 @@ namespace ClientUtils
             }
 
             OnStatusChanged(task);
+        }
+
+        private bool hasIdleTask()
+        {
+            lock (mIdleTaskListLock)
+            {
+                return mIdleTaskList.Count > 0;
+            }
         }
 
         private void startDownloadThread()
