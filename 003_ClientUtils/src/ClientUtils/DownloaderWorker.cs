@@ -77,14 +77,17 @@ namespace ClientUtils
             if (mIsWorking == false)
             {
                 mIsWorking = true;
-                mDownloadThreadList.Clear();
                 mReallySucceededSize = 0;
                 mReallySucceededTime = 0;
-                for (int i = 0; i < mDownloadThreadMaxCount; i++)
+                lock (mDownloadThreadList)
                 {
-                    Thread d = new Thread(new ThreadStart(download));
-                    mDownloadThreadList.Add(d);
-                    d.Start();
+                    mDownloadThreadList.Clear();
+                    for (int i = 0; i < mDownloadThreadMaxCount; i++)
+                    {
+                        Thread d = new Thread(new ThreadStart(download));
+                        mDownloadThreadList.Add(d);
+                        d.Start();
+                    }
                 }
             }
         }
@@ -129,14 +132,14 @@ namespace ClientUtils
                 }
             }
 
-            while (mIsWorking)
+            while (mIsWorking && isCurrentWorker())
             {
                 // The pause also throttles polling when the queue is empty. Each worker waits at
                 // least 300 ms between tasks.
                 Thread.Sleep(300);// 减少资源占用
                 AppTask downloadTask = TaskWorker.GetInstance().GetNextTask(TaskWorker.TaskType.Downloader);
                 // Checks the flag again because Stop may have run while GetNextTask was working.
-                if (downloadTask != null && mIsWorking)
+                if (downloadTask != null && mIsWorking && isCurrentWorker())
                 {
                     lock (mDownloadTaskDicLock)
                     {
@@ -223,6 +226,14 @@ namespace ClientUtils
                 }
             }
             Logger.Logger.GetLogger(this).Debug("下载“线程" + Thread.CurrentThread.ManagedThreadId + "”已退出");
+        }
+
+        private bool isCurrentWorker()
+        {
+            lock (mDownloadThreadList)
+            {
+                return mDownloadThreadList.Contains(Thread.CurrentThread);
+            }
         }
 
         /// <summary>
