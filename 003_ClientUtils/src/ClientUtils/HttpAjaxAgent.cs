@@ -119,7 +119,11 @@ namespace ClientUtils
             }
             else {
                 Dictionary<string, string> headersDic = null;
-                headersDic = JsonConvert.DeserializeObject <Dictionary<string, string>>(headersJsonString);
+                if (!string.IsNullOrEmpty(headersJsonString) &&
+                    !headersJsonString.Equals("undefined", StringComparison.InvariantCultureIgnoreCase))
+                {
+                    headersDic = JsonConvert.DeserializeObject <Dictionary<string, string>>(headersJsonString);
+                }
                 // If the timeout does not parse, TryParse sets it to 0. The HTTP path then raises
                 // it to the 3-second minimum.
                 int timeout = -1;
@@ -277,6 +281,14 @@ namespace ClientUtils
 
                     ajaxAgentCallResult(isSuccess, code, res);
                 }, null);
+                ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, (object state, bool timedOut) =>
+                {
+                    HttpWebRequest pending = state as HttpWebRequest;
+                    if (timedOut && pending != null)
+                    {
+                        pending.Abort();
+                    }
+                }, request, request.Timeout, true);
             
             
             }catch(Exception ex){
