@@ -337,10 +337,9 @@ namespace ClientUtils
                                 //如果文件已存在，则无需下载
                                 if (isFileExisted)
                                 {
-                                    // This updates the freshly built task, not t. When an existing
-                                    // entry was reused, t is a different object, so the decrypted
-                                    // path and progress are set only on the new instance.
-                                    updateExistedAppTask(task);
+                                    // This updates t, the task held in the queue, so the decrypted
+                                    // path and progress are set on the instance listeners see.
+                                    updateExistedAppTask(t);
 
                                     OnAppFileExisted(t);
 
@@ -1079,7 +1078,7 @@ namespace ClientUtils
             // Ids are joined in insertion order, e.g. "p1" and "p2" give "p1:p2"; an empty list
             // gives an empty string.
             StringBuilder sb = new StringBuilder();
-            lock (mPackageIdList)
+            lock (mIdListLock)
             {
                 foreach (string s in mPackageIdList)
                 {
@@ -1100,7 +1099,7 @@ namespace ClientUtils
         public string GetAppIds()
         {
             StringBuilder sb = new StringBuilder();
-            lock (mAppIdList)
+            lock (mIdListLock)
             {
                 foreach (string s in mAppIdList)
                 {
@@ -1120,11 +1119,11 @@ namespace ClientUtils
         /// </summary>
         private void clearIdList()
         {
-            lock (mAppIdList)
+            lock (mIdListLock)
             {
                 mAppIdList.Clear();
             }
-            lock (mPackageIdList)
+            lock (mIdListLock)
             {
                 mPackageIdList.Clear();
             }
