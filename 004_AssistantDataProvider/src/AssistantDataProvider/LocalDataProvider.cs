@@ -237,8 +237,8 @@ namespace AssistantDataProvider
                     rtn = new LocalMobileModelRsp();
                     rtn.MOBILE_PHONE_LIST = mbs;
                 }
-                // Misses are cached as null too, so a model that is not found is never queried
-                // again while the cache lives.
+                // Misses are cached as null too, so a model that is not found is not queried
+                // again until a newer dataset is imported.
                 miscache_[key] = rtn;
                 return rtn;
             }
@@ -305,6 +305,8 @@ namespace AssistantDataProvider
                         {
                             bImporting_ = true;
                             importMobilePackage(md5, name);
+                            miscache_.Clear();
+                            miscacheVague_.Clear();
                             bImporting_ = false;
                         }
                         return;
