@@ -100,8 +100,7 @@ namespace AssistantDataProvider
                 else
                 {
                     string deleteSql = "delete from MOBILE_DETAIL";
-                    SQLiteUtil.ExecuteNonQuery(pathAndFilename, deleteSql, CommandType.Text);
-                    SQLiteUtil.ExecuteNonQuery(pathAndFilename, sql, CommandType.Text);
+                    SQLiteUtil.ExecuteNonQuery(pathAndFilename, "BEGIN TRANSACTION;" + deleteSql + ";" + sql + "COMMIT;", CommandType.Text);
                 }
                 // The version is stamped only after the rows are written. Any exception before
                 // this returns false and leaves the stored version unchanged.
