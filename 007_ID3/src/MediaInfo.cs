@@ -27,13 +27,13 @@ namespace ID3
 			get
 			{
 				string res="";
-				switch (this.channelMode)
+				switch (this.copyrightText)
 				{
-					case "00":
+					case "0":
 						res= "不合法";
 						break;  
  
-					case "01": 
+					case "1": 
 						res= "合法";  
 						break; 
    
@@ -240,13 +240,13 @@ namespace ID3
 			get
 			{
 				string res="";
-				switch (this.channelMode)
+				switch (this.extraText1)
 				{
-					case "00":
+					case "0":
 						res= "非原版";
 						break;  
  
-					case "01": 
+					case "1": 
 						res= "原版";  
 						break; 
    
@@ -581,6 +581,7 @@ namespace ID3
 				startIndex += this.GetFrameSize(buffer, startIndex);
 				num2++;
 			}
+			startIndex = Math.Min(startIndex, this.mp3End);
 			if ((this.mp3End - startIndex) < offset)
 			{
 				offset = (startIndex - this.mp3Begin) + 1;
@@ -889,9 +890,10 @@ namespace ID3
 		{
 			// Builds a 32-character bit string from the four header bytes, with the first byte's
 			// high bit first. Index 0 to 10 are sync bits, 11-12 the version, 13-14 the layer, 15
-			// the protection bit, 16-19 the bitrate index, 20-21 the sampling index and 22 the
-			// padding bit. Callers pass only offsets where GetFrameSize has already returned a
-			// size, so four bytes are readable.
+			// the protection bit, 16-19 the bitrate index, 20-21 the sampling index, 22 the
+			// padding bit, 24-25 the channel mode, 28 the copyright bit and 29 the original bit.
+			// Callers pass only offsets where GetFrameSize has already returned a size, so four
+			// bytes are readable.
 			char[] CharArray = (Convert.ToString(data[offset], 2).PadLeft(8, '0') + Convert.ToString(data[offset + 1], 2).PadLeft(8, '0') + Convert.ToString(data[offset + 2], 2).PadLeft(8, '0') + Convert.ToString(data[offset + 3], 2).PadLeft(8, '0')).ToCharArray();
             this.mpegVersion = this.GetBits(CharArray, 11, 2);
             this.layer = this.GetBits(CharArray, 13, 2);
@@ -899,6 +901,9 @@ namespace ID3
             this.bitRateIndex = this.GetBits(CharArray, 0x10, 4);
             this.samplingIndex = this.GetBits(CharArray, 20, 2);
             this.paddingBit = this.GetBits(CharArray, 0x16, 1);
+            this.channelMode = this.GetBits(CharArray, 0x18, 2);
+            this.copyrightText = this.GetBits(CharArray, 0x1c, 1);
+            this.extraText1 = this.GetBits(CharArray, 0x1d, 1);
 		}
 
         /// <summary>
@@ -1689,7 +1694,7 @@ namespace ID3
 			}
 			while (Info.Length > index);
 			bool flag2 = true;
-			for (int i = 0; i < num3; i++)
+			for (int i = 0; i < num3 - 1; i++)
 			{
 				if (numArray2[i] != numArray2[i + 1])
 				{
