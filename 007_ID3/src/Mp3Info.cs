@@ -259,12 +259,15 @@ namespace ID3
 						continue;
 					case "TRCK":
 						// "3/12" gives track 3 of 12. A frame of only "/" or empty text leaves no
-						// parts, and array[0] then throws.
+						// parts, and the track fields are then left as they were.
 						array = textOnlyFrame.Text.Split(new string[]
 						{
 							"/"
 						}, StringSplitOptions.RemoveEmptyEntries);
-						this.TrackNumber = array[0];
+						if (array.Length > 0)
+						{
+							this.TrackNumber = array[0];
+						}
 						if (array.Length > 1)
 						{
 							this.TrackCount = array[1];
@@ -276,7 +279,10 @@ namespace ID3
 						{
 							"/"
 						}, StringSplitOptions.RemoveEmptyEntries);
-						this.DiskNumber = array2[0];
+						if (array2.Length > 0)
+						{
+							this.DiskNumber = array2[0];
+						}
 						if (array2.Length > 1)
 						{
 							this.DiskCount = array2[1];
