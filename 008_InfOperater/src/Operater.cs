@@ -61,10 +61,15 @@ namespace InfOperater
                 }
                 else
                 {
-                    // The key runs from "usb\vid_" to the end of the line, plus the current
-                    // platform suffix. For example, "usb\vid_1234&pid_5678" under
-                    // [standard.ntamd64] gives "usb\vid_1234&pid_5678x64".
-                    string key = line.Substring(hidIndex) + HIDlxmd5str;
+                    // The key runs from "usb\vid_" to the next comma, space, tab or ';' (or the
+                    // end of the line), plus the current platform suffix. For example,
+                    // "usb\vid_1234&pid_5678" under [standard.ntamd64] gives "usb\vid_1234&pid_5678x64".
+                    int hidEndIndex = line.IndexOfAny(new char[] { ',', ' ', '\t', ';' }, hidIndex);
+                    if (hidEndIndex < 0)
+                    {
+                        hidEndIndex = line.Length;
+                    }
+                    string key = line.Substring(hidIndex, hidEndIndex - hidIndex) + HIDlxmd5str;
                     if (hidDictionary.ContainsKey(key.ToLower()))
                     {
                         if (!hidDictionary[key.ToLower()].Equals(driverPath))
@@ -485,9 +490,9 @@ namespace InfOperater
                 {
                     int filenameindex = tempdriverdir.LastIndexOf("\\");
                     string filename = tempdriverdir.Substring(filenameindex);
-                    // For ".lx" folders, the cached InkSign.md5 is moved into the download,
-                    // replacing any downloaded one, before the swap.
-                    if (filename.Contains(".lx"))
+                    // For ".lx" folders with a cached InkSign.md5, that file is moved into the
+                    // download, replacing any downloaded one, before the swap.
+                    if (filename.Contains(".lx") && File.Exists(appData + filename + "\\InkSign.md5"))
                     {
                         //保留缓存中已有的签名文件
                         if (File.Exists(tempDriverPath + filename + "\\InkSign.md5"))
@@ -501,9 +506,8 @@ namespace InfOperater
 
                     foreach (string dirpath in DriverCachePathDictry)
                     {
-                        // Substring match: the first cached folder whose path contains the name is
-                        // replaced.
-                        if (dirpath.Contains(filename))
+                        // The cached folder with the same name is replaced.
+                        if (dirpath.EndsWith(filename, StringComparison.OrdinalIgnoreCase))
                         {
                             try
                             {
