@@ -137,9 +137,9 @@ namespace InstallCheckUtils {
         public List<string> GetPackageName() {
             List<string> list;
             using (this.mPackageNameListLocker.ReadLock()) {
-                // This hands back the live list, not a copy; the read lock covers only this
-                // assignment, so callers that enumerate it can race with writers.
-                list = this.mPackageNameList;
+                // This hands back a copy taken under the read lock, so callers can enumerate it
+                // while writers change the pending list.
+                list = new List<string>(this.mPackageNameList);
             }
 
             return list;
@@ -197,10 +197,12 @@ namespace InstallCheckUtils {
                     return;
                 }
 
-                // The disconnect handler is not detached here; it stays attached until the phone
-                // is unplugged.
+                // The disconnect handler is detached here; Start attaches it again.
                 this.mIsWorking = false;
                 this.mInstalledAppsPolling.Stop();
+                if (this.mAndroidMobile != null) {
+                    this.mAndroidMobile.PhoneUSBDisconnected -= mobile_PhoneUSBDisconnected;
+                }
             }
         }
 
