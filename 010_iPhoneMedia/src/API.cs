@@ -170,9 +170,9 @@ public struct STARTUPINFO
   /// are read.
   /// </summary>
   public Int32 dwFlags;
-  public Int32 wShowWindow;
-  public Int32 cbReserved2;
-  public Byte lpReserved2;
+  public Int16 wShowWindow;
+  public Int16 cbReserved2;
+  public IntPtr lpReserved2;
   public IntPtr hStdInput;
   public IntPtr hStdOutput;
   public IntPtr hStdError;
