@@ -3,6 +3,7 @@ namespace iPhoneMedia
     using System;
     using System.Drawing;
     using System.Drawing.Imaging;
+    using System.Globalization;
     using System.IO;
     using System.Text;
 
@@ -83,7 +84,7 @@ namespace iPhoneMedia
                 {
                     num3 = num2 / ((double)BitConverter.ToUInt32(propItem.Value, i + 4));
                 }
-                str = str + num3.ToString("0.0####");
+                str = str + num3.ToString("0.0####", CultureInfo.InvariantCulture);
                 if ((i + 8) < propItem.Len)
                 {
                     str = str + ",";
@@ -127,7 +128,7 @@ namespace iPhoneMedia
                         strArray = data.Latitude.Split(new char[] { ',' });
                         // Needs at least three parts. Example: 22,30,15 gives 22 + 30/60 + 15/3600
                         // = 22.504166...; "r" keeps every digit.
-                        double num2 = ((double.Parse(strArray[0]) + (double.Parse(strArray[1]) / 60.0)) + (double.Parse(strArray[2]) / 3600.0));
+                        double num2 = ((double.Parse(strArray[0], CultureInfo.InvariantCulture) + (double.Parse(strArray[1], CultureInfo.InvariantCulture) / 60.0)) + (double.Parse(strArray[2], CultureInfo.InvariantCulture) / 3600.0));
                         data.Latitude = num2.ToString("r");
                     }
                     if (ExistsID(propertyIdList, 3))
@@ -139,7 +140,7 @@ namespace iPhoneMedia
                         data.Longitude = FormatTagRational(img.GetPropertyItem(4));
                         data.LongitudeEx = data.Longitude;
                         strArray = data.Longitude.Split(new char[] { ',' });
-                        data.Longitude = ((((double.Parse(strArray[0]) + (double.Parse(strArray[1]) / 60.0)) + (double.Parse(strArray[2]) / 3600.0)).ToString("r")));
+                        data.Longitude = ((((double.Parse(strArray[0], CultureInfo.InvariantCulture) + (double.Parse(strArray[1], CultureInfo.InvariantCulture) / 60.0)) + (double.Parse(strArray[2], CultureInfo.InvariantCulture) / 3600.0)).ToString("r")));
                     }
                     if (ExistsID(propertyIdList, 0x9003))
                     {
