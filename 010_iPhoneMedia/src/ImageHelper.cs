@@ -212,8 +212,8 @@ namespace iPhoneMedia
             var maxSize = 4000;
             if (dW > maxSize)
                 fPercent = maxSize / (float)sW;
-            if (dH > maxSize && (maxSize / (float)dH) < fPercent)
-                fPercent = maxSize / (float)dH;
+            if (dH > maxSize && (maxSize / (float)sH) < fPercent)
+                fPercent = maxSize / (float)sH;
 
             return Convert.ToInt32(fPercent * 100);
         }
@@ -255,18 +255,18 @@ namespace iPhoneMedia
 
             int maxWidth = MaxSize.Width;
             int maxHeight = MaxSize.Height;
-            if (sourceImage.Size != MaxSize && (sourceImage.Height > MaxSize.Width | sourceImage.Width > MaxSize.Height))
+            if (sourceImage.Size != MaxSize && (sourceImage.Width > MaxSize.Width | sourceImage.Height > MaxSize.Height))
             {
                 if (sourceImage.Height < sourceImage.Width)
                 {
-                    // These are integer divisions, so the ratio is truncated before it is applied.
-                    maxWidth = sourceImage.Width / (sourceImage.Height / MaxSize.Width);
+                    // Integer arithmetic, so the scaled side is truncated after the ratio is applied.
+                    maxWidth = (int)((long)sourceImage.Width * MaxSize.Width / sourceImage.Height);
                     maxHeight = MaxSize.Height;
                 }
                 else
                 {
                     maxWidth = MaxSize.Width;
-                    maxHeight = sourceImage.Height / (sourceImage.Width / MaxSize.Height);
+                    maxHeight = (int)((long)sourceImage.Height * MaxSize.Height / sourceImage.Width);
                 }
                 sourceImage = sourceImage.GetThumbnailImage(maxWidth, maxHeight, null, new IntPtr());
             }
@@ -862,6 +862,7 @@ namespace iPhoneMedia
                         GraphicsUnit.Pixel);
 
                     grPhoto.Dispose();
+                    it.Dispose();
                     return bmPhoto;
                 }
                 else
