@@ -147,9 +147,9 @@ namespace iPhoneMedia
             }
             catch (System.SystemException)
             {
-                // Any write error triggers one reconnect. Because isConnected is still true at
-                // this point, StartAFCFileSystem only returns the current state and does not
-                // reopen anything.
+                // Any write error triggers one reconnect. isConnected is cleared first so that
+                // StartAFCFileSystem actually reopens the connection.
+                this.isConnected = false;
                 if (this.StartAFCFileSystem())
                 {
                     isSuccess = true;
@@ -201,6 +201,10 @@ namespace iPhoneMedia
                 && IsDirectory(fileInfo.LinkTargetAbsolutePath, ref e)))
             {
                 fileInfo.IsLinkToDir = true;
+            }
+            if (e != null)
+            {
+                e.Dispose();
             }
             return fileInfo;
         }
