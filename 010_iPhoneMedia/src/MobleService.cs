@@ -632,9 +632,9 @@ namespace iPhoneMedia
                 dnc = new PhoneApi.DeviceNotificationCallback(NotifyCallback);
             }
             PhoneApi.AMDeviceNotification notification = new PhoneApi.AMDeviceNotification();
+            m_recoveryConnectedCB = m_recoveryConnectedCB ?? new PhoneApi.DeviceRestoreNotificationCallback(OnrecoveryConnected);
+            m_recoveryDisconnectedCB = m_recoveryDisconnectedCB ?? new PhoneApi.DeviceRestoreNotificationCallback(OnrecoveryDisconnected);
             AMDeviceNotificationSubscribe(dnc, 0, 1, 0, ref notification);
-            m_recoveryConnectedCB = new PhoneApi.DeviceRestoreNotificationCallback(OnrecoveryConnected);
-            m_recoveryDisconnectedCB = new PhoneApi.DeviceRestoreNotificationCallback(OnrecoveryDisconnected);
         }
 
         /// <summary>
