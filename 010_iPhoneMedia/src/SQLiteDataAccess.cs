@@ -113,9 +113,9 @@ namespace iPhoneMedia
     public override XmlReader ExecuteXmlReader(string commandText, CommandType commandType, params DbParameter[] commandParameters)
     {
       // 执行一个 SQL 并返回一个 XmlReader 对象
-      // 这里显示调用 SqlCommand 类
-      PrepareCommand(Command, commandType, commandText, commandParameters);
-      return (Command as System.Data.SqlClient.SqlCommand).ExecuteXmlReader();
+      // 这里通过 DataSet 生成 XML
+      DataSet ds = ExecuteDataset(commandText, commandType, commandParameters);
+      return XmlReader.Create(new System.IO.StringReader(ds.GetXml()));
     }
 
     protected override string GetConnectionString(string databaseName)
