@@ -113,7 +113,7 @@ namespace iPhoneMedia {
 					}
 					else
 					{
-						if (dataTable.Rows[i]["is_read"].ToString() == "0")
+						if (dataTable.Rows[i]["is_read"].ToString() == "1")
 						{
 							smsInfo.Isread = true;
 						}
