@@ -840,12 +840,13 @@ namespace iPhoneMedia
             string sql = "Insert Into [ZGENERICALBUM] ([Z_ENT],[Z_OPT],[ZCACHEDCOUNT],[ZCACHEDPHOTOSCOUNT],[ZCACHEDVIDEOSCOUNT],\r\n[ZKIND],[ZPENDINGITEMSCOUNT],[ZPENDINGITEMSTYPE],[Z" + iOSPhotoCommonData.I.iGenericAssetENT + "_KEYASSET],[ZTITLE],[ZIMPORTSESSIONID],[ZUUID]) values (" + iOSPhotoCommonData.I.iAlbumENT + ",2,0,0,0, 2,0,1," + iOSPhotoCommonData.I.iAssetENT + ",'{0}','',?);";
             sql = string.Format(sql, this.ReplaceSql(name));
             List<SQLiteParameter> parameters = new List<SQLiteParameter>();
+            string newUUID = null;
             // Devices at version 800 or later take a string UUID that is unique among the existing
             // UUIDs. Older devices take the raw 16 bytes of a new GUID.
             if (this._device.VersionNumber >= 800)
             {
                 List<string> uUIDList = this._ATH.GetUUIDList();
-                string newUUID = this._ATH.GetNewUUID(uUIDList);
+                newUUID = this._ATH.GetNewUUID(uUIDList);
                 parameters.Add(new SQLiteParameter(DbType.Object, newUUID));
             }
             else
@@ -877,6 +878,7 @@ namespace iPhoneMedia
                     folder.FolderName = name;
                     folder.PlaylistId = int.Parse(table.Rows[0][0].ToString());
                     folder.IsMaster = false;
+                    folder.UUID = newUUID;
                     iOSPhotoCommonData.I.FolderList.Add(folder);
                 }
                 this.m_bNeedSync = true;
@@ -1662,8 +1664,8 @@ namespace iPhoneMedia
         }
 
         /// <summary>
-        /// This method builds the picture record but always returns null, so NewOneCameraPhoto
-        /// never adds a photo through this path.
+        /// This method builds the picture record and returns it, or null when it cannot be
+        /// built.
         /// </summary>
         private iPictures AddFile_Camera(string file, bool bIsLib, out System.Drawing.Image thumbImg)
         {
@@ -1736,6 +1738,8 @@ namespace iPhoneMedia
                 }
                 originalImg.Dispose();
                 pictures.userRating = 5;
+                iOSPhotoCommonData.I.PicturesList.Add(pictures);
+                return pictures;
             }
             return null;
         }
