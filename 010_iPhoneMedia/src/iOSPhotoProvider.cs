@@ -153,7 +153,7 @@ namespace iPhoneMedia
                         break;
                     case SyncType.Both:
                         success = _pictureManager.SyncData(Mobile);
-                        success = _galleryManager.SyncData(Mobile);
+                        success = _galleryManager.SyncData(Mobile) && success;
                         break;
                 }
 
