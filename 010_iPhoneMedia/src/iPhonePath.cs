@@ -46,6 +46,10 @@ namespace iPhoneMedia
                 {
                     iPath = iPath.Replace("/private/var/mobile/Media", "").Replace("/var/mobile/Media", "");
                 }
+                if ((iPath.IndexOf("/private/var/root/Media") >= 0) || (iPath.IndexOf("/var/root/Media") >= 0))
+                {
+                    iPath = iPath.Replace("/private/var/root/Media", "").Replace("/var/root/Media", "");
+                }
                 if (!iPath.StartsWith("/"))
                 {
                     iPath = "/" + iPath;
