@@ -197,15 +197,13 @@ namespace MobileConnector
 
         void m_adbConn_EndGettingMobileInfo(object sender, NewAndroidConnection.GettingMobileInfoArgs e)
         {
-            // Success and failure of the overall connection are only reported when
-            // EndGettingMobileInfo has a subscriber; without one, onConnectSucceeded and
-            // onConnectFailed are never called from here.
-            if (EndGettingMobileInfo != null)
+            // Success and failure of the overall connection are reported whether or not
+            // EndGettingMobileInfo has a subscriber.
             {
                 switch (e.GettingMobileInfoResult)
                 {
                     case NewAndroidConnection.GettingMobileInfoResult.SUCCESSFUL:
-                        EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message, GettingMobileInfoResult.SUCCESSFUL, e.MobileInfo));
+                        if (EndGettingMobileInfo != null) EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message, GettingMobileInfoResult.SUCCESSFUL, e.MobileInfo));
                         // A model that is unknown or marked as not supported falls back to the
                         // common Android phone info, so onConnectSucceeded always receives a
                         // non-null PhoneInfo from this branch.
@@ -218,16 +216,16 @@ namespace MobileConnector
                         onConnectSucceeded(this, connectSucceededArgs);
                         break;
                     case NewAndroidConnection.GettingMobileInfoResult.FAILED:
-                        EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message, GettingMobileInfoResult.FAILED, e.MobileInfo));
+                        if (EndGettingMobileInfo != null) EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message, GettingMobileInfoResult.FAILED, e.MobileInfo));
                         ConnectFailedArgs connectFailedArgs = new ConnectFailedArgs(e.Message);
                         onConnectFailed(this, connectFailedArgs);
 
                         break;
                     case NewAndroidConnection.GettingMobileInfoResult.TIMEOUT:
-                        EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message, GettingMobileInfoResult.TIMEOUT, e.MobileInfo));
+                        if (EndGettingMobileInfo != null) EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message, GettingMobileInfoResult.TIMEOUT, e.MobileInfo));
                         break;
                     default:
-                        EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message));
+                        if (EndGettingMobileInfo != null) EndGettingMobileInfo(this, new GettingMobileInfoArgs(e.Message));
                         break;
                 }
             }
