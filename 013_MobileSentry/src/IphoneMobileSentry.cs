@@ -51,8 +51,8 @@ namespace MobileSentry
         /// <param name="e"></param>
         void DetectDeviceType_UsbDisconnected(object sender, UsbDisconnectedEventArgs e)
         {
-            // Matches an Apple device whose HId contains the stored USB_ID.
-            if (String.Compare(e.UsbDevice.VID, DetectDeviceType.APPLE_VID, true) == 0 && e.UsbDevice.HId.Contains(currenUsbId))
+            // While an iPhone is held, matches an Apple device whose HId contains its USB_ID.
+            if (mobile != null && String.Compare(e.UsbDevice.VID, DetectDeviceType.APPLE_VID, true) == 0 && e.UsbDevice.HId.Contains(currenUsbId))
             {                
 
                 // Connector is told first, then listeners, then state is cleared.
