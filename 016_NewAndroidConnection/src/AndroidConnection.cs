@@ -150,6 +150,10 @@ namespace NewAndroidConnection
                 usbId = string.Empty;
                 usbClient = null;
                 usbDevice = null;
+                if (adbDevice != null)
+                {
+                    adbDevice.DeviceStateChanged -= OnAdbDeviceStateChanged;
+                }
                 adbDevice = null;
             }
         }
@@ -831,8 +835,8 @@ namespace NewAndroidConnection
                     {
                         AndroidFunction androidFunction = new AndroidFunction(adbDevice, Tools.AndroidDaemonConfig.GetBroadcastTarget());
                         // The daemon start runs on the thread pool at the same time as the
-                        // description refresh. A failure to install the daemon is only logged, and
-                        // any other exception there is not caught.
+                        // description refresh. A failure to install the daemon, or any other
+                        // exception there, is only logged.
                         ThreadPool.QueueUserWorkItem(unused =>
                         {
                             try
@@ -842,6 +846,10 @@ namespace NewAndroidConnection
                             catch (AndroidFunctionException.CannotInstallDaemon)
                             {
                                 Logger.Logger.GetLogger(this).Debug("");
+                            }
+                            catch (Exception ex)
+                            {
+                                Logger.Logger.GetLogger(this).Error("", ex);
                             }
                         });
                         PhoneDescription description = androidFunction.RefreshPhoneDescription(usbId);
