@@ -68,12 +68,15 @@ namespace Nt.Tool
             //Make sure we got what we wanted.
             if (webResponse.StatusCode.ToString() != "OK")
             {
+                webResponse.Close();
                 return "";
             }
 
             //Read the response.
             StreamReader readStream = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8);
             string result = readStream.ReadToEnd();
+            readStream.Close();
+            webResponse.Close();
             return result;
 
         }
