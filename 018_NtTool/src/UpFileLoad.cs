@@ -70,7 +70,10 @@ namespace Nt.Tool
 
                 for (int i = 0; i < fsInfo.Length; i++)
                 {
-                    DeleteExeFile(@file + "\\" + fsInfo[i].Name);
+                    if (fsInfo[i] is DirectoryInfo)
+                        DeleteExeDR(@file + "\\" + fsInfo[i].Name);
+                    else
+                        DeleteExeFile(@file + "\\" + fsInfo[i].Name);
                 }
                 //删除目录方法
                 oDir.Delete();
