@@ -249,6 +249,7 @@ namespace SolidTaskUtils
                         transaction = null;
                     }
                     Logger.Logger.GetLogger(this).Error("任务数据转换失败", ex);
+                    return;
                 }
                 // 最后把版本号写进去
                 using (SQLiteCommand cmd = new SQLiteCommand(connection))
