@@ -49,7 +49,7 @@ namespace USB
             IntPtr m = SetupApi.SetupDiGetClassDevs(IntPtr.Zero, enumerator, IntPtr.Zero, flag);
             // SetupDiGetClassDevs signals failure with INVALID_HANDLE_VALUE (-1); this is mapped
             // to IntPtr.Zero so callers check a single sentinel.
-            if (m.ToInt32() == -1)
+            if (m.ToInt64() == -1)
             {
                 return IntPtr.Zero;
             }
