@@ -201,11 +201,11 @@ namespace USB
                     {
                         if (needmode.ToLower().Equals("adb"))
                         {
-                            mSumsumDrivers32.Add(hid, infPath);
+                            mSumsumDrivers32.Add(hid.ToLower(), infPath);
                         }
                         else
                         {
-                            mSumsumDrivers64.Add(hid, infPath);
+                            mSumsumDrivers64.Add(hid.ToLower(), infPath);
                         }
 
                     }
