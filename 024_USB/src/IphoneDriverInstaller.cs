@@ -78,8 +78,8 @@ namespace USB
                 if (fs.Length >= 2 &&
                     fs[0].Name.ToLower().CompareTo(this.mFileName.ToLower()) == 0)//이름이 같은 경우만...
                 {
-                    fs.CopyTo(fs1, 0);//adsi_12_2_32.msi
-                    fs.CopyTo(fs1, 1);//adsi_12_2_32_64.msi
+                    fs1[0] = fs[0];//adsi_12_2_32.msi
+                    fs1[1] = fs[1];//adsi_12_2_32_64.msi
                 }
                 for (int i = 0; i < fs.Length; i++)
                 {
