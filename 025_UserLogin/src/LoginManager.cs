@@ -73,9 +73,10 @@ namespace UserLogin
                     try {
                         // ParseLoginResult replaces m_loginInfo only when the reply holds an
                         // /Env/Content node. Otherwise the previous m_loginInfo stays, and the
-                        // checks below read that earlier state.
+                        // reply is reported as empty.
+                        LoginInfo previousLoginInfo = m_loginInfo;
                         ParseLoginResult(xml);
-                        if (m_loginInfo != null)
+                        if (m_loginInfo != null && !ReferenceEquals(m_loginInfo, previousLoginInfo))
                         {
                             if (m_loginInfo.IsLoginSuccess)
                             {
