@@ -63,8 +63,7 @@ namespace UserLogin
             if (users == null || isChanged == false)
                 Init();
             string key = getKey(info.UserLoginName, info.StaffLoginName);
-            if (!users.ContainsKey(key))
-                users.Add(key, info);
+            users[key] = info;
             UpdateFile();
            
 
