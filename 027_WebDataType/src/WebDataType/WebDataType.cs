@@ -521,9 +521,6 @@ namespace WebDataType
 
     public class MMOrderRsp : BaseRsp
     {
-        public String ERROR_ID;
-        public String ERROR_MESS;
-
         [XmlArrayItem("DATA")]
         public List<MMOrderData> DATA_LIST;
     }
