@@ -120,6 +120,12 @@ namespace Tests.NewAutoUpgrade
 
             Assert.True(failed.WaitOne(20000));
             Assert.False(Directory.Exists(Path.Combine(mParent, "UpgradeFile", "Installer")));
+            // The manager waits for its next check instead of staying stuck in the failed download.
+            for (int i = 0; i < 100 && manager.UpgradeStatus != UpgradeStatus.Waiting; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal(UpgradeStatus.Waiting, manager.UpgradeStatus);
         }
 
         /// <summary>

@@ -64,7 +64,9 @@ namespace Tests.AssistantDataProvider
             Thread.Sleep(1500);
             Assert.Equal(count + 1, MobileDatabase.getInstance().getMobileModelCount());
 
-            // A new model on the server gives a new dataset, which replaces the local rows.
+            // A new model on the server gives a new dataset, which replaces the local rows, and a
+            // model not found before is found once the new dataset is in.
+            Assert.Same(PhoneInfo.NOT_SUPPORTED_PHONEINFO, provider.getPhoneInfo("VID_2717&PID_FF68", null));
             File.AppendAllText(mFixture.Server.DataFile("models.csv"),
                 "XIAOMI_MI4,MI 4LTE,VID_2717&PID_FF68,USB\\VID_2717&PID_FF68,2717,Xiaomi,Android,DRV_XIAOMI,Xiaomi USB Driver,XiaomiUsbDriver.exe,Drivers\\Xiaomi,drivers/XiaomiUsbDriver.exe\n");
             provider.init();

@@ -53,6 +53,7 @@ namespace Tests.ID3
             Mp3Info info = new Mp3Info(path);
             Assert.Equal(128000, info.BitRate);
             Assert.Equal(44100, info.Sampling);
+            Assert.Equal("立体声", info.SoundTrack);
             Assert.Equal(32.0, info.Duration, 3);
             Assert.Equal("song", info.Title);
 

@@ -46,6 +46,7 @@ namespace Tests.iPhoneMedia
                 Assert.All(messages, m => Assert.Equal("+8613800138000", m.MobilePhoneNumber));
                 Assert.Equal(new DateTime(2014, 3, 5, 12, 30, 0), messages[0].SendTime);
                 Assert.Equal(new[] { SmsType.TheSender, SmsType.failure, SmsType.receipt }, messages.ConvertAll(m => m.SendSmsType).ToArray());
+                Assert.True(messages[2].Isread);
             }
             finally
             {

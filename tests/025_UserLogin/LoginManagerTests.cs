@@ -122,6 +122,12 @@ namespace Tests.UserLogin
                 Assert.Equal("77", right.Item2.StaffInfo.staffId);
                 Assert.Equal("密码错误", wrong.Item1);
                 Assert.Null(wrong.Item2);
+
+                // A later online login with a changed password replaces the saved one.
+                OfflineLoginUtils.saveUserLoginInfo(new OfflineLoginInfo(online, "n3w pass"));
+                OfflineLoginUtils.Init();
+                Assert.Null(LoginOffline("n3w pass").Item1);
+                Assert.Equal("密码错误", LoginOffline("p&ss<1>").Item1);
             }
             finally
             {
