@@ -82,7 +82,7 @@ public static class StringLookup
 }
 
 /// <summary>
-/// Hidden yes/no of 011 (VelrinixMainBLL.5): 132 guards an early return, 144 is negated.
+/// Hidden yes/no of 011 (VelrinixMainBLL.MusicAndVideo): 132 guards an early return, 144 is negated.
 /// </summary>
 public static class ProtectionRuntime
 {
@@ -133,7 +133,7 @@ namespace iaxXwRUNtdO6xibPF3
 namespace nP6nwkhYZRdNVGDXAQ
 {
     /// <summary>
-    /// Hidden strings and yes/no of 011 (VelrinixMainBLL.2/.3): 32, 36, 40, 52, 56 guard early
+    /// Hidden strings and yes/no of 011 (VelrinixMainBLL.TaskEvents/.ClientEvents): 32, 36, 40, 52, 56 guard early
     /// returns; 64 and 84 run their code in the else branch.
     /// </summary>
     public static class gMWPt9bCh5KIscE0Hk
