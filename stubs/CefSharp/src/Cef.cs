@@ -1,5 +1,5 @@
 // Stand-in for CefSharp's custom-scheme registration (Cef.RegisterSchemeHandlerFactory with a
-// ResourceHandler per request), in the smallest form the browser wrapper (046) needs: a scheme
+// ResourceHandler per request), in the smallest form the browser wrapper (CefDependency) needs: a scheme
 // name and a function from the requested address to its response. The page stand-in requests
 // such an address when a line of its input is that address (see ChromiumWebBrowser).
 using System;

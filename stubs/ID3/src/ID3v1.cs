@@ -1,5 +1,5 @@
 // Stand-in for the ID3v1 reader of a third-party ID3 tag library that NuGet does not serve: a
-// small working replacement, written from its callers in 007_ID3 and reading the tag for real
+// small working replacement, written from its callers in ID3 and reading the tag for real
 // over TagLibSharp.
 using TagLib;
 

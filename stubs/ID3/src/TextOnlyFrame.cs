@@ -1,5 +1,5 @@
 // Stand-in for the text frame type of a third-party ID3 tag library that NuGet does not serve: a
-// small working replacement, written from its callers in 007_ID3; ID3v2 fills it over
+// small working replacement, written from its callers in ID3; ID3v2 fills it over
 // TagLibSharp.
 namespace ID3.ID3v2Frames.TextFrames
 {

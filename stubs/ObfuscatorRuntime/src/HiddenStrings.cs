@@ -34,7 +34,7 @@ internal static class HiddenValues
 }
 
 /// <summary>
-/// Hidden strings of 004 and 019.
+/// Hidden strings of AssistantDataProvider and Operators.
 /// </summary>
 public static class ResourceLookup
 {
@@ -66,7 +66,7 @@ public static class ResourceLookup
 }
 
 /// <summary>
-/// Hidden strings of 017.
+/// Hidden strings of NewAndroidConnectionGui.
 /// </summary>
 public static class StringLookup
 {
@@ -82,7 +82,7 @@ public static class StringLookup
 }
 
 /// <summary>
-/// Hidden yes/no of 011 (VelrinixMainBLL.MusicAndVideo): 132 guards an early return, 144 is negated.
+/// Hidden yes/no of VELRINIX (VelrinixMainBLL.MusicAndVideo): 132 guards an early return, 144 is negated.
 /// </summary>
 public static class ProtectionRuntime
 {
@@ -95,7 +95,7 @@ public static class ProtectionRuntime
 namespace StringResources
 {
     /// <summary>
-    /// Hidden strings of 026.
+    /// Hidden strings of WebAPI.
     /// </summary>
     public static class LookupStrings
     {
@@ -114,7 +114,7 @@ namespace StringResources
 namespace iaxXwRUNtdO6xibPF3
 {
     /// <summary>
-    /// Hidden strings of 012.
+    /// Hidden strings of MobileConnector.
     /// </summary>
     public static class ResourceStrings
     {
@@ -133,7 +133,7 @@ namespace iaxXwRUNtdO6xibPF3
 namespace nP6nwkhYZRdNVGDXAQ
 {
     /// <summary>
-    /// Hidden strings and yes/no of 011 (VelrinixMainBLL.TaskEvents/.ClientEvents): 32, 36, 40, 52, 56 guard early
+    /// Hidden strings and yes/no of VELRINIX (VelrinixMainBLL.TaskEvents/.ClientEvents): 32, 36, 40, 52, 56 guard early
     /// returns; 64 and 84 run their code in the else branch.
     /// </summary>
     public static class gMWPt9bCh5KIscE0Hk

@@ -3,7 +3,7 @@
 // the data files in <data> (models.csv, apps.csv, packages.csv, mm_orders.csv) and stored by
 // appending to files there (workorders.txt, statistics.txt, mm_results.txt, ...). Requests come
 // encrypted as the client makes them (encStringPlusBase64[AndHeader] of a <MESSAGE > document);
-// replies are the 027 reply types with a <MESSAGE > root, encrypted the same way.
+// replies are the WebDataType reply types with a <MESSAGE > root, encrypted the same way.
 using System;
 using System.Collections.Generic;
 using System.IO;

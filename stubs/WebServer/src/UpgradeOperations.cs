@@ -1,5 +1,5 @@
 // Stand-in for the product's upgrade server, asked by the client (ClientUtils.VersionInfo) and by the
-// upgrader 002 (AutoUpgradeUtils.VersionInfo):
+// upgrader NewAutoUpgrade (AutoUpgradeUtils.VersionInfo):
 // GET /welralix/api/update/pubapi/checkupdate?type=..&versioncode=..&isPub=..[&deviceid=..&userid=..&...]
 // lists, from <data>/upgrades.csv (one line per package of a version: TYPE,VERSION,VERSIONCODE,
 // FORCEUPDATE,UPGRADE_ID,PACKAGE_TYPE,PACKAGE_FILE), every version of that client type (any case)
