@@ -12,7 +12,7 @@ namespace Tests.iPhoneMedia
     public class ImageGPSInfoHelperTests
     {
         /// <summary>
-        /// J12: the GPS position (degrees, minutes, seconds to decimal) and the shooting time of a
+        /// The GPS position (degrees, minutes, seconds to decimal) and the shooting time of a
         /// photo's EXIF data.
         /// </summary>
         [Fact]

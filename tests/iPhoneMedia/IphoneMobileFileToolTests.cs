@@ -9,7 +9,7 @@ namespace Tests.iPhoneMedia
     public class IphoneMobileFileToolTests
     {
         /// <summary>
-        /// J17: the device form's file tool copies a photo to the phone, finds, lists, describes,
+        /// The device form's file tool copies a photo to the phone, finds, lists, describes,
         /// downloads and deletes it over AFC.
         /// </summary>
         [Fact]

@@ -8,7 +8,7 @@ namespace Tests.iPhoneMedia
     public class MobleServiceTests
     {
         /// <summary>
-        /// J18: without Apple's device support in the registry (as here), the service marks its
+        /// Without Apple's device support in the registry (as here), the service marks its
         /// environment not ready and reports no iPhone, even with one attached.
         /// </summary>
         [Fact]

@@ -10,7 +10,7 @@ namespace Tests.iPhoneMedia
     public class SqlDbDataProviderTests
     {
         /// <summary>
-        /// J14: the messages of an iOS 6+ sms.db copy, with the sender's number from the handle
+        /// The messages of an iOS 6+ sms.db copy, with the sender's number from the handle
         /// table, the send time and whether each was sent, received or failed; a message without a
         /// handle is left out.
         /// </summary>

@@ -11,7 +11,7 @@ namespace Tests.iPhoneMedia
     public class iOSPhotoProviderTests
     {
         /// <summary>
-        /// J2: the provider copies the phone's photo database and lists the camera roll, the videos,
+        /// The provider copies the phone's photo database and lists the camera roll, the videos,
         /// the photo library and its synced album, with the photos' paths, sizes and GPS positions.
         /// </summary>
         [Fact]
