@@ -129,7 +129,7 @@ namespace ID3
 			}
 		}
 
-		public int Int32_0
+		public int XingHead
 		{
 			// Offset of the Xing or Info tag in the buffer, or -1 when none was found.
 			get
@@ -626,7 +626,7 @@ namespace ID3
                         num2 = (info.Length / mpeg_bitrate) * 8;
 					}
 				}
-				else if (this.method_6(info, this.mp3Begin))
+				else if (this.HasVbriTag(info, this.mp3Begin))
 				{
 					int num4 = this.GetSamplePerFrame(this.mpegVersion, this.layer);
 					double num5 = this.GetSamplingRate(this.mpegVersion, this.samplingIndex);
@@ -741,7 +741,7 @@ namespace ID3
 		public int GetVBRiFrames(byte[] info, int frameHead)
 		{
 				// Reads a big-endian count from bytes 18 to 21 past frameHead, the same base from
-				// which method_6 looks for its tag at bytes 4 to 7.
+				// which HasVbriTag looks for its tag at bytes 4 to 7.
 				byte[] buffer2 = new byte[] { info[frameHead + 0x12], info[frameHead + 0x13], info[frameHead + 20], info[frameHead + 0x15] };
 				byte[] buffer = buffer2;
 				return ((((buffer[0] & 0xff) << 0x18) | ((buffer[1] & 0xff) << 0x10)) | ((buffer[2] & 0xff) << 8)) | (buffer[3] & 0xff);
@@ -1603,13 +1603,9 @@ namespace ID3
 		private int GetXingOffset()
 		{
 			int num = 0;
-            string str = this.mpegVersion;
-            string str2 = str;
-            if ((str != null) && (str2 == "11"))
+            if (this.mpegVersion == "11")
 			{
-                string str3 = this.channelMode;
-                string str4 = str3;
-                if ((str3 != null) && (str4 == "11"))
+                if (this.channelMode == "11")
 				{
 					num = 0x11;
 				}
@@ -1620,9 +1616,7 @@ namespace ID3
 			}
 			else
 			{
-                string str5 = this.channelMode;
-                string str6 = str5;
-                if ((str5 != null) && (str6 == "11"))
+                if (this.channelMode == "11")
 				{
 					num = 9;
 				}
@@ -1642,7 +1636,7 @@ namespace ID3
 
 		}
 
-		public bool method_6(byte[] info, int frameHead)
+		public bool HasVbriTag(byte[] info, int frameHead)
 		{
 			if ((frameHead + 7) >= info.Length)
 			{

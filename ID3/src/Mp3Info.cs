@@ -40,7 +40,7 @@ namespace ID3
 			this.duration = -1.0;
 			this.sampling = -1;
 			this.soundTrack = string.Empty;
-			this.int32Value = -1;
+			this.xingHead = -1;
 			this.mp3Head = -1;
 			this.mp3Begin = -1;
 			this.mp3Tail = -1;
@@ -84,7 +84,7 @@ namespace ID3
 			this.duration = -1.0;
 			this.sampling = -1;
 			this.soundTrack = string.Empty;
-			this.int32Value = -1;
+			this.xingHead = -1;
 			this.mp3Head = -1;
 			this.mp3Begin = -1;
 			this.mp3Tail = -1;
@@ -207,7 +207,7 @@ namespace ID3
 				this.Duration = this.mediaInfo.Duration;
 				this.Sampling = this.mediaInfo.Sampling;
 				this.SoundTrack = this.mediaInfo.SoundTrack;
-				this.Int32_0 = this.mediaInfo.Int32_0;
+				this.XingHead = this.mediaInfo.XingHead;
 				this.Mp3Head = this.mediaInfo.Head;
 				this.Mp3Tail = this.mediaInfo.Tail;
 				this.Mp3DNA = this.mediaInfo.DNA;
@@ -678,15 +678,15 @@ namespace ID3
 			}
 		}
 
-		public int Int32_0
+		public int XingHead
 		{
 			get
 			{
-				return this.int32Value;
+				return this.xingHead;
 			}
 			set
 			{
-				this.int32Value = value;
+				this.xingHead = value;
 			}
 		}
 
@@ -974,7 +974,7 @@ namespace ID3
         private ID3v2 tagV2;
         private int bitRate;
         private int sampling;
-        private int int32Value;
+        private int xingHead;
         private int mp3Head;
         private int mp3Begin;
         private int mp3Tail;
