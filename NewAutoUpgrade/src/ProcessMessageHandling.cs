@@ -52,7 +52,7 @@ namespace NewAutoUpgrade
 
         public bool SendMessage(Dictionary<String, Object> message)
         {
-            bool flag = false;
+            bool sent = false;
             if (mProcChannel != null)
             {
                 try
@@ -60,7 +60,7 @@ namespace NewAutoUpgrade
                     lock (mSendMessageLock)
                     {
                         mProcChannel.SendMessage(message);
-                        flag = true;
+                        sent = true;
                     }
                 }
                 catch (Exception e)
@@ -72,7 +72,7 @@ namespace NewAutoUpgrade
             {
                 Logger.Logger.GetLogger(this).Info("mProcChannel为空。");
             }
-            return flag;
+            return sent;
         }
     }
 }

@@ -129,8 +129,7 @@ namespace iPhoneMedia {
 		/// </summary>
 		public static SqlDbDataProvider Instance(string _DBPATH)
 		{
-			bool flag = _Instance == null;
-			if (flag)
+			if (_Instance == null)
 			{
 				SqlDbDataProvider._Instance = new SqlDbDataProvider(_DBPATH);
 			}
