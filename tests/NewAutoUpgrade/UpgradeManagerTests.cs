@@ -87,10 +87,7 @@ namespace Tests.NewAutoUpgrade
             Assert.Equal(200, VersionInfo.GetCurrentVersionInfo(Path.Combine(upgradeFolder, "Configuration.xml")).VersionCode);
             // The finished download is reported to the server on a thread of its own.
             string finished = mServer.DataFile("upgrade_finished.csv");
-            for (int i = 0; i < 100 && !(File.Exists(finished) && File.ReadAllLines(finished).Length > 1); i++)
-            {
-                Thread.Sleep(100);
-            }
+            TestPhone.WaitFor(() => File.Exists(finished) && File.ReadAllLines(finished).Length > 1);
             Assert.Contains(",U200,", File.ReadAllLines(finished)[1]);
         }
 
@@ -121,10 +118,7 @@ namespace Tests.NewAutoUpgrade
             Assert.True(failed.WaitOne(20000));
             Assert.False(Directory.Exists(Path.Combine(mParent, "UpgradeFile", "Installer")));
             // The manager waits for its next check instead of staying stuck in the failed download.
-            for (int i = 0; i < 100 && manager.UpgradeStatus != UpgradeStatus.Waiting; i++)
-            {
-                Thread.Sleep(100);
-            }
+            TestPhone.WaitFor(() => manager.UpgradeStatus == UpgradeStatus.Waiting);
             Assert.Equal(UpgradeStatus.Waiting, manager.UpgradeStatus);
         }
 

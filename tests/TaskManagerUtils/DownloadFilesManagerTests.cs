@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using TaskManagerUtils;
+using Tests.Adb;
 using Tools;
 using Xunit;
 
@@ -105,7 +106,7 @@ namespace Tests.TaskManagerUtils
             mManager.Start();
 
             Assert.Equal(new[] { "highest", "high", "low" }, started);
-            Assert.True(TestWait(() => Has("succeeded low") && Has("succeeded high") && Has("succeeded highest") && Has("failed bad")));
+            Assert.True(TestPhone.WaitFor(() => Has("succeeded low") && Has("succeeded high") && Has("succeeded highest") && Has("failed bad")));
             Assert.Equal(NewTask.DownloadTaskStatus.DOWNLOAD_FAILED, tasks[1].DownloadStatus);
             Assert.False(File.Exists(tasks[1].FilePath));
             Assert.False(File.Exists(tasks[1].FilePath + ".tmp"));
@@ -116,7 +117,7 @@ namespace Tests.TaskManagerUtils
             NewTask again = new NewTask("again", tasks[0].MD5, mServer.BaseUrl + "files/none.bin", Path.Combine(mRoot, "out", "again"), false, NewTask.DownloadTaskType.Normal);
             File.Copy(tasks[0].FilePath, again.FilePath);
             mManager.AddTask(again, true);
-            Assert.True(TestWait(() => Has("succeeded again")));
+            Assert.True(TestPhone.WaitFor(() => Has("succeeded again")));
         }
 
         [Fact]
@@ -134,19 +135,10 @@ namespace Tests.TaskManagerUtils
 
             mManager.ResumeTask("t1");
 
-            Assert.True(TestWait(() => Has("succeeded t1")));
+            Assert.True(TestPhone.WaitFor(() => Has("succeeded t1")));
             Assert.Equal(new[] { "waiting t1", "paused t1", "waiting t1", "succeeded t1" }, mEvents);
             Assert.Same(task, mManager.RemoveTask("t1", true));
             Assert.False(File.Exists(task.FilePath));
-        }
-
-        private static bool TestWait(Func<bool> condition)
-        {
-            for (int i = 0; i < 100 && !condition(); i++)
-            {
-                Thread.Sleep(100);
-            }
-            return condition();
         }
     }
 }
