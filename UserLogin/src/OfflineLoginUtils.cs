@@ -1,6 +1,7 @@
 using System; 
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 
 
 namespace UserLogin
@@ -72,54 +73,33 @@ namespace UserLogin
         private static void UpdateFile()
         {
             string source = SerializeUtils.Serialize<OfflineLoginInfo>(users);
-            FileStream fs = null;
+            // Encrypted in memory, so the passwords never stand in a plain file.
             try
             {
-                fs = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+                File.WriteAllBytes(encrptFileName, EnciphermentUtils.EnciphermentUtils.Encrypt(Encoding.UTF8.GetBytes(source)));
             }
             catch (Exception )
             {
                 return;
             }
-            
-            if (fs != null)
-            { 
-                StreamWriter sw = new StreamWriter(fs);
-                sw.AutoFlush = true;
-
-                sw.Write(source);
-            }
-            fs.Close();
-
-            if (System.IO.File.Exists(encrptFileName))
-                System.IO.File.Delete(encrptFileName);
-            if (EnciphermentUtils.EnciphermentUtils.EncryptData(fileName, encrptFileName))
-                System.IO.File.Delete(fileName);
         }
 
         public static void Init()
         {
             isChanged = true;
-            if (!EnciphermentUtils.EnciphermentUtils.DecryptData(encrptFileName, fileName))
-            {
-                users = new Dictionary<string, OfflineLoginInfo>();
-                return;
-            }
+            // A plain copy that an earlier save left behind is removed.
+            if (System.IO.File.Exists(fileName))
+                System.IO.File.Delete(fileName);
 
             string filecode;
             try
             {
-                FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-                StreamReader sr = new StreamReader(fs);
-                filecode = sr.ReadToEnd();
-                fs.Close();
+                filecode = Encoding.UTF8.GetString(EnciphermentUtils.EnciphermentUtils.Decrypt(File.ReadAllBytes(encrptFileName)));
             }
             catch (Exception)
             {
 
                 users = new Dictionary<string, OfflineLoginInfo>();
-                if (System.IO.File.Exists(fileName))
-                    System.IO.File.Delete(fileName);
                 return;
             }
 
@@ -141,8 +121,6 @@ namespace UserLogin
 
                 }
             }
-            if (System.IO.File.Exists(fileName))
-                System.IO.File.Delete(fileName);
         }
     }
 
