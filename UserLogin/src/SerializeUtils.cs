@@ -110,7 +110,7 @@ namespace UserLogin
 
                     string nodeType = xmlNode1.Attributes["Type"].Value;
 
-                    string nodeValue = xmlNode1.InnerXml;
+                    string nodeValue = xmlNode1.InnerText;
 
                     foreach (PropertyInfo property in properties)
                     {
@@ -118,7 +118,7 @@ namespace UserLogin
                         if (nodeName == property.Name)
                         {
 
-                            property.SetValue(fObj, Convert.ChangeType(nodeValue, property.PropertyType), null);
+                            property.SetValue(fObj, Convert.ChangeType(nodeValue, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType), null);
 
                         }
 
@@ -257,7 +257,7 @@ namespace UserLogin
                         if (nodeName == property.Name)
                         {
 
-                            property.SetValue(fObj, Convert.ChangeType(nodeValue, property.PropertyType), null);
+                            property.SetValue(fObj, Convert.ChangeType(nodeValue, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType), null);
 
                         }
                     }
