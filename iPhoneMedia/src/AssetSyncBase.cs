@@ -32,7 +32,7 @@ namespace iPhoneMedia
     /// </summary>
     private static object locker = new object();
 
-    private event EventHandler<ATCSyncProgressEventArgs> SyncProgress;
+    public event EventHandler<ATCSyncProgressEventArgs> SyncProgress;
 
     internal DataClass DataClass
     {
