@@ -377,8 +377,7 @@ namespace VELRINIX.BLL
                         StopQueueFork();
                         RemoveBackUpStatesBaseDialog();
                         CallJs(callback, ConvertStatus(false));
-                        // 中断恢复操作.. 并且 清空通讯录
-                        JtSywty72t.RestoreContact(new List<ContactItem>());
+                        // 中断恢复操作，通讯录不动
                         return;
                     }
                     #endregion
