@@ -329,6 +329,9 @@ namespace VELRINIX.BLL
                         stateJson = toJson(true, state);
                         args[0] = stateJson;
                         CallJs(AppInstallState.Callback, args);
+                        // Index moves past a file only once it is imported, so retry starts at
+                        // the failed file and skip passes over it.
+                        AppInstallState.Index += 1;
                     }
                     catch (Exception)
                     {

@@ -254,13 +254,10 @@ namespace VELRINIX.BLL
                     args0[0] = result0;
                     CallJs(FirmwareInstallState.Callback, args0);
                 }
-                // Resumes from FirmwareInstallState.Index, which only the skip path advances. A retry
-                // therefore restarts at the saved index, not at the file that failed.
+                // Resumes from FirmwareInstallState.Index, which moves past each imported file. A retry
+                // therefore restarts at the file that failed, and skip passes over it.
                 int index = FirmwareInstallState.Index;
                 int count = FirmwareInstallState.Files.Length;
-                // The loop never writes the loop position back into FirmwareInstallState.Index. After a
-                // failure at file i, a retry begins again at the saved index and re-imports the
-                // files before i that had already succeeded.
                 for (int i = index; i < count; i++)
                 {
                     String file = FirmwareInstallState.Files[i];
@@ -291,6 +288,7 @@ namespace VELRINIX.BLL
                         result = ToJson(true, dic);
                         args[0] = result;
                         CallJs(FirmwareInstallState.Callback, args);
+                        FirmwareInstallState.Index += 1;
                     }
                     catch (Exception)
                     {
