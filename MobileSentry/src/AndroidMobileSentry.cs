@@ -141,15 +141,15 @@ namespace MobileSentry
             new System.Threading.Thread(delegate()
             {
                 this.onMobileRemove(this, androidMobile);
+
+                // The next queued device is connected once the removal is told, so the shared
+                // connector is let go before it is handed on, and devices wait their turn instead
+                // of being lost. One plugged in meanwhile has already been connected.
+                if (this.mobile == null && eventArgsList.Count > 0)
+                {
+                    SendForAdd(eventArgsList[0]);
+                }
             }) { IsBackground = true }.Start();
-
-
-            // The next queued device is connected at once, so devices wait their turn instead of
-            // being lost.
-            if (eventArgsList.Count > 0)
-            {
-                SendForAdd(eventArgsList[0]);
-            }
         }
     }
 }
