@@ -566,21 +566,16 @@ namespace ClientUtils
             AppTask task = objs[1] as AppTask;
             string curModelId = objs[2] as string;
 
-            // The key "iconUrl" is required. The app is recorded only when the icon URL ends in
-            // .gif, .jpg or .png, compared without regard to case.
-            string imgUrl = dict["iconUrl"];
+            // The app is recorded only when the key "iconUrl" holds a URL ending in .gif, .jpg or
+            // .png, compared without regard to case.
+            string imgUrl;
+            dict.TryGetValue("iconUrl", out imgUrl);
             string templateId = task.TemplateId;
             WebClient wc = new WebClient();
             //是图片
-            if (imgUrl.ToLower().EndsWith(".gif") || imgUrl.ToLower().EndsWith(".jpg") || imgUrl.ToLower().EndsWith(".png"))
+            if (imgUrl != null && (imgUrl.ToLower().EndsWith(".gif") || imgUrl.ToLower().EndsWith(".jpg") || imgUrl.ToLower().EndsWith(".png")))
             {
                 string dirPath = Path.Combine(this.OfflineSavePath, this.mGifPath);
-                // File.Exists is false for a directory, so CreateDirectory runs every time. It
-                // does nothing when the folder already exists.
-                if (!File.Exists(dirPath))
-                {
-                    Directory.CreateDirectory(dirPath);
-                }
                 string ext = Path.GetExtension(imgUrl);
                 // The icon is named after the template id, so a later download for the same
                 // template overwrites it.
@@ -596,6 +591,12 @@ namespace ClientUtils
                 }
                 try
                 {
+                    // File.Exists is false for a directory, so CreateDirectory runs every time. It
+                    // does nothing when the folder already exists.
+                    if (!File.Exists(dirPath))
+                    {
+                        Directory.CreateDirectory(dirPath);
+                    }
                     // The lock makes icon downloads run one at a time across the pool threads.
                     lock (dlFileLock)
                     {
