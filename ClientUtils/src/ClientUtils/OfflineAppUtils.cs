@@ -1500,8 +1500,8 @@ namespace ClientUtils
         private void lockedCommit(SQLiteTransaction trans)
         {
             // Commit is tried up to 10 times, 100 ms apart, for up to about a second in total.
-            // Only SQLiteException is retried. If every attempt fails, the method returns without
-            // throwing, so the caller logs no error.
+            // Only SQLiteException is retried. If every attempt fails, the last error is thrown,
+            // so the caller rolls back and logs it.
             int retry = 10;
             while (retry > 0)
             {
@@ -1518,6 +1518,10 @@ namespace ClientUtils
                 catch (SQLiteException e)
                 {
                     Logger.Logger.GetLogger(this).Error("OfflineAppUtils commit", e);
+                    if (retry == 1)
+                    {
+                        throw;
+                    }
                 }
                 retry--;
                 Thread.Sleep(100);
