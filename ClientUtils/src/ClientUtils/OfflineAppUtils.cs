@@ -1601,14 +1601,17 @@ namespace ClientUtils
                                 List<AppResultRec> recAppList = new List<AppResultRec>();
                                 PackResultRec packResultRec = new PackResultRec();
                                 string packId = row["PackId"].ToString();
-                                cmd.CommandText = "select * from AppTemplate where TemplateId in (select templateId from " + recAppTemplateTableName + " where PackId=@packId)";
+                                // Both queries take the pack's templates in link-table row order, so
+                                // the templates and their seat and show flags line up.
+                                string packTemplates = " from " + recAppTemplateTableName + " l join AppTemplate on AppTemplate.TemplateId = l.templateId where l.PackId=@packId order by l.rowid";
+                                cmd.CommandText = "select AppTemplate.*" + packTemplates;
                                 SQLiteParameter packIdParameter = new SQLiteParameter("@packId", packId);
                                 DataTable recAppTemplateTable = SQLiteUtil2.ExecuteDataTable(cmd, packIdParameter);
 
-                                cmd.CommandText = "select seat,show from " + recAppTemplateTableName + " where PackId=@packId";
+                                cmd.CommandText = "select l.seat as seat, l.show as show" + packTemplates;
                                 DataTable twoIndex = SQLiteUtil2.ExecuteDataTable(cmd, new SQLiteParameter("@packId", packId));
-                                // seat and show are read in link-table row order into parallel
-                                // arrays, indexed by m in the loop below.
+                                // seat and show are read in that order into parallel arrays,
+                                // indexed by m in the loop below.
                                 string[] seatArray = new string[twoIndex.Rows.Count];
                                 int m = 0;
                                 string[] showArray = new string[twoIndex.Rows.Count];
@@ -1627,10 +1630,6 @@ namespace ClientUtils
                                     appResultRec.id = Convert.ToInt32(row1["TemplateId"].ToString());
                                     appResultRec.name = row1["AppName"].ToString();
                                     // Matches seats and show flags to templates by row position.
-                                    // This assumes both queries return the pack's templates in the
-                                    // same order and in equal number. If AppTemplate has fewer
-                                    // matching rows than the link table, the later seats are never
-                                    // used.
                                     appResultRec.seat = Convert.ToInt32(seatArray[m]);
                                     string iconPath = row1["AppIcon"].ToString();
                                     string iconUrl = getIconUrl(iconPath);
@@ -2027,7 +2026,8 @@ namespace ClientUtils
                         {
                             appResult.desc = row["AppDesc"].ToString();
                         }
-                        double dlTime = Convert.ToDouble(row["AppDlTime"]);
+                        // A template stored without a download count shows 0.
+                        double dlTime = row["AppDlTime"] is DBNull ? 0 : Convert.ToDouble(row["AppDlTime"]);
                         string returnit = string.Empty;
                         // Turns a raw download count back into the unit form that convertDlTime
                         // parsed. 235000000 becomes "2.4亿", 56000 becomes "5.6万", and 9876 stays
