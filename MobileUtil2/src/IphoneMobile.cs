@@ -552,6 +552,10 @@ namespace MobileUtil2
                         Logger.Logger.GetLogger(this).Debug("GetPackage App Installed List:" + result);
                         callback.Invoke(result);
                     }
+                    else
+                    {
+                        callback.Invoke("{\"list\":[]}");
+                    }
                 }
                 else
                 {
