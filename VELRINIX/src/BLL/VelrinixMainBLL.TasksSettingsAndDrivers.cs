@@ -212,7 +212,6 @@ namespace VELRINIX.BLL
                 installTask.IsMatch = true;
                 installTask.TemplateId = templateId;
                 installTask.AppIdForOrder = "";
-                installTask.TaskType = NewTask.DownloadTaskType.AppDownloadTask;
                 installTask.PriorityType = NewTask.DownloadPriorityType.Hight;
                 installTask.PackageName = "";
 
