@@ -76,6 +76,23 @@ namespace Tests.VELRINIX
         }
 
         [Fact]
+        public void IphoneVideoFolderImportSkipsTheFileThatFailed()
+        {
+            // Listed folder by folder: a, then b (a link to no file), then c.
+            string folder = Directory.CreateDirectory(Path.Combine(mProgram.Root, "videos")).FullName;
+            File.WriteAllText(Path.Combine(folder, "a.mp4"), "video a");
+            string sub = Directory.CreateDirectory(Path.Combine(folder, "b")).FullName;
+            MainProgram.Tool("ln", "-s nosuch.mp4 " + Path.Combine(sub, "b.mp4"));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(sub, "c")).FullName, "c.mp4"), "video c");
+            mProgram.Call("[\"iPhoneMediaInit\"]");
+            mProgram.Call("[\"ImportVideoFolder\"," + Json(folder) + ",\"onVideos\"]");
+            mProgram.Call("[\"ImportVideoFolderSkip\"]");
+            Assert.True(TestPhone.WaitFor(() => mProgram.Lines().Any(l => l.Contains("onVideos(") && l.Contains("c.mp4") && l.Contains("\\\"code\\\":4"))));
+            string videos = mProgram.Call("[\"GetVideos\"]");
+            Assert.Equal(1, Regex.Matches(videos, "\"fileName\":\"a\"").Count);
+        }
+
+        [Fact]
         public void IphonePhotosAreListedShownAndExported()
         {
             mProgram.Call("[\"iPhoneMediaInit\"]");
@@ -93,6 +110,10 @@ namespace Tests.VELRINIX
         {
             mProgram.Call("[\"BackupContacts\",\"onBackup\"]");
             mProgram.WaitForScript("onBackup(\"{\\\"result\\\":true,\\\"data\\\":{\\\"Status\\\":2,\\\"Progress\\\":2,\\\"Total\\\":2}}\")");
+            // Over 500 contacts the restore stops, and the phone keeps its address book for the next.
+            string tooMany = "[" + string.Join(",", Enumerable.Range(0, 501).Select(i => "{\"DisplayName\":\"N" + i + "\",\"PhoneItems\":[\"138" + i + "\"]}")) + "]";
+            mProgram.Call("[\"RestoreContacts\"," + Json(tooMany) + ",\"onRestoreTooMany\"]");
+            Assert.Contains("\\\"result\\\":false", mProgram.WaitForScript("onRestoreTooMany("));
             mProgram.Call("[\"RestoreContacts\",\"[{\\\"DisplayName\\\":\\\"Carol Zhao\\\",\\\"PhoneItems\\\":[\\\"139 0000 0003\\\"]}]\",\"onRestore\"]");
             // The phone's four entries (two backed up again) and Carol, doubles dropped: three.
             mProgram.WaitForScript("onRestore(\"{\\\"result\\\":true,\\\"data\\\":{\\\"Status\\\":2,\\\"Progress\\\":3,\\\"Total\\\":3}}\")");
