@@ -148,6 +148,10 @@ namespace Tests.MobileUtil2
 
                 Assert.True(mobile.uninstall(BUNDLE_ID));
                 Assert.DoesNotContain(ListApps(mobile, SpecialPackageName.USER_APP), a => a.packageName == BUNDLE_ID);
+                // With no user app left, the package list is empty.
+                Assert.True(mobile.uninstall("com.example.notes"));
+                mobile.GetPackagesName(result => json = result);
+                Assert.Equal("{\"list\":[]}", json);
                 Assert.False(mobile.uninstall("com.apple.mobilesafari"));
             }
         }
