@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -134,6 +135,24 @@ namespace Tests.UserLogin
                 Directory.SetCurrentDirectory(oldDir);
                 Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>
+        /// A saved list gives back its values as they were, nullable ones too.
+        /// </summary>
+        [Fact]
+        public void SavedListComesBackUnchanged()
+        {
+            Saved saved = SerializeUtils.DeserializeList<Saved>(SerializeUtils.Serialize(new List<Saved> { new Saved { Name = "a&b <c>", Count = 3 } }))[0];
+            Assert.Equal("a&b <c>", saved.Name);
+            Assert.Equal(3, saved.Count);
+        }
+
+        public class Saved
+        {
+            public string Name { get; set; }
+
+            public int? Count { get; set; }
         }
 
         private static Tuple<object, LoginInfo> LoginOffline(string password)
